@@ -1,0 +1,11 @@
+using System;
+
+namespace PrivaNia.Communication.Model
+{
+    [Serializable]
+    public class AssetType
+    {
+        public int id;
+        public string name;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace PrivaNia.Communication.Model
+{
+    [Serializable]
+    public class StageType
+    {
+        public string name;
+        public int id;
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using PrivaNia.Database;
+using PrivaNia.Internal;
+
+namespace PrivaNia.Presentation
+{
+	[CreateAssetMenu(fileName = "Journal Data", menuName = "ScriptableObjects/Inputs-Outputs/Specific/Journal Data")]
+	public class JournalData : ScriptableObject
+	{
+		
+		/// <summary>
+		/// Both arrays are hidden in the inspector and are filled from code.
+		/// </summary>
+		[HideInInspector]
+		public bool[] Steps;                                                    // Information collected in the verification screen
+		[HideInInspector]
+		public string[] DifficultyExperience;
+	}
+}

@@ -1,0 +1,7 @@
+namespace PrivaNia.Presentation
+{
+    public class StoryNameEdition
+    {
+        public string storyName;
+    }
+}
