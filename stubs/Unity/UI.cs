@@ -1,0 +1,199 @@
+// Stand-in for UnityEngine.UI (with Canvas and CanvasGroup): the widgets keep their state and raise
+// their events as Unity's do. There is no renderer and no layout pass; a host clicks a Button or a
+// Toggle through OnPointerClick, or sets a Slider's value, as a person would.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    [RequireComponent(typeof(RectTransform))]
+    public sealed class Canvas : Behaviour
+    {
+        public float scaleFactor { get; set; } = 1f;
+        public Camera worldCamera { get; set; }
+        public RenderMode renderMode { get; set; }
+        public int sortingOrder { get; set; }
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private Material m_Material;
+
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public virtual Material material { get => m_Material; set => m_Material = value; }
+        public RectTransform rectTransform => (RectTransform)transform;
+        public bool raycastTarget { get; set; } = true;
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+
+        [SerializeField] private Sprite m_Sprite;
+
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public Type type { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public bool preserveAspect { get; set; }
+
+        public void SetNativeSize()
+        {
+            if (m_Sprite != null) rectTransform.sizeDelta = m_Sprite.rect.size;
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] private string m_Text = "";
+
+        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+        public int fontSize { get; set; } = 14;
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField] private bool m_Interactable = true;
+        [SerializeField] private Graphic m_TargetGraphic;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
+        public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
+
+        /// <summary>Interactable, and no CanvasGroup above it forbids interaction.</summary>
+        public virtual bool IsInteractable()
+            => m_Interactable && GetComponentsInParent<CanvasGroup>(true).All(g => g.interactable);
+
+        private void Awake()
+        {
+            if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>();
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        /// <summary>A click does something only on an active, interactable button, as in Unity.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleGroup m_Group;
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set
+            {
+                m_Group?.UnregisterToggle(this);
+                m_Group = value;
+                if (m_Group != null && isActiveAndEnabled) m_Group.RegisterToggle(this);
+            }
+        }
+
+        public bool isOn
+        {
+            get => m_IsOn;
+            set => Set(value, true);
+        }
+
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        private void Set(bool value, bool notify)
+        {
+            if (m_IsOn == value) return;
+            if (!value && m_Group != null && isActiveAndEnabled && !m_Group.allowSwitchOff && m_Group.ActiveToggles().All(t => t == this)) return;
+            m_IsOn = value;
+            if (value && m_Group != null && isActiveAndEnabled) m_Group.NotifyToggleOn(this, notify);
+            if (notify) onValueChanged.Invoke(value);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            isOn = !isOn;
+        }
+
+        private void OnEnable() => m_Group?.RegisterToggle(this);
+
+        private void OnDisable() => m_Group?.UnregisterToggle(this);
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField] private bool m_AllowSwitchOff;
+        private readonly List<Toggle> toggles = new List<Toggle>();
+
+        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
+
+        internal void RegisterToggle(Toggle toggle)
+        {
+            if (!toggles.Contains(toggle)) toggles.Add(toggle);
+        }
+
+        internal void UnregisterToggle(Toggle toggle) => toggles.Remove(toggle);
+
+        internal void NotifyToggleOn(Toggle toggle, bool sendCallback)
+        {
+            foreach (var other in toggles.ToArray())
+            {
+                if (other == toggle) continue;
+                if (sendCallback) other.isOn = false;
+                else other.SetIsOnWithoutNotify(false);
+            }
+        }
+
+        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
+
+        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
+
+        public void SetAllTogglesOff(bool sendCallback = true)
+        {
+            bool allow = m_AllowSwitchOff;
+            m_AllowSwitchOff = true;
+            foreach (var toggle in toggles.ToArray())
+            {
+                if (sendCallback) toggle.isOn = false;
+                else toggle.SetIsOnWithoutNotify(false);
+            }
+            m_AllowSwitchOff = allow;
+        }
+    }
+}
