@@ -1,7 +1,5 @@
 using System;
-using Cysharp.Threading.Tasks;
 using PrivaNia.DataHandling;
-using PrivaNia.Drawing;
 using UnityEngine.AddressableAssets;
 using Object = UnityEngine.Object;
 

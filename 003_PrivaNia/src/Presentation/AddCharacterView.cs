@@ -1,11 +1,9 @@
 using System;
-using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using PrivaNia.DataHandling;
-using PrivaNia.Drawing;
 using PrivaNia.UI;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Events;

@@ -2,7 +2,6 @@ using UnityEngine;
 using PrivaNia.Communication;
 using PrivaNia.Common;
 using PrivaNia.Communication.Requests;
-using PrivaNia.IO;
 using PrivaNia.CharacterExportTool;
 
 namespace PrivaNia.Presentation

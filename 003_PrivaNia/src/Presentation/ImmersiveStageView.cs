@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Seagull.Presentation;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

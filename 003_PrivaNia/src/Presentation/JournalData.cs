@@ -1,6 +1,4 @@
 using UnityEngine;
-using PrivaNia.Database;
-using PrivaNia.Internal;
 
 namespace PrivaNia.Presentation
 {

@@ -1,5 +1,4 @@
 using System;
-using PrivaNia.Database;
 
 namespace PrivaNia.Presentation
 {

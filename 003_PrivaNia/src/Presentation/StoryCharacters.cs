@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using PrivaNia.Internal;
 using PrivaNia.Common;
 
 namespace PrivaNia.Presentation

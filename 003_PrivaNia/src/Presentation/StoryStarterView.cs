@@ -1,8 +1,6 @@
 using System;
 using PrivaNia.UI;
 using PrivaNia.Communication.Model;
-using PrivaNia.Communication.Service;
-using PrivaNia.Persistence;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System;
-using PrivaNia.Activity.CharacterRoles;
 using UnityEngine;
 using UnityEngine.UI;
 
