@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using PrivaNia.ImmersiveStage;
 
 /// <summary>
 /// Pressing the minimap background hands camera control to the slider by pausing anchoring, free

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using PrivaNia.ImmersiveStage;
 
 /// <summary>
 /// Slider handle that drives the camera: while held, the slider value 0..1 maps linearly onto the

@@ -1,4 +1,5 @@
 using UnityEngine;
+using PrivaNia;
 
 public class ParallaxSpritesSetter : MonoBehaviour {
 	[Header("Sprite Renderers")]

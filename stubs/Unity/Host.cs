@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public static class Host
+    public static partial class Host
     {
         /// <summary>Seconds that one frame lasts when a frame is run without its own length.</summary>
         public static float FrameSeconds = 1f / 30f;

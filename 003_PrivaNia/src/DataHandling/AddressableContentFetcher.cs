@@ -1,4 +1,5 @@
 using PrivaNia.DataHandling;
+using PrivaNia.Presentation.ScriptableObjects;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using PrivaNia.Common;
 using PrivaNia.Communication.Model;
+using PrivaNia.Presentation.ScriptableObjects;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -4,6 +4,7 @@ using UnityEngine;
 using PrivaNia.Common;
 using PrivaNia.Communication.Model;
 using PrivaNia.Communication.Requests;
+using PrivaNia.Presentation.ScriptableObjects;
 
 namespace PrivaNia.DataHandling
 {

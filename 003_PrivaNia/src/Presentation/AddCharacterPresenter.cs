@@ -166,9 +166,9 @@ namespace PrivaNia.Presentation
             // assets stay untouched.
             storySaver.DeleteStoryCharacter
             (
-                storyCharactersIds: storyCharacters.storyCharactersIds[characterIndex],
+                characterId: storyCharacters.storyCharactersIds[characterIndex],
                 storyId: storyEdition.storyId,
-                onCompleted: () =>
+                output: () =>
                 {
                     // Asset references are queued, not released, so the release waits for the next
                     // forward step.
@@ -186,7 +186,7 @@ namespace PrivaNia.Presentation
                     view.RemoveCharacterFromSlot(characterIndex);
                     SetContinueOptionAvailability();
                 },
-                onError: () =>
+                errorOutput: () =>
                 {
                     view.ShowRemoveCharacterError();
                 }

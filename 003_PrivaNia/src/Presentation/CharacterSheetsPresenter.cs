@@ -207,7 +207,7 @@ namespace PrivaNia.Presentation
 
 			if (incompleteCharacterIndex == -1)
 			{
-				var endMessage = storyCharacters.isEditingSingleSheet ? CharacterSheetsEndMessage.SingledSheetSaved : CharacterSheetsEndMessage.Continued;
+				var endMessage = storyCharacters.isEditingSingleSheet ? CharacterSheetsEndMessage.ContinuedFromSingleSheet : CharacterSheetsEndMessage.Continued;
 				// The output is set before the backend update finishes, so it already holds the
 				// edited characters even if a save fails.
 				StoryCharactersOutput = new StoryCharacters()

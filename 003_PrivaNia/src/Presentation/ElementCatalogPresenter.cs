@@ -242,7 +242,7 @@ namespace PrivaNia.Presentation
                 elementAddedThroughChanges = newElement,
                 shouldReplaceFirstElement = false
             };
-            view.Finalize(ElementCatalogEndMessage.SelectedElement);
+            view.Finalize(ElementCatalogEndMessage.AddedElement);
         }
 
         void OnReturn()

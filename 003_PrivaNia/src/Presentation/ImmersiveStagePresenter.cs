@@ -210,7 +210,7 @@ namespace PrivaNia.Presentation {
 
 			// Character ids are read from the input data by slot, so slot indexes must line up
 			// with the cloned character array.
-			string characterId = storyCharacters.storyCharactersIds[slotIndex];
+			int characterId = storyCharacters.storyCharactersIds[slotIndex];
 
 			// The local slot is cleared only after the save layer confirms the delete; a failure
 			// leaves the character in place and shows an error.

@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
 using PrivaNia.ImmersiveStage;
+using PrivaNia.ImmersiveStage.Scenarios;
 using PrivaNia.UI;
 using PrivaNia.Audio;
 

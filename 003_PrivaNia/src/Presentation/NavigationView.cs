@@ -47,7 +47,7 @@ namespace PrivaNia.Presentation
         [SerializeField] private StorySummaryPopupsController storySummaryPopupsController = null;
         [SerializeField] private StageDetailsPopUp stageDetailsPopUp = null;
         [SerializeField] private StoryProgressView storyProgressView = null;
-        [SerializeField] private LocalAchievementsStarsGroup localAchievementsStarsGroup = null;
+        [SerializeField] private StepLocalAchievementsView localAchievementsStarsGroup = null;
         [SerializeField] private Button deleteStoryButton = null;
 
         [Header("Thumbnails")]

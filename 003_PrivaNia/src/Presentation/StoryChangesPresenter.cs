@@ -269,7 +269,7 @@ namespace PrivaNia.Presentation {
                 storySaver.DeleteStoryCharacter(
                     storyCharacters.storyCharactersIds[addedCharacter.slotIndex],
                     storyEdition.storyId,
-                    acceptAction: () => {
+                    output: () => {
                         // An objectId of -1 means the character holds no object, so there are no
                         // object assets to release.
                         if (addedCharacter.objectId != -1) {
@@ -283,7 +283,7 @@ namespace PrivaNia.Presentation {
                         view.SetEmptyCharacterSlot();
                         UpdateContinueButtonText();
                     },
-                    cancelAction: () => {
+                    errorOutput: () => {
                         view.ShowRemoveCharacterError();
                     }
                 );

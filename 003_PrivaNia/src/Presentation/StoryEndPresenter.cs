@@ -123,13 +123,13 @@ namespace PrivaNia.Presentation {
             storySaver.UpdateStory(
                 storyEdition.storyId,
                 StoryNameEditionOutput.storyName,
-                acceptAction: () => {
+                output: () => {
                     view.HideLoading();
                     // Finalize runs only after the save succeeds. On failure the screen stays open
                     // so the author can retry.
                     view.Finalize(StoryEndEndMessage.Continued);
                 },
-                cancelAction: () => {
+                errorOutput: () => {
                     view.HideLoading();
                     view.ShowStoryUpdateError();
                 }

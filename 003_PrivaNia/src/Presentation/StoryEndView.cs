@@ -1,245 +1,198 @@
 using System;
-using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
-using TMPro;
-
 using PrivaNia.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
 
-namespace PrivaNia.Presentation {
+namespace PrivaNia.Presentation
+{
     /// <summary>
-    /// Final story screen view. It forwards stage edit clicks as indices 0 to 2 and copies cloned
-    /// outputs back when closing.
+    /// Screen shown after the story is written. It relays button and field input to
+    /// StoryEndPresenter as events and shows what the presenter sets. It also writes the edited
+    /// story and name back to the shared data assets when it finishes.
     /// </summary>
-    public class StoryEndView : View<StoryEndPresenter, StoryEndScreen, StoryEndEndMessage>, IThrowErrorView {
+    public class StoryEndView : View<StoryEndPresenter, StoryEndScreen, StoryEndEndMessage>, IThrowErrorView
+    {
+        // Actions events
+        public event Action OnShowActivitySelected = null;
+        public event Action OnContinued = null;
+        public event Action OnExited = null;
+        public event Action<string> OnStoryNameEdited = null;
+        public event Action<int> OnEditPreviousStageSelected = null;
+        public event Action<int> OnStageDetailsSelected = null;
 
-        [Header("Story End")]
+        // Throw error events
+        public event Action<ErrorData, string[]> OnErrorThrown = null;
 
-        [SerializeField]
-        private Button showActivityButton = null;
+        #region Methods
 
-        [SerializeField]
-        private Button continueButton = null;
-
-        [SerializeField]
-        private Button exitButton = null;
-
-        [SerializeField]
-        private TMP_InputField storyNameInput = null;
-
-        [SerializeField]
-        private Button[] stageEditSlots = new Button[Defaults.MaxStagesInStory];
-
-        [SerializeField]
-        private TMP_Text[] stageNodeTexts = new TMP_Text[Defaults.MaxStagesInStory];
-
-        [SerializeField]
-        private Image[] stagesPreviews = new Image[Defaults.MaxStagesInStory];
-
-        [Header("Stage Details")]
-
-        [SerializeField]
-        private GameObject[] linesSuggestions = null;
-
-        [SerializeField]
-        private Button noStageDetailsButton = null;
-
-        [SerializeField]
-        private Image stageScreenshotFromDetailsPopUp = null;
-
-        [SerializeField]
-        private TMP_Text stageTextFromDetailsPopUp = null;
-
-        [Header("Inputs & Outputs")]
-
-        [SerializeField]
-        private StoryEditionData storyEditionData = null;
-
-        [SerializeField]
-        private StoryCharactersData storyCharactersData = null;
-
-        [SerializeField]
-        private StageScenariosData stageScenariosData = null;
-
-        [SerializeField]
-        private StageElementsData stageElementsData = null;
-
-        [SerializeField]
-        private StagesMusicData stagesMusicData = null;
-
-        [SerializeField]
-        private StoryTextData storyTextData = null;
-
-        [SerializeField]
-        private StoryNameEditionData storyNameEditionData = null;
-
-        [Header("Error Data")]
-
-        [SerializeField]
-        private ErrorData storyUpdatingErrorData = null;
-
-
-        public event Action OnShowActivitySelected;
-
-        public event Action OnContinued;
-
-        public event Action OnExited;
-
-        public event Action<string> OnStoryNameEdited;
-
-        public event Action<int> OnEditPreviousStageSelected;
-
-        public event Action<int> OnStageDetailsSelected;
-
-        public event Action<ErrorData, string[]> OnErrorThrown;
-
-
-        protected override void OnInitialize() {
+        // Presenter
+        protected override void OnInitialize ()
+        {
+            // The data assets serve as both input and output. The presenter gets their current
+            // contents here, and OnFinalize writes the edited ones back.
             presenter = new StoryEndPresenter(
-                view: this,
-                storyEdition: storyEditionData.data,
-                storyNameEdition: storyNameEditionData.data,
-                storyCharacters: storyCharactersData.data,
-                stageScenarios: stageScenariosData.data,
-                stageElements: stageElementsData.data,
-                stagesMusic: stagesMusicData.data,
-                storyText: storyTextData.data
-            );
+                this,
+                storyEditionData.data,
+                storyNameEditionData.data,
+                storyCharactersData.data,
+                stageScenariosData.data,
+                stageElementsData.data,
+                stagesMusicData.data,
+                storyTextData.data
+                );
         }
 
-        /// <summary>
-        /// The outputs are cloned, so the shared assets do not alias the presenter's objects,
-        /// including the unchanged storyEdition passed on by show-activity.
-        /// </summary>
-        protected override void OnFinalize() {
-            if (presenter.StoryEditionOutput != null) {
-                storyEditionData.data = (StoryEdition)presenter.StoryEditionOutput.Clone();
-            }
-
-            if (presenter.StoryNameEditionOutput != null) {
-                storyNameEditionData.data = (StoryNameEdition)presenter.StoryNameEditionOutput.Clone();
-            }
+        protected override void OnFinalize ()
+        {
+            // Only the story edition and the name are written back. The other data passed in is
+            // only read by this screen. A null output, as on exit, keeps the existing data.
+            if (presenter.StoryEditionOutput != null) storyEditionData.data = presenter.StoryEditionOutput;
+            if (presenter.StoryNameEditionOutput != null) storyNameEditionData.data = presenter.StoryNameEditionOutput;
         }
 
-        protected override void OnStart() {
-            showActivityButton.onClick.AddListener(OnShowActivity);
+        // Unity
+        protected override void OnStart ()
+        {   
+            storySummaryPopupsController.OnStageDetailsSelected += OnSelectStageDetails;
+            activityButton.onClick.AddListener(OnSelectShowActivity);
             continueButton.onClick.AddListener(OnContinue);
             exitButton.onClick.AddListener(OnExit);
-            // onEndEdit reports a name only when editing ends, not on every keystroke.
-            storyNameInput.onEndEdit.AddListener(OnEditStoryName);
+            // Fires on every change to the text, so the presenter gets each intermediate value,
+            // not just a final name.
+            storyNameField.onValueChanged.AddListener(OnEditStoryName);
 
-            AddStageEditListeners(0, OnEditFirstStage);
-            AddStageEditListeners(1, OnEditSecondStage);
-            AddStageEditListeners(2, OnEditThirdStage);
-
-            noStageDetailsButton.onClick.AddListener(OnHideStageDetails);
+            AddEditButtonsListeners();
         }
 
-        protected override void OnDestruction() {
-            showActivityButton.onClick.RemoveListener(OnShowActivity);
+        protected override void OnDestruction ()
+        {
+            storySummaryPopupsController.OnStageDetailsSelected -= OnSelectStageDetails;
+            activityButton.onClick.RemoveListener(OnSelectShowActivity);
             continueButton.onClick.RemoveListener(OnContinue);
             exitButton.onClick.RemoveListener(OnExit);
-            storyNameInput.onEndEdit.RemoveListener(OnEditStoryName);
+            storyNameField.onValueChanged.RemoveListener(OnEditStoryName);
 
-            RemoveStageEditListeners(0, OnEditFirstStage);
-            RemoveStageEditListeners(1, OnEditSecondStage);
-            RemoveStageEditListeners(2, OnEditThirdStage);
-
-            noStageDetailsButton.onClick.RemoveListener(OnHideStageDetails);
+            RemoveEditButtonsListeners();
         }
 
-        private void OnShowActivity() {
+        private void AddEditButtonsListeners ()
+        {
+            for (int i = 0; i < stageEditButtons.Length; i++) 
+            {
+                // Copy the index before capturing it. A lambda capturing `i` would see its final
+                // value, stageEditButtons.Length, on every click.
+                int stageIndex = i;
+                stageEditButtons[i].onClick.AddListener(() => OnSelectEditPreviousStage(stageIndex));
+            }
+        }
+
+        private void RemoveEditButtonsListeners ()
+        {
+            // The lambdas added above can't be removed by reference, so every runtime listener on
+            // these buttons is cleared, including any added elsewhere.
+            for (int i = 0; i < stageEditButtons.Length; i++) stageEditButtons[i].onClick.RemoveAllListeners();
+        }
+
+        // Actions events invokers
+        private void OnSelectShowActivity ()
+        {
             OnShowActivitySelected?.Invoke();
         }
 
-        private void OnContinue() {
+        private void OnContinue ()
+        {
             OnContinued?.Invoke();
         }
 
-        private void OnExit() {
+        private void OnExit ()
+        {
             OnExited?.Invoke();
         }
 
-        private void OnEditStoryName(string newName) {
-            OnStoryNameEdited?.Invoke(newName);
+        private void OnEditStoryName (string input)
+        {
+            OnStoryNameEdited?.Invoke(input);
         }
 
+        private void OnSelectEditPreviousStage (int stageIndex)
+        {
+            OnEditPreviousStageSelected?.Invoke(stageIndex);
+        }
+
+        private void OnSelectStageDetails (int stageIndex)
+        {
+            OnStageDetailsSelected?.Invoke(stageIndex);
+        }
+
+        // Group methods
+        public void InitializeStoryDetailsPopUp (int lastCompletedStageIndex)
+        {
+            storySummaryPopupsController.Initialize(stageDetailsPopUp, lastCompletedStageIndex);
+        }
+
+        public void SetStagesPreviews (Sprite[] stageCaptures)
+        {
+            // Needs at least three previews and three captures, or an index exception is thrown.
+            // Extra captures are ignored.
+            for (int i = 0; i < 3; i++) stagePreviews[i].sprite = stageCaptures[i];
+        }
+
+        public void SetStoryName (string storyName)
+        {
+            storyNameField.text = storyName;
+        }
+
+        public void SetActivityButtonAvailable (bool isAvailable)
+        {
+            activityButton.gameObject.SetActive(isAvailable);
+        }
+
+        public void ShowStageDetails (int stageIndex, string story, Sprite preview)
+        {
+            // stageIndex must be a valid index into stageTitles.
+            string stageTitle = stagesInfoData.stageTitles[stageIndex];
+            storySummaryPopupsController.ShowStageDetails(stageTitle, story, preview);
+        }
+
+        public void ShowStoryUpdateError ()
+        {
+            // No format arguments are passed with this error.
+            OnErrorThrown?.Invoke(storyUpdateErrorData, null);
+        }
+
+        #endregion
+
+        #region Variables
+
+        [Header("Story End")]
+        [SerializeField] private Button activityButton = null;
+        [SerializeField] private Button continueButton = null;
+        [SerializeField] private Button exitButton = null;
+        [SerializeField] private TMP_InputField storyNameField = null;
         /// <summary>
-        /// Each stage slot needs a StateButton component; without one, GetComponent returns null
-        /// and adding the listener throws.
+        /// Sized to match the fixed count of three used by SetStagesPreviews and the edit buttons.
         /// </summary>
-        private void AddStageEditListeners(int index, UnityAction listener) {
-            stageEditSlots[index].GetComponent<StateButton>().OnClicked.AddListener(listener);
-        }
+        [SerializeField] private Image[] stagePreviews = new Image[3];
+        [SerializeField] private Button[] stageEditButtons = new Button[3];
+        [SerializeField] private StorySummaryPopupsController storySummaryPopupsController = null;
+        [SerializeField] private StageDetailsPopUp stageDetailsPopUp = null;
 
-        private void RemoveStageEditListeners(int index, UnityAction listener) {
-            stageEditSlots[index].GetComponent<StateButton>().OnClicked.RemoveListener(listener);
-        }
+        [Header("Input & Output Data")]
+        [SerializeField] private StoryEditionData storyEditionData = null;
+        [SerializeField] private StoryNameEditionData storyNameEditionData = null;
+        [SerializeField] private StoryCharactersData storyCharactersData = null;
+        [SerializeField] private StageScenariosData stageScenariosData = null;
+        [SerializeField] private StageElementsData stageElementsData = null;
+        [SerializeField] private StagesMusicData stagesMusicData = null;
+        [SerializeField] private StoryTextData storyTextData = null;
+        
+        [Header("Other Data")]
+        [SerializeField] private StagesInfoData stagesInfoData = null;
 
-        public void SetStoryName(string name) {
-            storyNameInput.text = name;
-        }
+        [Header("Error Data")]
+        [SerializeField] private ErrorData storyUpdateErrorData = null;
 
-        public void SetActivityButtonAvailable(bool availability) {
-            // The two buttons are exclusive: with a linked activity, Continue is enabled and Show
-            // Activity is disabled, and the reverse without one.
-            continueButton.interactable = availability;
-            showActivityButton.interactable = !availability;
-        }
-
-        /// <summary>
-        /// Exactly one suggestion is shown, the one whose index equals the value passed, which is
-        /// lastCompletedStageIndex. If the value is out of range, every suggestion is hidden.
-        /// </summary>
-        public void InitializeStoryDetailsPopUp(int numberOfLines) {
-            for (int i = 0; i < linesSuggestions.Length; i++) {
-                if (i == numberOfLines) {
-                    linesSuggestions[i].SetActive(true);
-                } else {
-                    linesSuggestions[i].SetActive(false);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Stages without a screenshot keep the preview sprite set in the scene.
-        /// screenshotsPerStage must not be longer than stagesPreviews.
-        /// </summary>
-        public void SetStagesPreviews(Sprite[] screenshotsPerStage) {
-            for (int i = 0; i < screenshotsPerStage.Length; i++) {
-                if (screenshotsPerStage[i] != null) {
-                    stagesPreviews[i].sprite = screenshotsPerStage[i];
-                }
-            }
-        }
-        private void OnEditFirstStage() {
-            OnEditPreviousStageSelected?.Invoke(0);
-        }
-
-        private void OnEditSecondStage() {
-            OnEditPreviousStageSelected?.Invoke(1);
-        }
-
-        private void OnEditThirdStage() {
-            OnEditPreviousStageSelected?.Invoke(2);
-        }
-
-        public void SetStoryNodeText(string text, int stageIndex) {
-            stageNodeTexts[stageIndex].text = text;
-        }
-
-        public void ShowStageDetails(int stageIndex, string stageText, Sprite stageScreenshot) {
-            stageScreenshotFromDetailsPopUp.sprite = stageScreenshot;
-            stageTextFromDetailsPopUp.text = stageText;
-        }
-
-        private void OnHideStageDetails() {
-            stageScreenshotFromDetailsPopUp.sprite = null;
-            stageTextFromDetailsPopUp.text = null;
-        }
-
-        public void ShowStoryUpdateError() {
-            OnErrorThrown?.Invoke(storyUpdatingErrorData, null);
-        }
+        #endregion
     }
 }

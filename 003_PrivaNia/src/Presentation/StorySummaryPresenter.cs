@@ -70,14 +70,14 @@ namespace PrivaNia.Presentation
 
         /// <summary>
         /// Assumes storyEdition is not null; the constructor tolerates null but this handler does
-        /// not. A last completed index of 0 sends the student to the first stage, and any other
-        /// value stops the flow.
+        /// not. A last completed index of 0 goes on to the second stage, and any other value to
+        /// the third.
         /// </summary>
         private void OnContinue()
         {
             StorySummaryEndMessage summaryEndMessage = (StorySummaryEndMessage) (
                 storyEdition.lastCompletedStageIndex == 0 ? 
-                StorySummaryEndMessage.SelectedFirstStage : StorySummaryEndMessage.Stop);
+                StorySummaryEndMessage.ContinuedToSecondStage : StorySummaryEndMessage.ContinuedToThirdStage);
 
             StoryEditionOutput = storyEdition;
             view.Finalize(summaryEndMessage);

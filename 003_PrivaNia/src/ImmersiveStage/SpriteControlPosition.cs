@@ -1,0 +1,13 @@
+namespace PrivaNia.ImmersiveStage
+{
+    /// <summary>
+    /// The corner handle that resizes a figure.
+    /// </summary>
+    public enum SpriteControlPosition
+    {
+        TopRight,
+        TopLeft,
+        BottomRight,
+        BottomLeft
+    }
+}
