@@ -92,6 +92,7 @@ namespace UnityEngine
         private void Enable()
         {
             EnabledCalled = true;
+            OnEnabled();
             Invoke(LifecycleMethod.OnEnable);
         }
 
@@ -110,6 +111,8 @@ namespace UnityEngine
         internal virtual void OnRegister() { }
         internal virtual void OnUnregister() { }
         internal virtual void OnSleep() { }
+        /// <summary>Each time the component becomes enabled on an active live object: where sound and video play on awake.</summary>
+        internal virtual void OnEnabled() { }
 
         internal void Invoke(LifecycleMethod message)
         {

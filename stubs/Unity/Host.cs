@@ -20,6 +20,8 @@ namespace UnityEngine
         /// <summary>Raised by Reset, so that the other stand-ins can forget their state too.</summary>
         public static event Action Resetting;
 
+        /// <summary>First in a frame: where the input stand-in takes in what the host did since the last frame.</summary>
+        internal static event Action InputUpdating;
         /// <summary>Where the scene, request and asset stand-ins advance their operations, before Start and Update.</summary>
         internal static event Action FrameStarting;
         /// <summary>Where the camera stand-in renders, after LateUpdate.</summary>
@@ -45,6 +47,7 @@ namespace UnityEngine
             Time.unscaledTime += delta;
             Time.realtimeSinceStartup += delta;
 
+            InputUpdating?.Invoke();
             ProcessDestroyQueue();
             FrameStarting?.Invoke();
             RunPendingStarts();

@@ -1,5 +1,5 @@
 // Stand-in for the engine's value types and maths: Vector2, Vector3, Quaternion, Color, Color32,
-// Rect, Bounds, Mathf and UnityEngine.Random, with Unity's operators and conversions.
+// Rect, Bounds, Mathf, UnityEngine.Random and ColorUtility, with Unity's operators and conversions.
 using System;
 
 namespace UnityEngine
@@ -341,6 +341,46 @@ namespace UnityEngine
 
         private static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
         private static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
+    }
+
+    /// <summary>Colors to and from HTML notation: #RGB, #RRGGBB, #RGBA, #RRGGBBAA and the named colors.</summary>
+    public static class ColorUtility
+    {
+        private static readonly System.Collections.Generic.Dictionary<string, string> named = new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["red"] = "FF0000FF", ["cyan"] = "00FFFFFF", ["blue"] = "0000FFFF", ["darkblue"] = "0000A0FF",
+            ["lightblue"] = "ADD8E6FF", ["purple"] = "800080FF", ["yellow"] = "FFFF00FF", ["lime"] = "00FF00FF",
+            ["fuchsia"] = "FF00FFFF", ["white"] = "FFFFFFFF", ["silver"] = "C0C0C0FF", ["grey"] = "808080FF",
+            ["black"] = "000000FF", ["orange"] = "FFA500FF", ["brown"] = "A52A2AFF", ["maroon"] = "800000FF",
+            ["green"] = "008000FF", ["olive"] = "808000FF", ["navy"] = "000080FF", ["teal"] = "008080FF",
+            ["aqua"] = "00FFFFFF", ["magenta"] = "FF00FFFF",
+        };
+
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return $"{c.r:X2}{c.g:X2}{c.b:X2}";
+        }
+
+        /// <summary>False, and the color left black and clear, for a string that is no color.</summary>
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(0f, 0f, 0f, 0f);
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            string hex;
+            if (htmlString[0] == '#') hex = htmlString.Substring(1);
+            else if (!named.TryGetValue(htmlString.ToLowerInvariant(), out hex)) return false;
+            if (hex.Length == 3 || hex.Length == 4)
+            {
+                var wide = new System.Text.StringBuilder();
+                foreach (var ch in hex) wide.Append(ch).Append(ch);
+                hex = wide.ToString();
+            }
+            if (hex.Length == 6) hex += "FF";
+            if (hex.Length != 8 || !uint.TryParse(hex, System.Globalization.NumberStyles.HexNumber, null, out var rgba)) return false;
+            color = new Color32((byte)(rgba >> 24), (byte)(rgba >> 16), (byte)(rgba >> 8), (byte)rgba);
+            return true;
+        }
     }
 
     public static class Mathf

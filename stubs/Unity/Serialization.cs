@@ -132,8 +132,10 @@ namespace UnityEngine
                     copy.Call("Awake");
                     copy.Call("OnEnable");
                     return copy;
+                case Material material:
+                    return new Material(material) { name = material.name + "(Clone)" };
                 default:
-                    throw new NotSupportedException("The stand-in instantiates game objects, components and scriptable objects.");
+                    throw new NotSupportedException("The stand-in instantiates game objects, components, scriptable objects and materials.");
             }
         }
 

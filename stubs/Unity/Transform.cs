@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Transform and RectTransform: position, rotation and scale in a parent and
-// child hierarchy. Reparenting moves an object into its new parent's scene and runs OnEnable or
-// OnDisable when that changes whether it is active in the hierarchy.
+// Stand-in for UnityEngine.Transform, RectTransform and RectTransformUtility: position, rotation and
+// scale in a parent and child hierarchy. Reparenting moves an object into its new parent's scene and
+// runs OnEnable or OnDisable when that changes whether it is active in the hierarchy.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -209,6 +209,31 @@ namespace UnityEngine
             corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>The screen point of a world point: seen through the camera, or as it is for an overlay canvas (null camera).</summary>
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+            => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
+
+        /// <summary>
+        /// Where the ray through the screen point (along the camera's view, or straight into the
+        /// screen for a null camera) meets the rectangle's plane, in the rectangle's local space.
+        /// False if the ray runs along the plane.
+        /// </summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            var origin = cam == null ? new Vector3(screenPoint.x, screenPoint.y, 0f) : cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
+            var direction = cam == null ? Vector3.forward : cam.transform.forward;
+            var normal = rect.rotation * Vector3.forward;
+            float along = Vector3.Dot(direction, normal);
+            if (Mathf.Abs(along) < 1e-6f) return false;
+            float distance = Vector3.Dot(rect.position - origin, normal) / along;
+            localPoint = rect.InverseTransformPoint(origin + direction * distance);
+            return true;
         }
     }
 }

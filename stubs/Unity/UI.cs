@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.UI (with Canvas and CanvasGroup): the widgets keep their state and raise
-// their events as Unity's do. There is no renderer and no layout pass; a host clicks a Button or a
-// Toggle through OnPointerClick, or sets a Slider's value, as a person would.
+// their events as Unity's do. There is no renderer and no layout pass: layout elements, shadows and
+// outlines keep their settings, and rebuilding a layout changes nothing. A host clicks a Button or a
+// Toggle through OnPointerClick, sets a Slider's value or an InputField's text, as a person would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -196,4 +197,91 @@ namespace UnityEngine.UI
             m_AllowSwitchOff = allow;
         }
     }
+}
+
+namespace UnityEngine.UI
+{
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] private float m_MinValue;
+        [SerializeField] private float m_MaxValue = 1f;
+        [SerializeField] private float m_Value;
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        /// <summary>Setting a bound clamps the value again, and says so if that changes it.</summary>
+        public float minValue
+        {
+            get => m_MinValue;
+            set { m_MinValue = value; Set(m_Value, true); }
+        }
+
+        public float maxValue
+        {
+            get => m_MaxValue;
+            set { m_MaxValue = value; Set(m_Value, true); }
+        }
+
+        /// <summary>Clamped to minValue..maxValue; a change raises onValueChanged.</summary>
+        public float value
+        {
+            get => Mathf.Clamp(m_Value, m_MinValue, m_MaxValue);
+            set => Set(value, true);
+        }
+
+        public void SetValueWithoutNotify(float input) => Set(input, false);
+
+        private void Set(float input, bool notify)
+        {
+            float clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (m_Value == clamped) return;
+            m_Value = clamped;
+            if (notify) m_OnValueChanged.Invoke(clamped);
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        [SerializeField] private RectTransform m_Content;
+
+        public RectTransform content { get => m_Content; set => m_Content = value; }
+    }
+
+    public class InputField : Selectable
+    {
+        [SerializeField] private string m_Text = "";
+
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        [SerializeField] private bool m_IgnoreLayout;
+        [SerializeField] private float m_PreferredWidth = -1f;
+
+        public bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
+        public float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
+    }
+
+    /// <summary>There is no layout pass: rebuilding changes nothing.</summary>
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+    }
+
+    public abstract class BaseMeshEffect : UIBehaviour { }
+
+    public class Shadow : BaseMeshEffect
+    {
+        [SerializeField] private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
+        [SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
+
+        public Color effectColor { get => m_EffectColor; set => m_EffectColor = value; }
+        public Vector2 effectDistance { get => m_EffectDistance; set => m_EffectDistance = value; }
+    }
+
+    public class Outline : Shadow { }
 }
