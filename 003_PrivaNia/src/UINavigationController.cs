@@ -120,9 +120,10 @@ namespace PrivaNia
             yield return new WaitUntil(() => loadOperation.progress >= 0.9f);
 
             loadOperation.allowSceneActivation = true;
+            yield return loadOperation;
 
-            // The lookup runs one frame after activation is allowed. It needs exactly one
-            // LoadingView in the loaded scenes.
+            // The lookup runs once the scene is active. It needs exactly one LoadingView in the
+            // loaded scenes.
             loadingView = FindObjectOfType<Presentation.LoadingView>();
             loadingView.SetLoadingActive(false);
         }
@@ -310,15 +311,17 @@ namespace PrivaNia
                     currentView.OnWaitingForLoadStarted += OnLoadContentStart;
                     currentView.OnWaitingForLoadFinished += OnLoadContentFinish;
 
+                    // Errors and confirmations are subscribed before Initialize, since a presenter
+                    // may raise them while it starts.
+                    if (throwErrorView != null) throwErrorView.OnErrorThrown += OnThrowError;
+                    if (throwConfirmationView != null) throwConfirmationView.OnConfirmationThrown += OnThrowConfirmation;
+
                     // If: Is a specific view (which have a specific intent for navigating one to another)
                     if (specificView != null)
                     {
                         specificView.OnFinished += OnFinishView;
                         specificView.Initialize();
                     }
-
-                    if (throwErrorView != null) throwErrorView.OnErrorThrown += OnThrowError;
-                    if (throwConfirmationView != null) throwConfirmationView.OnConfirmationThrown += OnThrowConfirmation;
                 }
                 else Debug.LogError("There is no current view set.", gameObject);
             }

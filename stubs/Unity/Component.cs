@@ -72,7 +72,7 @@ namespace UnityEngine
 
         internal void Wake()
         {
-            if (IsDestroyed) return;
+            if (IsDestroyed || !gameObject.IsLive) return;
             if (!Awoken)
             {
                 Awoken = true;

@@ -14,7 +14,7 @@ namespace UnityEngine
         internal readonly List<Component> ComponentList = new List<Component>();
         private bool active = true;
         internal SceneRecord SceneRecord;
-        internal readonly bool IsAsset;
+        internal bool IsAsset { get; private set; }
 
         public Transform transform { get; private set; }
         public int layer { get; set; }
@@ -191,6 +191,17 @@ namespace UnityEngine
                 if (method == null) continue;
                 method.Invoke(c, method.GetParameters().Length == 0 ? null : new[] { value });
             }
+        }
+
+        /// <summary>An object put under a prefab becomes part of that asset: it is no longer live.</summary>
+        internal void MakeAsset()
+        {
+            if (IsAsset) return;
+            if (activeInHierarchy && !Host.Building) SleepHierarchy();
+            IsAsset = true;
+            SceneRecord = null;
+            Host.gameObjects.Remove(this);
+            foreach (var child in transform.Children) child.gameObject.MakeAsset();
         }
 
         internal void MoveToScene(SceneRecord record)

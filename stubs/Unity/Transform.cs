@@ -83,7 +83,8 @@ namespace UnityEngine
             Vector3 worldScale = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
             SetParentRaw(newParent);
-            if (newParent != null && gameObject.SceneRecord != null) gameObject.MoveToScene(newParent.gameObject.SceneRecord);
+            if (newParent != null && newParent.gameObject.IsAsset) gameObject.MakeAsset();
+            else if (newParent != null && gameObject.SceneRecord != null) gameObject.MoveToScene(newParent.gameObject.SceneRecord);
             if (worldPositionStays)
             {
                 position = worldPosition;

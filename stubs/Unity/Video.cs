@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Video: a VideoPlayer that keeps its state and keeps time. Video is a
 // device: nothing is decoded or shown. The url must name an existing file (a path or a file://
-// URL), or Prepare and Play raise errorReceived on the next frame. A prepared video lasts
+// URL), or Prepare and Play raise errorReceived once preparing is over (VideoPlayer.PrepareSeconds
+// of frame time, as a real player takes a moment to open a file). A prepared video lasts
 // VideoPlayer.DefaultLength seconds of frame time; at its end loopPointReached is raised, and the
 // player stops unless it loops.
 using System;
@@ -17,6 +18,9 @@ namespace UnityEngine.Video
         /// <summary>Set by the host: how many seconds every video lasts.</summary>
         public static float DefaultLength = 1f;
 
+        /// <summary>Set by the host: how many seconds preparing a video takes.</summary>
+        public static float PrepareSeconds = 0.1f;
+
         private static readonly List<VideoPlayer> players = new List<VideoPlayer>();
 
         [SerializeField] private string m_Url = "";
@@ -24,6 +28,7 @@ namespace UnityEngine.Video
         [SerializeField] private bool m_Looping;
 
         private bool preparing;
+        private float preparedAt;
         private bool playWhenPrepared;
 
         public event EventHandler prepareCompleted;
@@ -37,6 +42,7 @@ namespace UnityEngine.Video
             {
                 players.Clear();
                 DefaultLength = 1f;
+                PrepareSeconds = 0.1f;
             };
         }
 
@@ -63,11 +69,12 @@ namespace UnityEngine.Video
         /// <summary>The video's length in seconds once prepared; 0 before.</summary>
         public double length => isPrepared ? DefaultLength : 0d;
 
-        /// <summary>Starts preparing; prepareCompleted or errorReceived follows on the next frame.</summary>
+        /// <summary>Starts preparing; prepareCompleted or errorReceived follows once preparing is over.</summary>
         public void Prepare()
         {
             if (isPrepared || preparing) return;
             preparing = true;
+            preparedAt = Time.time + PrepareSeconds;
             if (!players.Contains(this)) players.Add(this);
         }
 
@@ -123,6 +130,7 @@ namespace UnityEngine.Video
                 if (player.IsDestroyed) { players.Remove(player); continue; }
                 if (player.preparing)
                 {
+                    if (Time.time < player.preparedAt) continue;
                     player.preparing = false;
                     if (!player.UrlNamesFile())
                     {
