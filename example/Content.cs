@@ -7,7 +7,7 @@ namespace PrivaNia.Example
     /// The program's content as the example has it: blank art, silent sounds, and the catalogs that
     /// the translation manager and the editors read.
     /// </summary>
-    public static class Content
+    public static partial class Content
     {
         /// <summary>A silent clip of the given length.</summary>
         public static AudioClip Clip(string name, float seconds)

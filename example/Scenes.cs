@@ -70,7 +70,18 @@ namespace PrivaNia.Example
             });
             SetUp<ErrorScreenView>(view => Host.Set(view, "errorData", ErrorData));
             SetUp<ConfirmationScreenView>(view => Host.Set(view, "confirmationData", ConfirmationData));
+            SetUpStoryScenes();
+            SetUpCharacterScenes();
+            SetUpStageScenes();
+            SetUpStoryEndScenes();
         }
+
+        // What the scenes of each group of views hold besides their own blank objects, each group
+        // in a file of its own (Scenes/).
+        partial void SetUpStoryScenes();
+        partial void SetUpCharacterScenes();
+        partial void SetUpStageScenes();
+        partial void SetUpStoryEndScenes();
 
         /// <summary>Adds to what the scene of that view holds; a test may add its own.</summary>
         public void SetUp<T>(Action<T> setUp) where T : MonoBehaviour
