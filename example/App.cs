@@ -122,7 +122,7 @@ namespace PrivaNia.Example
             Host.Set(Navigator, "quitConfirmationData", Confirmation("Salir", "¿Quieres cerrar la aplicación?"));
 
             var urlsManager = new GameObject("Urls Manager").AddComponent<UrlsManager>();
-            Host.Set(urlsManager, "urlsData", Urls());
+            Host.Set(urlsManager, "urlsData", Urls(serverUrl));
 
             var events = new GameObject("Story Events Manager").AddComponent<StoryEventsManager>();
             Host.Wire(events, Shared);
@@ -196,7 +196,8 @@ namespace PrivaNia.Example
         public static RuntimeAnimatorController Panels()
             => new RuntimeAnimatorController(new AnimationClip("Show", 0.3f), new AnimationClip("Hide", 0.3f));
 
-        private UrlsData Urls()
+        /// <summary>The URLs data asset: the app's server at serverUrl, and its sharing page.</summary>
+        public static UrlsData Urls(string serverUrl)
         {
             var urls = ScriptableObject.CreateInstance<UrlsData>();
             var dictionary = (System.Collections.IDictionary)Host.Get(urls, "urls");

@@ -37,6 +37,16 @@ namespace PrivaNia.Tests
             return nameCode;
         }
 
+        /// <summary>A new user at the story starter, with the app's server at hand for the activity code.</summary>
+        protected StoryStarterView AtStoryStarter(Stubs.AppServer server)
+        {
+            StartApp(server.Url);
+            Register(Person.WaitFor<LoginView>(), "Ana");
+            Person.Click(Person.WaitFor<LoginView>(), "continueButton");
+            Person.Click(Person.WaitFor<VideoScreenView>(), "actionButton");
+            return Person.WaitFor<StoryStarterView>();
+        }
+
         protected static void LogIn(string nameCode)
         {
             var login = Person.WaitFor<LoginView>();

@@ -14,16 +14,6 @@ namespace PrivaNia.Tests.Navigation
 {
     public class NavigationTests : AppTest
     {
-        /// <summary>A new user at the story starter, with the app's server at hand for the activity code.</summary>
-        private StoryStarterView AtStoryStarter(Stubs.AppServer server)
-        {
-            StartApp(server.Url);
-            Register(Person.WaitFor<LoginView>(), "Ana");
-            Person.Click(Person.WaitFor<LoginView>(), "continueButton");
-            Person.Click(Person.WaitFor<VideoScreenView>(), "actionButton");
-            return Person.WaitFor<StoryStarterView>();
-        }
-
         private static ErrorScreenView ActivityError(StoryStarterView starter, string code, ErrorOptions options)
         {
             var errorData = (ErrorData)Host.Get(starter, "activityErrorData");

@@ -127,12 +127,9 @@ namespace PrivaNia.Tests
         {
             string[] parameters = GetRequestParameters(postStoryParametersField.text);
 
-            // storyId needs at least two parameters, so "abc" alone yields null; "abc,5" yields
-            // "abc".
-            string storyId = parameters.Length > 1 ?  parameters[0] : null;
-            // templateActivityId needs three or more parameters; with fewer it is -1, so "abc,5"
-            // sends -1.
-            int templateActivityId = parameters.Length > 2 ? Convert.ToInt32(parameters[1]) : -1;
+            string storyId = parameters.Length > 0 ?  parameters[0] : null;
+            // Without a second parameter the story is linked to no activity (-1).
+            int templateActivityId = parameters.Length > 1 ? Convert.ToInt32(parameters[1]) : -1;
 
             ServerCommunicationManager.Instance.PostStory(storyId, templateActivityId, OnSuccess<PostStoryResponse>, OnError);
         }
