@@ -151,7 +151,8 @@ namespace PrivaNia.Example
             Host.Set(effects, "mixerGroupLocutions", new AudioMixerGroup(mixer, "Locutions"));
         }
 
-        private static AudioSceneSettings AudioSettings(AudioMixerGroup group)
+        /// <summary>Cross-fades of half a second along straight lines, sent to the group.</summary>
+        public static AudioSceneSettings AudioSettings(AudioMixerGroup group)
         {
             var settings = ScriptableObject.CreateInstance<AudioSceneSettings>();
             settings.CrossFadeInBehaviour = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));

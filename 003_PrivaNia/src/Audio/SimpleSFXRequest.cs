@@ -24,7 +24,6 @@ namespace PrivaNia.Audio
 
         public void PlaySfxRequest()
         {
-            // LOCUTIONS has no case here, so that setting makes this request play nothing.
             switch (playSfxType)
             {
                 case PlaySfxType.UI:
@@ -32,6 +31,9 @@ namespace PrivaNia.Audio
                     break;
                 case PlaySfxType.INGAME:
                     PlaySFXInGame(audioClip);
+                    break;
+                case PlaySfxType.LOCUTIONS:
+                    PlaySFXLocutions(audioClip);
                     break;
             }
         }
