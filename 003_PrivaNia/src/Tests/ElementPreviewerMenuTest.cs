@@ -13,7 +13,7 @@ namespace PrivaNia.Tests
         private ElementPreviewerMenu previewElementMenu = null;
 
         [SerializeField]
-        private List<IMenuItemData> previewsData = null;
+        private List<ElementItemData> previewsData = null;
 
         private void Start()
         {
