@@ -658,7 +658,8 @@ namespace PrivaNia.DataHandling
             bool hasAssets = phase.assets != null && phase.assets.Length != 0;
             bool hasMusic = phase.music_asset_id != 0;
             int elementsFetchedCount = 0;
-            StageLoadProgress stageLoadProgress = new StageLoadProgress();
+            // A stage without music has nothing to wait for, so its music counts as loaded.
+            StageLoadProgress stageLoadProgress = new StageLoadProgress { musicLoaded = !hasMusic };
             storyData.textsPerStage[stageIndex] = phase.text;
 
             if (charactersFetched) {
@@ -745,7 +746,7 @@ namespace PrivaNia.DataHandling
             }, () => {
                 (onError)?.Invoke();
             });
-            musicFetcher.FetchContent(phase.music_asset_id, (music) => {
+            if (hasMusic) musicFetcher.FetchContent(phase.music_asset_id, (music) => {
                 stageLoadProgress.musicLoaded = true;
                 storyData.stagesMusic[stageIndex] = new StageMusic {
                     contentObject = music

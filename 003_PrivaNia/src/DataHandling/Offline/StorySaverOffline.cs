@@ -359,16 +359,15 @@ namespace PrivaNia.DataHandling.Offline
 				{
 					var phaseDirectories = System.IO.Directory.GetDirectories(mainPath, "phase*", System.IO.SearchOption.TopDirectoryOnly);
 					
-					// The folder listing order is what gets matched to storyPartsNames here, not
-					// phase.order.
 					for (var i = 0; i < phaseDirectories.Length; i++)
 					{
-						var storyPartPath = Path.Combine(exportPath, storyPartsNames[i]);
+						var phaseData = reader.ReadJson(phaseDirectories[i], PhaseFileName);
+						var phase = JsonUtility.FromJson<Phase>(phaseData);
+						// Each phase goes to the part of its order, whatever order its folder is listed in.
+						var storyPartPath = Path.Combine(exportPath, storyPartsNames[phase.order]);
 						
 						Directory.CreateDirectory(storyPartPath);
 
-						var phaseData = reader.ReadJson(phaseDirectories[i], PhaseFileName);
-						var phase = JsonUtility.FromJson<Phase>(phaseData);
 						// Only the first image of each phase is exported; its file_url is read as
 						// a local path.
 						var imageFile = System.IO.File.ReadAllBytes(phase.images[0].file_url);
