@@ -99,6 +99,9 @@ namespace PrivaNia.Example
                 case StoryEventsData eventsData:
                     eventsData.EventsData = StoryEvents();
                     break;
+                default:
+                    Content.FillShared(asset);
+                    break;
             }
         }
 
@@ -262,7 +265,7 @@ namespace PrivaNia.Example
             return events.ToArray();
         }
 
-        /// <summary>The terms, and a blank file for each video, in the streaming assets folder.</summary>
+        /// <summary>The terms, a blank file for each video and what the content export copies, in the streaming assets folder.</summary>
         private static void CreateStreamingAssets()
         {
             string videos = Path.Combine(Application.streamingAssetsPath, "Standalone");
@@ -270,6 +273,7 @@ namespace PrivaNia.Example
             File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "Terminos.pdf"), "Términos y condiciones");
             foreach (var file in new[] { "bienvenida.mp4", "etapa1.mp4", "personajes.mp4", "etapa2.mp4", "etapa3.mp4" })
                 File.WriteAllBytes(Path.Combine(videos, file), new byte[0]);
+            Content.WriteExportSources(videos);
         }
     }
 }
