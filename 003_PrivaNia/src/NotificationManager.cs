@@ -106,10 +106,9 @@ namespace PrivaNia
         void Notify(Notification notification)
         {
 
-            // The count check counts every queued notification, including this one, so nothing new
-            // is shown once more than maxNotificationCount are waiting; those are started later by
-            // RemoveNotification.
-            if (notification.IsHidden() && notifications.Count <= maxNotificationCount)
+            // Only a notification in the first maxNotificationCount places of the queue is shown;
+            // the ones after it are started later by RemoveNotification.
+            if (notification.IsHidden() && notifications.IndexOf(notification) < maxNotificationCount)
             {
                 notification.StartNotification();
             }
