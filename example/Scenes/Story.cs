@@ -1,0 +1,134 @@
+using System.Linq;
+using PrivaNia.Presentation;
+using PrivaNia.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PrivaNia.Example
+{
+    /// <summary>
+    /// What the scenes of the main menu, the story's naming, the activity's details, the
+    /// achievements and the help centre hold besides their views' blank objects, and the global
+    /// achievements the achievements screen lists.
+    /// </summary>
+    public sealed partial class App
+    {
+        /// <summary>Story items on each page of the main menu's gallery.</summary>
+        private const int GalleryPageSize = 4;
+
+        partial void SetUpStoryScenes()
+        {
+            Shared<GlobalAchievementsData>().GlobalAchievements = new[]
+            {
+                GlobalAchievement("Primera historia", "Terminaste tu primera historia."),
+                GlobalAchievement("Gran elenco", "Contaste una historia con cuatro personajes."),
+                GlobalAchievement("Estrella completa", "Ganaste todas las estrellas de una historia."),
+            };
+
+            SetUp<NavigationView>(view =>
+            {
+                // The gallery's page of story items; the menu makes its second page from it as it wakes.
+                var gallery = Child<ItemViewerMenu>(view, "Gallery");
+                var page = new GameObject("Page").AddComponent<RectTransform>();
+                page.SetParent(gallery.transform, false);
+                for (int i = 0; i < GalleryPageSize; i++)
+                    Host.Wire(Child<StoryActivityItem>(page, "Story " + i));
+                Host.Set(gallery, "currentPageContainer", page);
+                Host.Set(view, "galleryStoriesViewer", Host.Wire(gallery));
+
+                // Three steps of progress and a star for each objective of the three stages.
+                Host.Set(view, "storyProgressView", Host.Wire(Host.Set(Child<StoryProgressView>(view, "Progress"), "steps", new StepView[3]), Shared));
+                Host.Set(view, "localAchievementsStarsGroup", Host.Wire(Host.Set(Child<StepLocalAchievementsView>(view, "Stars"), "stars",
+                    new GameObject[StoryData.StagesCount * StoryData.LocalAchievementsPerStage])));
+            });
+
+            // The achievements tutorial waits hidden until the presenter shows it.
+            SetUp<StoryNamerView>(view => Host.Set(view, "achievementsTutorial", Hidden(view, "Achievements Tutorial")));
+
+            // The journal's steps of the story's structure and its questions on the difficulty.
+            SetUp<ActivityFullDetailsView>(view =>
+            {
+                var journal = Child<JournalView>(view, "Journal");
+                Host.Set(journal, "stepsToggles", new Toggle[3]);
+                Host.Set(journal, "difficultyExperienceInputFields", new TMP_InputField[2]);
+                Host.Set(view, "journalView", Host.Wire(journal));
+            });
+
+            // One entry per global achievement, made from its prefab.
+            SetUp<AchievementsView>(view =>
+            {
+                var entry = Host.Prefab("Achievement", prefab => Host.Wire(prefab.AddComponent<AchievementView>()));
+                Host.Wire(Host.Set(Child<AchievementsContainerView>(view, "Achievements"), "achievementPrefab", entry.GetComponent<AchievementView>()), Shared);
+            });
+
+            SetUp<HelpView>(view =>
+            {
+                // A scrolled panel of messages per stage.
+                var panels = new ScrollRect[3];
+                for (int i = 0; i < panels.Length; i++)
+                {
+                    panels[i] = Child<ScrollRect>(view, "Messages " + i);
+                    panels[i].content = Child<RectTransform>(panels[i], "Content");
+                }
+                Host.Set(view, "tabsPanels", panels);
+                Host.Set(view, "helpMessagePrefab", Host.Prefab("Help Message", prefab => Host.Wire(prefab.AddComponent<HelpMessageContainer>())));
+
+                // The general help of each stage is listed from the start; the story events' help, once unlocked.
+                var general = Enumerable.Range(0, 3).Select(stage => HelpFromTheStart(stage, "Ayuda " + (stage + 1), "Cómo seguir la etapa " + (stage + 1) + "."));
+                Host.Set(view, "helpDatas", general.Concat(Shared<StoryEventsData>().EventsData.OfType<HelpData>()).ToArray());
+
+                // The stages' videos, to be watched again.
+                var videos = new[] { Video("Aquí comienza", "etapa1.mp4"), Video("Los personajes", "personajes.mp4") };
+                Host.Set(view, "videoThumbnails", new VideoThumbnail[videos.Length]);
+                Host.Set(view, "videoThumbnailsData", videos.Select(video =>
+                {
+                    var thumbnail = ScriptableObject.CreateInstance<VideoThumbnailData>();
+                    thumbnail.title = video.title;
+                    thumbnail.thumbnail = Content.Sprite(video.title);
+                    thumbnail.videoData = video;
+                    return thumbnail;
+                }).ToArray());
+
+                // The hand that follows the pointer over the help centre.
+                var cursor = Child<HelpCursor>(view, "Help Cursor");
+                cursor.gameObject.AddComponent<MousePosition>().onMousePos.AddListener(cursor.MoveToPosition);
+            });
+        }
+
+        private static GlobalAchievementData GlobalAchievement(string title, string text)
+        {
+            var achievement = ScriptableObject.CreateInstance<GlobalAchievementData>();
+            achievement.name = title;
+            achievement.title = title;
+            achievement.text = text;
+            return achievement;
+        }
+
+        private static HelpData HelpFromTheStart(int stage, string title, string text)
+        {
+            var help = ScriptableObject.CreateInstance<HelpData>();
+            help.name = title;
+            help.title = title;
+            help.text = text;
+            help.stage = stage;
+            help.shouldAppearOnListFromStart = true;
+            return help;
+        }
+
+        private static T Child<T>(Component parent, string name) where T : Component
+        {
+            var child = new GameObject(name).AddComponent<T>();
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        private static GameObject Hidden(Component parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            child.SetActive(false);
+            return child;
+        }
+    }
+}
