@@ -56,9 +56,10 @@ namespace PrivaNia
             if (probabilities.Length != 6)
             {
                 Debug.LogWarning("The amount of probabilities isn't the same as the amount of expressions. Fixing...");
-                // Resizing to a larger array leaves the new slots null, and the loop below reads
-                // those slots.
+                // Slots added by the resize get their index's expression at 0%.
                 System.Array.Resize(ref probabilities, 6);
+                for (int i = 0; i < probabilities.Length; i++)
+                    if (probabilities[i] == null) probabilities[i] = new ExpressionProbabilityPair { expression = (CharacterExpression)i };
             }
 
             float probabilitiesAccumulated = 0f;
@@ -106,25 +107,23 @@ namespace PrivaNia
         /// <returns>a random character expression following the percentages set.</returns>
         public CharacterExpression GetRandomBasedOnProbabilities()
         {
-            // COUNT comes back only if no bucket is hit, for example when all percentages are
-            // zero.
             CharacterExpression characterExpression = CharacterExpression.COUNT;
 
             MakeValid();
 
-            // The float overload of Range includes both ends, so a roll of exactly 100 can miss
-            // every bucket.
+            // The float overload of Range includes both ends, so a roll of exactly 100 (or one past
+            // a total a little short of 100) misses every bucket and keeps the last expression
+            // that has a chance.
             var randomNum = UnityEngine.Random.Range(0f, 100f);
             var percentageAccumulator = 0f;
 
             for (int i = 0; i < probabilities.Length; i++)
             {
                 percentageAccumulator += probabilities[i].probabilityPercentage;
-                if (randomNum < percentageAccumulator)
-                {
+                if (probabilities[i].probabilityPercentage > 0f)
                     characterExpression = probabilities[i].expression;
+                if (randomNum < percentageAccumulator)
                     break;
-                }
             }
 
             return characterExpression;

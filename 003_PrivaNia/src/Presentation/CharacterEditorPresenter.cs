@@ -784,9 +784,8 @@ namespace PrivaNia.Presentation
         /// </summary>
         private void ExitEditor()
         {
-            // default, which is 0 for int, is treated as "no id". A slot cleared earlier holds -1,
-            // not 0, so that value still passes this check.
-            if (storyCharacters.isEditingSingleSheet && storyCharacters.storyCharactersIds[characterToAddIndex] != default)
+            // Saved ids are positive: a new slot holds 0 and a slot cleared earlier holds -1.
+            if (storyCharacters.isEditingSingleSheet && storyCharacters.storyCharactersIds[characterToAddIndex] > 0)
             {
                 storySaver.DeleteStoryCharacter(storyCharacters.storyCharactersIds[characterToAddIndex], storyEdition.storyId, () =>
                 {
