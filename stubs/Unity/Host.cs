@@ -1,10 +1,12 @@
 // Stand-in for the Unity engine's player loop and editor: the part that a host program (example/ or
 // a test) drives in place of the engine. It keeps the live objects, runs frames in Unity's order
-// (scene loads, Start, Update, coroutines, LateUpdate, destruction, end of frame) and plays the
+// (scene loads, Start, Update, coroutines, LateUpdate, destruction, end of frame), with the
+// scripts' Start, Update and LateUpdate in the project's script execution order, and plays the
 // inspector's part: building objects whose serialized fields are set before they wake, and
 // registering the scenes, resources and assets that the engine would load.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -33,6 +35,12 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly Dictionary<string, List<Object>> resources = new Dictionary<string, List<Object>>();
 
+        /// <summary>
+        /// The project's Script Execution Order settings, which the host sets: scripts of a type with
+        /// a lower order get their Start, Update and LateUpdate before the others (0 when unset).
+        /// </summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+
         internal static int buildDepth;
         private static readonly List<GameObject> builtObjects = new List<GameObject>();
 
@@ -51,10 +59,10 @@ namespace UnityEngine
             ProcessDestroyQueue();
             FrameStarting?.Invoke();
             RunPendingStarts();
-            foreach (var behaviour in behaviours.ToArray())
+            foreach (var behaviour in InExecutionOrder())
                 if (behaviour.Started && behaviour.IsRunning) behaviour.Invoke(LifecycleMethod.Update);
             Coroutines.Run(endOfFrame: false);
-            foreach (var behaviour in behaviours.ToArray())
+            foreach (var behaviour in InExecutionOrder())
                 if (behaviour.Started && behaviour.IsRunning) behaviour.Invoke(LifecycleMethod.LateUpdate);
             ProcessDestroyQueue();
             Rendering?.Invoke();
@@ -148,6 +156,7 @@ namespace UnityEngine
             Coroutines.Clear();
             Time.Reset();
             Errors.Clear();
+            ExecutionOrder.Clear();
             Resetting?.Invoke();
         }
 
@@ -173,7 +182,7 @@ namespace UnityEngine
             for (int pass = 0; pass < 8; pass++)
             {
                 bool any = false;
-                foreach (var behaviour in behaviours.ToArray())
+                foreach (var behaviour in InExecutionOrder())
                 {
                     if (behaviour.Started || !behaviour.IsRunning) continue;
                     behaviour.Started = true;
@@ -183,6 +192,9 @@ namespace UnityEngine
                 if (!any) break;
             }
         }
+
+        private static MonoBehaviour[] InExecutionOrder()
+            => behaviours.OrderBy(b => ExecutionOrder.TryGetValue(b.GetType(), out var order) ? order : 0).ToArray();
 
         internal static void ProcessDestroyQueue()
         {
