@@ -108,8 +108,7 @@ namespace PrivaNia.Example
         private void BuildFirstScene()
         {
             new GameObject("EventSystem").AddComponent<EventSystem>();
-            var mainCamera = new GameObject("Main Camera").AddComponent<Camera>();
-            mainCamera.tag = "MainCamera";
+            new GameObject("Camera").AddComponent<Camera>();
 
             Navigator = new GameObject("Navigator").AddComponent<PrivaNiaNavigator>();
             Host.Set(Navigator, "loadingSceneName", LoadingScene);

@@ -96,7 +96,9 @@ namespace PrivaNia.Example
 
         private void BuildView(string sceneName, Type viewType)
         {
+            // The view's camera is the main camera while its scene is on screen.
             var camera = new GameObject(sceneName + " Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
             var view = (MonoBehaviour)new GameObject(sceneName).AddComponent(viewType);
             Host.Set(view, "viewCamera", camera);
 

@@ -66,7 +66,7 @@ namespace PrivaNia.ImmersiveStage {
 			Vector2 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			Collider2D objectHit = Physics2D.OverlapPoint(mousePos, hitLayers);
 			// A miss, or a hit on the UI layer, clears the selection.
-			if(!objectHit || objectHit.gameObject.layer == UILayer) {
+			if(!objectHit || ((1 << objectHit.gameObject.layer) & UILayer) != 0) {
 				DeselectCharacter();
 				return;
 			}

@@ -132,7 +132,7 @@ namespace PrivaNia.UI
         public void AddWordToList(string word)
         {
             GameObject chip = Instantiate(wordChipPrefab, wordListContainer);
-            var chipText = chip.GetComponentInChildren<TMP_Text>();
+            var chipText = chip.GetComponentInChildren<TMP_Text>(true);
             chipText.SetText(word);
         }
 
