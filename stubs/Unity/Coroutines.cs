@@ -30,13 +30,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => Seconds = seconds;
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float end;
-        public WaitForSecondsRealtime(float time) => end = Time.realtimeSinceStartup + time;
-        public override bool keepWaiting => Time.realtimeSinceStartup < end;
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator

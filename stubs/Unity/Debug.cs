@@ -10,8 +10,6 @@ namespace UnityEngine
 
         public static void Log(object message, Object context) => Log(message);
 
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
 
         public static void LogWarning(object message, Object context) => LogWarning(message);
@@ -25,8 +23,6 @@ namespace UnityEngine
         }
 
         public static void LogError(object message, Object context) => LogError(message);
-
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
         public static void LogException(Exception exception)
         {
@@ -43,17 +39,13 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+            time = deltaTime = unscaledDeltaTime = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 }

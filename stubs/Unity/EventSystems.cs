@@ -12,13 +12,7 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
-    public abstract class AbstractEventData
-    {
-        public bool used { get; private set; }
-        public void Use() => used = true;
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
     }
@@ -32,8 +26,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public class UIBehaviour : MonoBehaviour
@@ -57,7 +49,5 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject() => PointerOverObject != null && PointerOverObject.activeInHierarchy;
 
         public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
-
-        public void SetSelectedGameObject(GameObject selected) { }
     }
 }

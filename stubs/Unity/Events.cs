@@ -26,8 +26,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => Listeners.Clear();
 
-        public int GetListenerCount() => Listeners.Count;
-
         protected Delegate[] Snapshot() => Listeners.ToArray();
     }
 

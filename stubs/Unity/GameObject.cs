@@ -183,16 +183,6 @@ namespace UnityEngine
 
         public bool CompareTag(string value) => tag == value;
 
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var c in ComponentList.OfType<MonoBehaviour>().ToArray())
-            {
-                var method = c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (method == null) continue;
-                method.Invoke(c, method.GetParameters().Length == 0 ? null : new[] { value });
-            }
-        }
-
         /// <summary>An object put under a prefab becomes part of that asset: it is no longer live.</summary>
         internal void MakeAsset()
         {

@@ -52,8 +52,6 @@ namespace UnityEngine
             Time.deltaTime = delta;
             Time.unscaledDeltaTime = delta;
             Time.time += delta;
-            Time.unscaledTime += delta;
-            Time.realtimeSinceStartup += delta;
 
             InputUpdating?.Invoke();
             ProcessDestroyQueue();

@@ -33,7 +33,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> releasedSinceFrame = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> downThisFrame = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> upThisFrame = new HashSet<KeyCode>();
-        private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         private static Vector2 scrollSinceFrame;
 
         static Input()
@@ -46,7 +45,6 @@ namespace UnityEngine
                 releasedSinceFrame.Clear();
                 downThisFrame.Clear();
                 upThisFrame.Clear();
-                axes.Clear();
                 scrollSinceFrame = Vector2.zero;
                 mouseScrollDelta = Vector2.zero;
                 mousePosition = Vector3.zero;
@@ -70,13 +68,6 @@ namespace UnityEngine
         {
             PressKey(key);
             ReleaseKey(key);
-        }
-
-        /// <summary>The host's part: holds a virtual axis at a value, in place of its keys; null lets the keys drive it again.</summary>
-        public static void SetAxis(string axisName, float? value)
-        {
-            if (value.HasValue) axes[axisName] = Mathf.Clamp(value.Value, -1f, 1f);
-            else axes.Remove(axisName);
         }
 
         /// <summary>The host's part: turns the mouse wheel; mouseScrollDelta shows it during the next frame.</summary>
@@ -105,10 +96,9 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key) => upThisFrame.Contains(key);
 
-        /// <summary>Horizontal and Vertical follow the arrow keys (and A/D, W/S) at once, without smoothing, unless the host holds them.</summary>
+        /// <summary>Horizontal and Vertical follow the arrow keys (and A/D, W/S) at once, without smoothing.</summary>
         public static float GetAxis(string axisName)
         {
-            if (axes.TryGetValue(axisName, out var value)) return value;
             switch (axisName)
             {
                 case "Horizontal": return Direction(KeyCode.RightArrow, KeyCode.D) - Direction(KeyCode.LeftArrow, KeyCode.A);

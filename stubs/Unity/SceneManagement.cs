@@ -14,7 +14,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
 
@@ -44,7 +43,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneRecord record) => Record = record;
 
         public string name => Record?.Name;
-        public bool isLoaded => Record != null && Record.Loaded;
         public bool IsValid() => Record != null;
 
         public GameObject[] GetRootGameObjects()
@@ -105,8 +103,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => loaded.Count;
-
-        public static Scene GetActiveScene() => new Scene(RecordForNewObjects);
 
         public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
 

@@ -33,17 +33,6 @@ namespace UnityEngine
             Pixels = new Color32[width * height];
         }
 
-        public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color;
-        }
-
-        public Color32[] GetPixels32() => (Color32[])Pixels.Clone();
-
-        public void SetPixels32(Color32[] colors) => Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
-
         public void Apply() { }
 
         public void Apply(bool updateMipmaps) { }

@@ -53,12 +53,6 @@ namespace UnityEngine
             return current;
         }
 
-        public bool IsChildOf(Transform other)
-        {
-            for (var t = this; t != null; t = t.parentTransform) if (t == other) return true;
-            return false;
-        }
-
         public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.Children.IndexOf(this);
 
         public void SetSiblingIndex(int index)
@@ -127,12 +121,6 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
@@ -149,8 +137,6 @@ namespace UnityEngine
             var unrotated = Quaternion.Inverse(localRotation) * (local - localPosition);
             return new Vector3(Divide(unrotated.x, localScale.x), Divide(unrotated.y, localScale.y), Divide(unrotated.z, localScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
         public void SetPositionAndRotation(Vector3 newPosition, Quaternion newRotation)
         {
@@ -193,12 +179,6 @@ namespace UnityEngine
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
 
         /// <summary>The rectangle in local space around the pivot; anchors are not stretched in the stand-in.</summary>
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);

@@ -14,18 +14,12 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public float scaleFactor { get; set; } = 1f;
-        public Camera worldCamera { get; set; }
-        public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
     }
-
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -39,21 +33,15 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
         public RectTransform rectTransform => (RectTransform)transform;
-        public bool raycastTarget { get; set; } = true;
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] private Sprite m_Sprite;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Type type { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
 
         public void SetNativeSize()
         {
@@ -182,20 +170,6 @@ namespace UnityEngine.UI
         }
 
         public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-
-        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool allow = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var toggle in toggles.ToArray())
-            {
-                if (sendCallback) toggle.isOn = false;
-                else toggle.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = allow;
-        }
     }
 }
 

@@ -2,8 +2,8 @@
 // device: nothing is decoded or shown. The url must name an existing file (a path or a file://
 // URL), or Prepare and Play raise errorReceived once preparing is over (VideoPlayer.PrepareSeconds
 // of frame time, as a real player takes a moment to open a file). A prepared video lasts
-// VideoPlayer.DefaultLength seconds of frame time; at its end loopPointReached is raised, and the
-// player stops unless it loops.
+// VideoPlayer.DefaultLength seconds of frame time; at its end loopPointReached is raised and the
+// player stops.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +25,6 @@ namespace UnityEngine.Video
 
         [SerializeField] private string m_Url = "";
         [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private bool m_Looping;
 
         private bool preparing;
         private float preparedAt;
@@ -58,7 +57,6 @@ namespace UnityEngine.Video
         }
 
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public bool isLooping { get => m_Looping; set => m_Looping = value; }
 
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
@@ -150,17 +148,9 @@ namespace UnityEngine.Video
                 if (!player.isPlaying) continue;
                 player.time += Time.deltaTime;
                 if (player.time < player.length) continue;
-                if (player.m_Looping && player.length > 0d)
-                {
-                    player.time %= player.length;
-                    player.loopPointReached?.Invoke(player);
-                }
-                else
-                {
-                    player.isPlaying = false;
-                    player.time = player.length;
-                    player.loopPointReached?.Invoke(player);
-                }
+                player.isPlaying = false;
+                player.time = player.length;
+                player.loopPointReached?.Invoke(player);
             }
         }
     }
