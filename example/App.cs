@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace PrivaNia.Example
@@ -151,6 +152,38 @@ namespace PrivaNia.Example
             Host.Set(effects, "mixerGroupUI", new AudioMixerGroup(mixer, "UI"));
             Host.Set(effects, "mixerGroupInGame", new AudioMixerGroup(mixer, "InGame"));
             Host.Set(effects, "mixerGroupLocutions", new AudioMixerGroup(mixer, "Locutions"));
+
+            // The volume pop-up: a slider for the music and one for the sound effects, each on its
+            // exposed mixer parameter, with confirm and cancel buttons. The AudioButtons of the
+            // main menu and the stage open it.
+            var manager = new GameObject("Audio Control Pop-up Manager").AddComponent<AudioControlPopUpManager>();
+            var popup = new GameObject("Audio Control Pop-up").AddComponent<AudioControlPopup>();
+            popup.transform.SetParent(manager.transform, false);
+            Host.Set(popup, "parameterList", new[] { "MusicVolume", "SFXVolume" }.Select(parameter =>
+            {
+                var control = new GameObject(parameter).AddComponent<MixerVolumeControl>();
+                control.transform.SetParent(popup.transform, false);
+                Host.Set(control, "slider", control.gameObject.AddComponent<Slider>());
+                Host.Set(control, "audioMixer", mixer);
+                Host.Set(control, "parameterExposeName", parameter);
+                Host.Set(control, "volume", 1f);
+                return new VolumeParameter { volumeControl = control };
+            }).ToList());
+            foreach (var (name, onClick) in new (string, UnityEngine.Events.UnityAction)[] { ("Aceptar", popup.ConfirmChanges), ("Cancelar", popup.ResetVolumes) })
+            {
+                var button = new GameObject(name).AddComponent<Button>();
+                button.transform.SetParent(popup.transform, false);
+                button.onClick.AddListener(onClick);
+            }
+            Host.Set(manager, "audioControlPopup", popup);
+        }
+
+        /// <summary>The button that opens the volume pop-up, on a screen.</summary>
+        private static AudioButton VolumeButton(Component view)
+        {
+            var button = new GameObject("Audio Button").AddComponent<AudioButton>();
+            button.transform.SetParent(view.transform, false);
+            return button;
         }
 
         /// <summary>Cross-fades of half a second along straight lines, sent to the group.</summary>
@@ -190,8 +223,12 @@ namespace PrivaNia.Example
                 var notification = prefab.AddComponent<Notification>();
                 prefab.GetComponent<Animator>().runtimeAnimatorController = Panels();
                 Host.Wire(notification);
-                var audioButton = (UnityEngine.UI.Button)Host.Get(notification, "audioButton");
+                var audioButton = (Button)Host.Get(notification, "audioButton");
                 audioButton.gameObject.AddComponent<ButtonSFX>();
+                // The close button dismisses its own card; both buttons wait off until the card has shown.
+                var closeButton = (Button)Host.Get(notification, "closeButton");
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(closeButton.onClick, notification.Dismiss);
+                closeButton.enabled = audioButton.enabled = false;
             });
         }
 
@@ -248,6 +285,7 @@ namespace PrivaNia.Example
                 data.name = "Help" + help;
                 data.title = "Ayuda " + help;
                 data.text = "Una ayuda para seguir tu historia.";
+                data.audio = Content.Clip("ayuda_" + help, 1f);
                 data.stage = help < 6 ? 0 : help < 8 || help >= 10 && help <= 12 ? 1 : 2;
                 events.Add(data);
             }

@@ -70,6 +70,9 @@ namespace PrivaNia.Example
             });
             SetUp<ErrorScreenView>(view => Host.Set(view, "errorData", ErrorData));
             SetUp<ConfirmationScreenView>(view => Host.Set(view, "confirmationData", ConfirmationData));
+            // The main menu and the stage have a button that opens the volume pop-up.
+            SetUp<NavigationView>(view => VolumeButton(view));
+            SetUp<ImmersiveStageView>(view => VolumeButton(view));
             SetUpStoryScenes();
             SetUpCharacterScenes();
             SetUpStageScenes();

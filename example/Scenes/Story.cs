@@ -113,6 +113,7 @@ namespace PrivaNia.Example
             help.text = text;
             help.stage = stage;
             help.shouldAppearOnListFromStart = true;
+            help.audio = Content.Clip("ayuda_etapa" + (stage + 1), 1f);
             return help;
         }
 

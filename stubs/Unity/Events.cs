@@ -1,5 +1,8 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents whose listeners run in the
 // order they were added. A listener is removed by the same delegate (same target and method).
+// Persistent listeners, the ones the editor joins (UnityEditor.Events.UnityEventTools), are serialized
+// as a target object and a method name, so an instantiated copy calls the method on the copy's own
+// object; they run before the listeners added at run time, which are never copied.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +16,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] private List<Delegate> listeners;
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         protected List<Delegate> Listeners => listeners ??= new List<Delegate>();
 
@@ -27,6 +31,21 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => Listeners.Clear();
 
         protected Delegate[] Snapshot() => Listeners.ToArray();
+
+        internal void AddPersistentCall(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+
+        protected void InvokePersistentCalls(object[] arguments)
+        {
+            foreach (var call in m_PersistentCalls.ToArray())
+                if (call.target) call.target.GetType().GetMethod(call.methodName).Invoke(call.target, arguments);
+        }
+
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+        }
     }
 
     [Serializable]
@@ -37,6 +56,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistentCalls(null);
             foreach (UnityAction call in Snapshot()) call();
         }
     }
@@ -51,5 +71,15 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> call in Snapshot()) call(arg0);
         }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    /// <summary>The editor's joining of a UnityEvent to a method of a scene or prefab object.</summary>
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call)
+            => unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using PrivaNia.Audio;
 using PrivaNia.Example;
+using PrivaNia.Presentation;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
@@ -13,7 +14,7 @@ using Object = UnityEngine.Object;
 
 namespace PrivaNia.Tests.Sound
 {
-    public class SoundTests : UnityTest
+    public class SoundTests : AppTest
     {
         private readonly AudioClip calm = Content.Clip("calma", 2f), adventure = Content.Clip("aventura", 2f);
 
@@ -154,66 +155,41 @@ namespace PrivaNia.Tests.Sound
             Assert.Equal(new[] { "bienvenida" }, Played);
         }
 
-        /// <summary>The pop-up with a slider per mixer volume, its manager, and the button that opens it.</summary>
-        private static (Button button, AudioControlPopup popup, Slider[] sliders) VolumeScene(AudioMixer mixer)
-        {
-            AudioControlPopup popup = null;
-            Button button = null;
-            var sliders = new List<Slider>();
-            Host.Build(() =>
-            {
-                popup = new GameObject("Audio Popup").AddComponent<AudioControlPopup>();
-                var parameters = new List<VolumeParameter>();
-                foreach (var name in new[] { "MusicVolume", "SFXVolume" })
-                {
-                    var control = new GameObject(name).AddComponent<MixerVolumeControl>();
-                    control.transform.SetParent(popup.transform);
-                    sliders.Add(control.gameObject.AddComponent<Slider>());
-                    Host.Set(control, "slider", sliders.Last());
-                    Host.Set(control, "audioMixer", mixer);
-                    Host.Set(control, "parameterExposeName", name);
-                    Host.Set(control, "volume", 1f);
-                    parameters.Add(new VolumeParameter { volumeControl = control });
-                }
-                Host.Set(popup, "parameterList", parameters);
-                Host.Set(new GameObject("Audio Controls").AddComponent<AudioControlPopUpManager>(), "audioControlPopup", popup);
-                button = new GameObject("Audio Button").AddComponent<AudioButton>().GetComponent<Button>();
-            });
-            Host.Frame();
-            return (button, popup, sliders.ToArray());
-        }
-
         private static float Decibels(AudioMixer mixer, string parameter) => mixer.GetFloat(parameter, out var value) ? value : float.NaN;
 
         [Fact]
         public void TheVolumePopupSetsTheMixerKeepsWhatIsConfirmedRestoresTheRestAndLoadsItAtTheNextStart()
         {
-            var mixer = new AudioMixer("Master");
-            var (button, popup, sliders) = VolumeScene(mixer);
+            LogIn(RegisteredUser());
+            var volumeButton = Person.WaitFor<NavigationView>().GetComponentInChildren<AudioButton>().GetComponent<Button>();
+            var popup = (AudioControlPopup)Host.Get(AudioControlPopUpManager.Instance, "audioControlPopup");
+            var sliders = popup.GetComponentsInChildren<Slider>(true);
+            var (confirm, cancel) = (popup.transform.Find("Aceptar").GetComponent<Button>(), popup.transform.Find("Cancelar").GetComponent<Button>());
+            var mixer = App.Shared<AudioMixer>();
             Assert.False(popup.gameObject.activeSelf);
 
-            Person.Click(button);
+            Person.Click(volumeButton);
             Host.Frame();
             Assert.True(popup.gameObject.activeSelf);
             sliders[0].value = 0.5f;
             Assert.Equal(-6.02f, Decibels(mixer, "MusicVolume"), 2);
             Assert.Equal(0f, Decibels(mixer, "SFXVolume"), 2);
-            popup.ConfirmChanges();
+            Person.Click(confirm);
             Assert.False(popup.gameObject.activeSelf);
             Assert.Equal(0.5f, PlayerPrefs.GetFloat("MusicVolume"));
 
-            Person.Click(button);
+            Person.Click(volumeButton);
             sliders[0].value = 0.1f;
             Assert.Equal(-20f, Decibels(mixer, "MusicVolume"), 2);
-            popup.ResetVolumes();
+            Person.Click(cancel);
             Assert.False(popup.gameObject.activeSelf);
             Assert.Equal(-6.02f, Decibels(mixer, "MusicVolume"), 2);
 
             Host.Reset();
-            mixer = new AudioMixer("Master");
-            VolumeScene(mixer);
-            Assert.Equal(-6.02f, Decibels(mixer, "MusicVolume"), 2);
-            Assert.Equal(0f, Decibels(mixer, "SFXVolume"), 2);
+            StartApp();
+            Host.Frame();
+            Assert.Equal(-6.02f, Decibels(App.Shared<AudioMixer>(), "MusicVolume"), 2);
+            Assert.Equal(0f, Decibels(App.Shared<AudioMixer>(), "SFXVolume"), 2);
         }
     }
 }

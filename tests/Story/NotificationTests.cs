@@ -1,4 +1,5 @@
 using System.Linq;
+using PrivaNia.Example;
 using PrivaNia.Presentation;
 using TMPro;
 using UnityEngine;
@@ -28,18 +29,21 @@ namespace PrivaNia.Tests.StoryViews
             Host.RunSeconds(0.6f);
 
             Assert.Equal(new[] { "¡Ganaste una estrella!", "Ayuda 4" }, Shown());
+            Assert.Equal("ayuda_4", AudioSource.History.Last().Clip.name);
             Assert.Equal("Objetivo cumplido: <b>un objetivo de la etapa 1</b>", ((TMP_Text)Host.Get(Cards()[0], "descriptionText")).text);
             Assert.Equal(Enumerable.Range(0, 9).Select(star => star == 0), status.unlocked);
             Assert.True(StoryEventsManager.Instance.GetLocalAchievement(0).Unlocked);
         }
 
         [Fact]
-        public void AtMostFiveNotificationsShowAndTheRestWaitTheirTurnAlsoAfterAPause()
+        public void AtMostFiveNotificationsShowAndTheRestWaitTheirTurnAlsoAfterAPauseAndACardClosesWithItsButtonOnceShown()
         {
             StartApp();
             Host.Frame();
             var notifications = NotificationManager.instance;
             notifications.AddGlobalAchievementNotification("Logro 1", "");
+            Host.Frame();
+            Person.Click(Cards()[0], "closeButton");
             notifications.PauseNotifications();
             for (int i = 2; i <= 7; i++)
                 notifications.AddGlobalAchievementNotification("Logro " + i, "");
@@ -51,7 +55,7 @@ namespace PrivaNia.Tests.StoryViews
             Assert.Equal(new[] { "Logro 1", "Logro 2", "Logro 3", "Logro 4", "Logro 5" }, Shown());
 
             var first = Cards()[0];
-            first.Dismiss();
+            Person.Click(first, "closeButton");
             Host.RunSeconds(1.2f);
             Assert.Equal(new[] { "Logro 2", "Logro 3", "Logro 4", "Logro 5", "Logro 6" }, Shown());
             Assert.False(first.gameObject.activeSelf);

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using PrivaNia.Audio;
 using PrivaNia.Communication.Model;
 using PrivaNia.Example;
 using PrivaNia.Presentation;
@@ -79,6 +80,8 @@ namespace PrivaNia.Tests.StoryViews
             Assert.Equal(new[] { false, true, false }, panels.Select(panel => panel.gameObject.activeSelf));
             Assert.Equal(new[] { "Ayuda 1", "Ayuda 2 Ayuda 6", "Ayuda 3" }, panels.Select(panel => string.Join(" ",
                 panel.content.GetComponentsInChildren<HelpMessageContainer>(true).Select(message => Get<TMP_Text>(message, "titleText").text))));
+            Person.Click(panels[1].content.GetComponentInChildren<ButtonSFX>().GetComponent<Button>());
+            Assert.Equal("ayuda_etapa2", AudioSource.History.Last().Clip.name);
 
             Input.mousePosition = new Vector3(Screen.width, Screen.height);
             Host.RunSeconds(5f);
