@@ -262,6 +262,14 @@ namespace PrivaNia.Example
             return video;
         }
 
+        private static ErrorData Error(string title, string description)
+        {
+            var error = ScriptableObject.CreateInstance<ErrorData>();
+            error.title = title;
+            error.description = description;
+            return error;
+        }
+
         public static ConfirmationData Confirmation(string title, string description)
         {
             var confirmation = ScriptableObject.CreateInstance<ConfirmationData>();

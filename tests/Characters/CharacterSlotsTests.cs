@@ -1,6 +1,7 @@
 using System.Linq;
 using PrivaNia.Example;
 using PrivaNia.Presentation;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -38,6 +39,7 @@ namespace PrivaNia.Tests.Characters
 
             slots = AddObject(slots, 2);
             Person.Click(slots, "returnButton");
+            Assert.Equal("¿Quieres dejar los personajes y volver?", ((TMP_Text)Host.Get(Person.WaitFor<ConfirmationScreenView>(), "descriptionField")).text);
             Confirm();
             Assert.NotNull(Person.WaitFor<StoryNamerView>());
             Assert.All(Characters.addedCharacters, Assert.Null);

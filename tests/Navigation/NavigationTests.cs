@@ -16,10 +16,7 @@ namespace PrivaNia.Tests.Navigation
     {
         private static ErrorScreenView ActivityError(StoryStarterView starter, string code, ErrorOptions options)
         {
-            var errorData = (ErrorData)Host.Get(starter, "activityErrorData");
-            errorData.title = "Actividad";
-            errorData.description = "No hay ninguna actividad con el código {0}.";
-            errorData.errorOptions = options;
+            ((ErrorData)Host.Get(starter, "activityErrorData")).errorOptions = options;
             Person.Type(starter, "activityCodeInputField", code);
             Person.Click(starter, "viewActivityButton");
             Person.WaitUntil(() =>
@@ -37,7 +34,7 @@ namespace PrivaNia.Tests.Navigation
             var starter = AtStoryStarter(server);
 
             var error = ActivityError(starter, "NOPE", ErrorOptions.PositiveOnly);
-            Assert.Equal("Actividad", ((TMP_Text)Host.Get(error, "titleField")).text);
+            Assert.Equal("Código incorrecto", ((TMP_Text)Host.Get(error, "titleField")).text);
             Assert.Equal("No hay ninguna actividad con el código NOPE.", ((TMP_Text)Host.Get(error, "descriptionField")).text);
             Assert.False(((Button)Host.Get(error, "negativeActionButton")).gameObject.activeSelf);
 
@@ -58,7 +55,9 @@ namespace PrivaNia.Tests.Navigation
 
             ((ErrorData)Host.Get(login, "loginErrorData")).errorOptions = ErrorOptions.NegativeOnly;
             LogIn("nadie0000");
-            Person.Click(Person.WaitFor<ErrorScreenView>(), "negativeActionButton");
+            var loginError = Person.WaitFor<ErrorScreenView>();
+            Assert.Equal("Credencial incorrecta", ((TMP_Text)Host.Get(loginError, "titleField")).text);
+            Person.Click(loginError, "negativeActionButton");
             Host.RunFrames(10);
             Assert.NotNull(Object.FindObjectOfType<ErrorScreenView>());
             Assert.Equal(new[] { ViewKind.Login }, History);
@@ -164,13 +163,10 @@ namespace PrivaNia.Tests.Navigation
             StartApp();
             File.Delete(Path.Combine(Application.streamingAssetsPath, "Standalone", "bienvenida.mp4"));
             Register(Person.WaitFor<LoginView>(), "Ana");
-            var playbackError = ScriptableObject.CreateInstance<ErrorData>();
-            playbackError.title = "Video";
-            App.SetUp<VideoScreenView>(view => Host.Set(view, "videoPlaybackError", playbackError));
             Person.Click(Person.WaitFor<LoginView>(), "continueButton");
 
             var error = Person.WaitFor<ErrorScreenView>();
-            Assert.Equal("Video", ((TMP_Text)Host.Get(error, "titleField")).text);
+            Assert.Equal("No se puede ver el video", ((TMP_Text)Host.Get(error, "titleField")).text);
         }
     }
 }

@@ -70,12 +70,8 @@ namespace PrivaNia.Tests.StoryViews
         {
             string nameCode = SignedUp();
             Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, nameCode, "story_7"));
-            var error = ScriptableObject.CreateInstance<ErrorData>();
-            error.title = "No pudimos abrir tus historias";
-            App.SetUp<NavigationView>(view => Host.Set(view, "getStoriesErrorData", error));
-
             LogIn(nameCode);
-            Assert.Equal(error.title, Get<TMP_Text>(Person.WaitFor<ErrorScreenView>(), "titleField").text);
+            Assert.Equal("No pudimos abrir tus historias", Get<TMP_Text>(Person.WaitFor<ErrorScreenView>(), "titleField").text);
         }
     }
 }

@@ -67,9 +67,6 @@ namespace PrivaNia.Tests.StoryViews
             var achievements = StoryEventsManager.Instance.AchievementManager;
             achievements.GetProperty("EnterImmersiveStageStage2").Value = 1;
             achievements.GetProperty("TimeIdle60").Value = 61;
-            var playbackError = ScriptableObject.CreateInstance<ErrorData>();
-            playbackError.title = "Video";
-            App.SetUp<HelpView>(view => Host.Set(view, "videoPlaybackError", playbackError));
 
             var help = Open<HelpView>(ViewKind.Help);
             Assert.Equal(new[] { "Aquí comienza", "Todo cambia", "Así termina" }, Get<TMP_Text[]>(help, "tabTitles").Select(title => title.text));
@@ -96,7 +93,7 @@ namespace PrivaNia.Tests.StoryViews
 
             File.Delete(Path.Combine(Application.streamingAssetsPath, "Standalone", "etapa1.mp4"));
             Person.Click(thumbnails[0], "button");
-            Assert.Equal("Video", Get<TMP_Text>(Person.WaitFor<ErrorScreenView>(), "titleField").text);
+            Assert.Equal("No se puede ver el video", Get<TMP_Text>(Person.WaitFor<ErrorScreenView>(), "titleField").text);
         }
     }
 }

@@ -45,14 +45,11 @@ namespace PrivaNia.Tests.StoryEndViews
         public void AFailedSaveOfTheNameShowsTheErrorDialog()
         {
             SaveStages(3);
-            var error = ScriptableObject.CreateInstance<ErrorData>();
-            error.title = "No pudimos guardar tu historia";
-            App.SetUp<StoryEndView>(view => Host.Set(view, "storyUpdateErrorData", error));
             var end = Open<StoryEndView>(ViewKind.StoryEnd, "ThirdImmersiveStage");
             Directory.Delete(Path.Combine(Application.persistentDataPath, App.Shared<UserData>().data.nameCode, "story_" + Story.id), true);
 
             Person.Click(end, "continueButton");
-            Assert.Equal(error.title, Get<TMP_Text>(Person.WaitFor<ErrorScreenView>(), "titleField").text);
+            Assert.Equal("No pudimos guardar la historia", Get<TMP_Text>(Person.WaitFor<ErrorScreenView>(), "titleField").text);
             Assert.Equal(ViewKind.StoryEnd, History.First());
         }
     }
