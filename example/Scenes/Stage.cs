@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using PriraTro.UI;
 using PrivaNia.ImmersiveStage;
 using PrivaNia.ImmersiveStage.Tutorial;
 using PrivaNia.Presentation;
@@ -14,7 +15,8 @@ namespace PrivaNia.Example
     /// <summary>
     /// What the scenes of the scenario, element and music catalogs and of the immersive stage hold
     /// besides their views' blank objects: the catalogs' pages of items and category buttons, and
-    /// the stage's camera, figures, handles, minimap, pop-ups and tutorials.
+    /// the stage's camera, figures, handles, minimap, menus, pop-ups (the story's with its stage tabs)
+    /// and tutorials.
     /// </summary>
     public sealed partial class App
     {
@@ -101,7 +103,8 @@ namespace PrivaNia.Example
             var charactersPopUp = Host.Set(StageParts.Child<AddCharacterPopUp>(view, "Characters Pop-up"), "characterSlots", new AddCharacterPopUpSlot[4]);
             Host.Set(view, "addCharacterPopUp", Host.Wire(Host.Set(charactersPopUp, "expressionPanelArrows", new GameObject[4])));
             var word = Host.Prefab("Word", prefab => StageParts.Child<TMP_Text>(prefab.AddComponent<RectTransform>(), "Text"));
-            Host.Set(view, "myStoryPopupView", Host.Wire(Host.Set(StageParts.Child<MyStoryPopupView>(view, "My Story"), "wordChipPrefab", word), Shared));
+            var story = StageParts.StageTabs(Host.Set(StageParts.Child<MyStoryPopupView>(view, "My Story"), "wordChipPrefab", word));
+            Host.Set(view, "myStoryPopupView", Host.Wire(story, Shared));
             var placeholders = ScriptableObject.CreateInstance<MyStoryPopUpData>();
             placeholders.stagePlaceholderTexts = new[] { "Había una vez...", "Pero un día...", "Y al final..." }.Select(text => new TextAsset(text)).ToArray();
             Host.Set(view, "myStoryPopUpData", placeholders);
@@ -154,6 +157,18 @@ namespace PrivaNia.Example
             var cleanButton = StageParts.Child<Button>(view, "Clean Stage");
             Host.Set(view, "leftButton", leftMenuButton);
             Host.Set(view, "cleanStageButton", cleanButton);
+            // The menus' toggles open and close them, the right one with the story's pop-up and its close button.
+            var leftMenu = StageParts.Child<RectTransform>(view, "Left Menu").gameObject;
+            leftMenuButton.onValueChanged.AddListener(leftMenu.SetActive);
+            Host.Set(view, "leftMenu", leftMenu);
+            var rightMenuButton = StageParts.Child<Toggle>(view, "Right Menu Button");
+            var rightMenu = StageParts.Child<RectTransform>(view, "Right Menu").gameObject;
+            var closeRightMenu = StageParts.Child<Button>(view, "Close Right Menu");
+            foreach (var shown in new[] { rightMenu, story.gameObject, closeRightMenu.gameObject })
+                rightMenuButton.onValueChanged.AddListener(shown.SetActive);
+            Host.Set(view, "rightButton", rightMenuButton);
+            Host.Set(view, "rightMenu", rightMenu);
+            Host.Set(view, "closeRightMenuAndStoryPopup", closeRightMenu);
             var blur = StageParts.Child<Blur>(view, "Blur");
             blur.gameObject.AddComponent<SpriteRenderer>();
             blur.gameObject.SetActive(false);
@@ -171,6 +186,31 @@ namespace PrivaNia.Example
                 var child = typeof(T) == typeof(Transform) ? (T)(Component)new GameObject(name).transform : new GameObject(name).AddComponent<T>();
                 child.transform.SetParent(parent.transform, false);
                 return child;
+            }
+
+            /// <summary>
+            /// The story pop-up's stage tabs, one on at a time, each showing its panel with the
+            /// stage's text; the fourth panel is left hidden.
+            /// </summary>
+            public static MyStoryPopupView StageTabs(MyStoryPopupView story)
+            {
+                var tabs = Child<TabbedView>(story, "Stage Tabs");
+                var panels = Enumerable.Range(0, 4).Select(i => Child<RectTransform>(story, "Panel " + i).gameObject).ToArray();
+                var toggles = new Toggle[3];
+                var fields = new TMP_InputField[3];
+                var placeholders = new TMP_Text[3];
+                for (int i = 0; i < 3; i++)
+                {
+                    toggles[i] = Child<Toggle>(tabs, "Stage " + (i + 1));
+                    toggles[i].group = tabs.GetComponent<ToggleGroup>();
+                    fields[i] = Child<TMP_InputField>(panels[i].transform, "Text");
+                    placeholders[i] = Child<TMP_Text>(fields[i], "Placeholder");
+                }
+                Host.Set(tabs, "tabAssociations", Enumerable.Range(0, 3).Select(i => new TabAssociation { toggle = toggles[i], panel = panels[i] }).ToArray());
+                Host.Set(story, "stageTabToggles", toggles);
+                Host.Set(story, "tabPanels", panels);
+                Host.Set(story, "storyInputFields", fields);
+                return Host.Set(story, "storyPlaceholderTexts", placeholders);
             }
 
             /// <summary>A menu that pages through its items, CatalogPageSize at a time, and marks the one selected.</summary>

@@ -1,4 +1,5 @@
 using System.Linq;
+using Fentetor.MouseCursor;
 using PrivaNia.Presentation;
 using PrivaNia.UI;
 using TMPro;
@@ -16,6 +17,9 @@ namespace PrivaNia.Example
     {
         /// <summary>Story items on each page of the main menu's gallery.</summary>
         private const int GalleryPageSize = 4;
+
+        /// <summary>The cursor over a tab or button that opens: a blank hand that points with the tip of its finger, at its top.</summary>
+        private readonly MouseCursorData handCursor = HandCursor();
 
         partial void SetUpStoryScenes()
         {
@@ -74,6 +78,11 @@ namespace PrivaNia.Example
                 Host.Set(view, "tabsPanels", panels);
                 Host.Set(view, "helpMessagePrefab", Host.Prefab("Help Message", prefab => Host.Wire(prefab.AddComponent<HelpMessageContainer>())));
 
+                // A tab per stage, with the hand over it while it opens.
+                var tabs = Enumerable.Range(0, 3).Select(stage => Child<Toggle>(view, "Tab " + stage)).ToArray();
+                Host.Set(view, "tabs", tabs);
+                Host.Set(view, "mouseCursorChanger", tabs.Select(HandOver).ToArray());
+
                 // The general help of each stage is listed from the start; the story events' help, once unlocked.
                 var general = Enumerable.Range(0, 3).Select(stage => HelpFromTheStart(stage, "Ayuda " + (stage + 1), "Cómo seguir la etapa " + (stage + 1) + "."));
                 Host.Set(view, "helpDatas", general.Concat(Shared<StoryEventsData>().EventsData.OfType<HelpData>()).ToArray());
@@ -115,6 +124,19 @@ namespace PrivaNia.Example
             help.shouldAppearOnListFromStart = true;
             return help;
         }
+
+        private static MouseCursorData HandCursor()
+        {
+            var cursor = ScriptableObject.CreateInstance<MouseCursorData>();
+            cursor.name = "Mano";
+            cursor.texture = new Texture2D(32, 32) { name = "Mano" };
+            cursor.hotSpot = new Vector2(8f, 0f);
+            cursor.mode = CursorMode.Auto;
+            return cursor;
+        }
+
+        /// <summary>The hand cursor's changer on the element's own object.</summary>
+        private MouseCursorChanger HandOver(Component element) => Host.Set(element.gameObject.AddComponent<MouseCursorChanger>(), "cursor", handCursor);
 
         private static T Child<T>(Component parent, string name) where T : Component
         {

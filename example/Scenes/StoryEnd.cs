@@ -1,17 +1,29 @@
+using System.Linq;
 using PrivaNia.Presentation;
+using PrivaNia.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace PrivaNia.Example
 {
     /// <summary>
     /// What the scenes of the story's end (stage summary, story summary, story changes, story end
-    /// and publishing) hold besides their views' blank objects: the story changes' header of each
+    /// and publishing) hold besides their views' blank objects: the story summary's button of each
+    /// stage's details, with the hand over it while it opens, and the story changes' header of each
     /// of the three stages.
     /// </summary>
     public sealed partial class App
     {
         partial void SetUpStoryEndScenes()
         {
+            SetUp<StorySummaryView>(view =>
+            {
+                var popups = Child<StorySummaryPopupsController>(view, "Stage Details");
+                var buttons = Enumerable.Range(0, 3).Select(stage => Child<Button>(popups, "Stage " + (stage + 1))).ToArray();
+                Host.Set(popups, "stageDetailsButtons", buttons);
+                Host.Set(popups, "mouseCursorChanger", buttons.Select(HandOver).ToArray());
+                Host.Set(view, "storySummaryPopupsController", popups);
+            });
             SetUp<StoryChangesView>(view => Host.Set(view, "headerSprites", new GameObject[3]));
         }
     }

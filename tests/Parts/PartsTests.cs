@@ -1,5 +1,10 @@
+using System.Linq;
 using Fentetor.MouseCursor;
-using PriraTro.UI;
+using PrivaNia.Example;
+using PrivaNia.Presentation;
+using PrivaNia.Tests.StoryEndViews;
+using PrivaNia.UI;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -7,62 +12,47 @@ using Xunit;
 
 namespace PrivaNia.Tests.Parts
 {
-    public class PartsTests : UnityTest
+    /// <summary>The hover cursor and the tabbed view where the program's scenes hold them.</summary>
+    public class PartsTests : StoryEndTest
     {
         [Fact]
-        public void HoverCursorShowsTheAssetsCursorOnlyWhileThePointerIsOver()
+        public void HoveringAnOpenStageButtonOfTheStorySummaryShowsTheHandUntilThePointerLeaves()
         {
-            var data = ScriptableObject.CreateInstance<MouseCursorData>();
-            data.texture = new Texture2D(8, 8);
-            data.hotSpot = new Vector2(2, 3);
-            data.mode = CursorMode.ForceSoftware;
-            var changer = Make<MouseCursorChanger>("Help", c => Host.Set(c, "cursor", data));
-            Cursor.SetCursor(new Texture2D(1, 1), Vector2.one, CursorMode.Auto);
-
-            Host.Frame();
+            SaveStages(1);
+            Cursor.SetCursor(new Texture2D(1, 1), Vector2.one, CursorMode.ForceSoftware);
+            var summary = Open<StorySummaryView>(ViewKind.StorySummary, "FirstImmersiveStage");
             Assert.Null(Cursor.CurrentTexture);
-            Assert.Equal(CursorMode.ForceSoftware, Cursor.CurrentMode);
+            var changers = Get<Button[]>(Get<StorySummaryPopupsController>(summary, "storySummaryPopupsController"), "stageDetailsButtons")
+                .Select(button => button.GetComponent<MouseCursorChanger>()).ToArray();
+            Assert.Equal(new[] { true, false, false }, changers.Select(changer => changer.enabled));
 
-            changer.OnPointerEnter(new PointerEventData(null));
-            Assert.Same(data.texture, Cursor.CurrentTexture);
-            Assert.Equal(new Vector2(2, 3), Cursor.CurrentHotspot);
+            var hand = Get<MouseCursorData>(changers[0], "cursor");
+            changers[0].OnPointerEnter(new PointerEventData(EventSystem.current));
+            Assert.NotNull(Cursor.CurrentTexture);
+            Assert.Equal((hand.texture, hand.hotSpot, hand.mode), (Cursor.CurrentTexture, Cursor.CurrentHotspot, Cursor.CurrentMode));
 
-            changer.OnPointerExit(new PointerEventData(null));
-            Assert.Null(Cursor.CurrentTexture);
-            Assert.Equal(Vector2.zero, Cursor.CurrentHotspot);
-            Assert.Equal(CursorMode.ForceSoftware, Cursor.CurrentMode);
+            changers[0].OnPointerExit(new PointerEventData(EventSystem.current));
+            Assert.Equal((null, Vector2.zero, hand.mode), (Cursor.CurrentTexture, Cursor.CurrentHotspot, Cursor.CurrentMode));
         }
 
         [Fact]
-        public void TabbedViewShowsThePanelOfTheToggleThatIsOnUntilItIsDestroyed()
+        public void OnTheSecondStageTheStoryPopupsTabsShowAnEarlierStagesTextAndBringTheCurrentOneBack()
         {
-            var tabs = new TabAssociation[3];
-            Toggle[] toggles = new Toggle[3];
-            var view = Make<TabbedView>("Tabs", v =>
-            {
-                var group = v.GetComponent<ToggleGroup>();
-                for (int i = 0; i < 3; i++)
-                {
-                    toggles[i] = new GameObject("Tab " + i).AddComponent<Toggle>();
-                    toggles[i].transform.SetParent(v.transform);
-                    toggles[i].SetIsOnWithoutNotify(i == 1);
-                    toggles[i].group = group;
-                    tabs[i] = new TabAssociation { toggle = toggles[i], panel = new GameObject("Panel " + i) };
-                }
-                Host.Set(v, "tabAssociations", tabs);
-            });
-
+            SaveStages(1);
+            // The second stage goes on with the first one's scenario and music, as the story's changes leave it.
+            (Scenarios.scenariosPerStage[1], Music.musicPerStage[1]) = (Scenarios.scenariosPerStage[0], Music.musicPerStage[0]);
+            var stage = Open<ImmersiveStageView>(ViewKind.ImmersiveStage, "SecondImmersiveStage");
+            Person.Toggle(stage, "rightButton");
             Host.Frame();
-            Assert.Equal(new[] { false, true, false }, System.Array.ConvertAll(tabs, t => t.panel.activeSelf));
+            var story = Get<MyStoryPopupView>(stage, "myStoryPopupView");
+            var tabs = Get<Toggle[]>(story, "stageTabToggles");
+            string Shown() => string.Join(" | ", Get<TMP_InputField[]>(story, "storyInputFields").Where(field => field.gameObject.activeInHierarchy).Select(field => field.text));
+            Assert.Equal("Etapa 1", Shown());
 
-            toggles[2].OnPointerClick(new PointerEventData(null));
-            Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(tabs, t => t.panel.activeSelf));
-
-            Object.Destroy(view.gameObject);
-            Host.Frame();
-            tabs[0].panel.SetActive(false);
-            toggles[0].isOn = true;
-            Assert.False(tabs[0].panel.activeSelf);
+            tabs[0].OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal("Había una vez un bosque", Shown());
+            tabs[1].OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal("Etapa 1", Shown());
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using PrivaNia.Example;
 using PrivaNia.ImmersiveStage;
 using PrivaNia.ImmersiveStage.Tutorial;
+using PrivaNia.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,6 +43,30 @@ namespace PrivaNia.Tests.Stage
             Person.Click(next);
             Assert.False(tutorials.HasActiveTutorial());
             Assert.False(Paused());
+        }
+
+        [Fact]
+        public void AfterTheStoryTutorialTheMenusTogglesOpenAndCloseTheMenusAndTheStoryPopUpWhoseTextCanBeTyped()
+        {
+            var stage = OpenStage();
+            var tutorials = Object.FindObjectOfType<TutorialControls>();
+            Person.Click(Get<Button>(Object.FindObjectOfType<ImmersiveStageTutorialTrigger>(), "bigNotificationDismissButton"));
+            Person.Click(Get<Button>(tutorials, "nextButton"));
+            Person.Click(Get<Button>(tutorials, "nextButton"));
+            var story = Get<MyStoryPopupView>(stage, "myStoryPopupView");
+            bool[] Shown() => new[] { Get<GameObject>(stage, "leftMenu"), Get<GameObject>(stage, "rightMenu"), story.gameObject,
+                Get<Button>(stage, "closeRightMenuAndStoryPopup").gameObject }.Select(shown => shown.activeSelf).ToArray();
+            Assert.Equal(new[] { false, false, false, false }, Shown());
+
+            Person.Toggle(stage, "leftButton");
+            Assert.Equal(new[] { true, false, false, false }, Shown());
+            Person.Toggle(stage, "leftButton");
+            Person.Toggle(stage, "rightButton");
+            Assert.Equal(new[] { false, true, true, true }, Shown());
+            var field = Get<TMP_InputField[]>(story, "storyInputFields")[0];
+            Assert.True(field.gameObject.activeInHierarchy && !field.readOnly);
+            Person.Click(stage, "closeRightMenuAndStoryPopup");
+            Assert.Equal(new[] { false, false, false, false }, Shown());
         }
     }
 }
