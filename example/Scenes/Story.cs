@@ -78,8 +78,10 @@ namespace PrivaNia.Example
                 Host.Set(view, "tabsPanels", panels);
                 Host.Set(view, "helpMessagePrefab", Host.Prefab("Help Message", prefab => Host.Wire(prefab.AddComponent<HelpMessageContainer>())));
 
-                // A tab per stage, with the hand over it while it opens.
-                var tabs = Enumerable.Range(0, 3).Select(stage => Child<Toggle>(view, "Tab " + stage)).ToArray();
+                // A tab per stage, one on at a time, with the hand over it while it opens.
+                var group = Child<ToggleGroup>(view, "Tabs");
+                var tabs = Enumerable.Range(0, 3).Select(stage => Child<Toggle>(group, "Tab " + stage)).ToArray();
+                foreach (var tab in tabs) tab.group = group;
                 Host.Set(view, "tabs", tabs);
                 Host.Set(view, "mouseCursorChanger", tabs.Select(HandOver).ToArray());
 

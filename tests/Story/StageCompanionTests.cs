@@ -79,6 +79,8 @@ namespace PrivaNia.Tests.StoryViews
                 panel.content.GetComponentsInChildren<HelpMessageContainer>(true).Select(message => Get<TMP_Text>(message, "titleText").text))));
             Person.Click(panels[1].content.GetComponentInChildren<ButtonSFX>().GetComponent<Button>());
             Assert.Equal("ayuda_etapa2", AudioSource.History.Last().Clip.name);
+            Get<Toggle[]>(help, "tabs")[0].OnPointerClick(new PointerEventData(null));
+            Assert.Equal(new[] { true, false, false }, panels.Select(panel => panel.gameObject.activeSelf));
 
             Input.mousePosition = new Vector3(Screen.width, Screen.height);
             Host.RunSeconds(5f);
