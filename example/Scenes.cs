@@ -198,6 +198,14 @@ namespace PrivaNia.Example
             }
         }
 
+        /// <summary>An object of the scene with that component (or only its transform), under the parent.</summary>
+        private static T Child<T>(Component parent, string name) where T : Component
+        {
+            var child = typeof(T) == typeof(Transform) ? (T)(Component)new GameObject(name).transform : new GameObject(name).AddComponent<T>();
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
         private void BuildLoadingScene()
         {
             var loading = new GameObject("Loading").AddComponent<LoadingView>();

@@ -36,18 +36,9 @@ namespace PrivaNia.Example
         /// <summary>What the character editor's and the export tool's scenes are made of.</summary>
         private static class CharacterScenes
         {
-
-            /// <summary>An object of the scene with that component, under the parent.</summary>
-            private static T Part<T>(Transform parent, string name) where T : Component
-            {
-                var part = new GameObject(name).AddComponent<T>();
-                part.transform.SetParent(parent, false);
-                return part;
-            }
-
             private static Button NewButton(Transform parent, string name, Action onClick = null)
             {
-                var image = Part<Image>(parent, name);
+                var image = Child<Image>(parent, name);
                 var button = image.gameObject.AddComponent<Button>();
                 button.targetGraphic = image;
                 if (onClick != null) button.onClick.AddListener(() => onClick());
@@ -64,7 +55,7 @@ namespace PrivaNia.Example
 
             public static void Editor(CharacterEditorView view)
             {
-                var canvas = Part<RectTransform>(view.transform, "Canvas");
+                var canvas = Child<RectTransform>(view.transform, "Canvas");
                 canvas.gameObject.AddComponent<Canvas>();
                 var tint = new Material(Shader.Find("PrivaNia/Character Tint")) { name = "Character Tint" };
 
@@ -75,9 +66,9 @@ namespace PrivaNia.Example
                 // are ordered; the skin and the hair have their colours, heads and bodies are tinted.
                 var skin = Palette("Piel", 24, 0.6f);
                 var hair = Palette("Pelo", 6, 0.2f);
-                var editor = Part<HumanoidCharacterEditor>(canvas, "Humanoid Editor");
-                Host.Set(editor, "categoryButtonGroup", CategoryButtons(editor.transform, (int)HumanoidEditorCategory.COUNT));
-                Host.Set(editor, "itemSelectorMenu", ItemPages(editor.transform, 4, tint));
+                var editor = Child<HumanoidCharacterEditor>(canvas, "Humanoid Editor");
+                Host.Set(editor, "categoryButtonGroup", StageParts.Categories(editor, "Categories", (int)HumanoidEditorCategory.COUNT));
+                Host.Set(editor, "itemSelectorMenu", StageParts.Selector(editor, "Items", 4, tint));
                 Host.Set(editor, "colorSelector", Colours(editor.transform, skin.colors.Length));
                 Host.Wire(editor);
                 // Set once wired, so that the categories without colours keep none.
@@ -89,19 +80,19 @@ namespace PrivaNia.Example
                 });
                 Host.Set(view, "humanoidCharacterEditor", editor);
 
-                var previewer = Part<CharacterPreviewer>(canvas, "Previewer");
-                Host.Set(previewer, "prefabContainer", Part<RectTransform>(previewer.transform, "Character"));
-                Host.Set(previewer, "fullCaptureRectTransform", Part<RectTransform>(previewer.transform, "Full Capture"));
-                Host.Set(previewer, "headCaptureRectTransform", Part<RectTransform>(previewer.transform, "Head Capture"));
-                Host.Set(previewer, "characterBackground", Part<Image>(previewer.transform, "Background"));
+                var previewer = Child<CharacterPreviewer>(canvas, "Previewer");
+                Host.Set(previewer, "prefabContainer", Child<RectTransform>(previewer.transform, "Character"));
+                Host.Set(previewer, "fullCaptureRectTransform", Child<RectTransform>(previewer.transform, "Full Capture"));
+                Host.Set(previewer, "headCaptureRectTransform", Child<RectTransform>(previewer.transform, "Head Capture"));
+                Host.Set(previewer, "characterBackground", Child<Image>(previewer.transform, "Background"));
                 Host.Set(previewer, "skinColors", skin);
                 Host.Set(view, "humanoidPreviewer", previewer);
-                Host.Set(view, "spriteCapturer", Part<SpriteCapturer>(view.transform, "Capture Camera"));
+                Host.Set(view, "spriteCapturer", Child<SpriteCapturer>(view.transform, "Capture Camera"));
 
-                Host.Set(view, "objectsMenu", ItemPages(canvas, 4, null));
-                Host.Set(view, "objectCategoriesButtonsGroup", CategoryButtons(canvas, (int)ElementCategory.COUNT));
-                Host.Set(view, "objectCharacterPreview", Part<Image>(canvas, "Object Preview"));
-                Host.Set(view, "objectCaptureRectTransform", Part<RectTransform>(canvas, "Object Capture"));
+                Host.Set(view, "objectsMenu", StageParts.Selector(canvas, "Items", 4));
+                Host.Set(view, "objectCategoriesButtonsGroup", StageParts.Categories(canvas, "Categories", (int)ElementCategory.COUNT));
+                Host.Set(view, "objectCharacterPreview", Child<Image>(canvas, "Object Preview"));
+                Host.Set(view, "objectCaptureRectTransform", Child<RectTransform>(canvas, "Object Capture"));
                 Host.Set(view, "returnButtons", new[] { NewButton(canvas, "Volver") });
                 Host.Set(view, "newItemButtons", new[] { NewButton(canvas, "Nuevos personajes") });
 
@@ -110,43 +101,14 @@ namespace PrivaNia.Example
                 Host.Set(view, "humanoidBodiesDictionary", Content.HumanoidBodies);
             }
 
-            /// <summary>A group of category buttons, one per category in order.</summary>
-            private static CategoryButtonGroup CategoryButtons(Transform parent, int count)
-            {
-                var group = Part<CategoryButtonGroup>(parent, "Categories");
-                for (int i = 0; i < count; i++)
-                    NewButton(group.transform, "Category " + i).gameObject.AddComponent<CategoryButton>();
-                return group;
-            }
-
-            /// <summary>
-            /// A paged item selector whose page holds that many item buttons, each in its placeholder;
-            /// with a tint, the items' icons can be tinted.
-            /// </summary>
-            private static ItemSelectorMenu ItemPages(Transform parent, int itemsPerPage, Material tint)
-            {
-                var menu = Part<ItemSelectorMenu>(parent, "Items");
-                var page = Part<RectTransform>(menu.transform, "Page");
-                for (int i = 0; i < itemsPerPage; i++)
-                {
-                    var slot = Part<RectTransform>(page, "Slot " + i);
-                    var item = Host.Wire(NewButton(slot, "Item " + i).gameObject.AddComponent<SelectorItemButton>());
-                    if (tint == null) continue;
-                    var icon = (Image)Host.Get(item, "itemIcon");
-                    icon.material = tint;
-                    icon.gameObject.AddComponent<ReplaceSpriteColors>();
-                }
-                return Host.Wire(Host.Set(menu, "currentPageContainer", page));
-            }
-
             /// <summary>A colour selector with that many colour toggles, one on at a time.</summary>
             private static ColorSelector Colours(Transform parent, int count)
             {
-                var selector = Part<ColorSelector>(parent, "Colours");
+                var selector = Child<ColorSelector>(parent, "Colours");
                 var group = selector.gameObject.AddComponent<ToggleGroup>();
                 Host.Set(selector, "colorToggles", Enumerable.Range(0, count).Select(i =>
                 {
-                    var image = Part<Image>(selector.transform, "Colour " + i);
+                    var image = Child<Image>(selector.transform, "Colour " + i);
                     var toggle = image.gameObject.AddComponent<Toggle>();
                     toggle.targetGraphic = image;
                     toggle.group = group;
@@ -157,13 +119,13 @@ namespace PrivaNia.Example
 
             public static void ExportTool(ExportToolView view, Func<Type, Object> shared)
             {
-                var spawner = Part<AssetSpawner>(view.transform, "Asset Spawner");
-                Host.Set(spawner, "characterPrefab", StageFigure("Personaje", StageObjectType.Character));
-                Host.Set(spawner, "objectPrefab", StageFigure("Objeto", StageObjectType.Element));
+                var spawner = Child<AssetSpawner>(view.transform, "Asset Spawner");
+                Host.Set(spawner, "characterPrefab", StageParts.Figure("Personaje", StageObjectType.Character, null));
+                Host.Set(spawner, "objectPrefab", StageParts.Figure("Objeto", StageObjectType.Element, Content.Sprite("silueta")));
                 Host.Wire(spawner);
 
                 // The character slots select their character, as their face buttons are bound to.
-                var loader = Part<ExportToolCharacterLoader>(view.transform, "Character Loader");
+                var loader = Child<ExportToolCharacterLoader>(view.transform, "Character Loader");
                 Host.Set(loader, "assetSpawner", spawner);
                 Host.Set(loader, "spriteSelector", FigureSelector(view.transform));
                 Host.Set(loader, "characterIconButton", new AddCharacterPopUpSlot[4]);
@@ -180,8 +142,8 @@ namespace PrivaNia.Example
 
                 // The photo: a camera that renders the characters into a texture, and the buttons that
                 // take it, and save or discard it from its preview.
-                var photo = Part<TakePhoto>(view.transform, "Photo");
-                var camera = Part<Camera>(photo.transform, "Photo Camera");
+                var photo = Child<TakePhoto>(view.transform, "Photo");
+                var camera = Child<Camera>(photo.transform, "Photo Camera");
                 camera.targetTexture = new RenderTexture(320, 480, 24);
                 Host.Set(photo, "captureCamera", camera);
                 Host.Set(photo, "characterLoader", loader);
@@ -193,54 +155,12 @@ namespace PrivaNia.Example
                 NewButton(preview.transform, "Descartar", photo.DiscardButtonClick);
             }
 
-            /// <summary>
-            /// What the stage spawns a figure from, inactive until set up: a character gets its body's
-            /// rig as its child, an element shows its sprite in place of the placeholder.
-            /// </summary>
-            private static GameObject StageFigure(string name, StageObjectType type) => Host.Prefab(name, prefab =>
-            {
-                prefab.SetActive(false);
-                prefab.AddComponent<BoxCollider2D>();
-                Host.Set(prefab.AddComponent<SpriteTransformer>(), "objectType", type);
-                if (type == StageObjectType.Element)
-                    Part<SpriteRenderer>(prefab.transform, "Sprite").sprite = Content.Sprite("silueta");
-            });
-
             /// <summary>The figure selector with its handles and the four limb knobs.</summary>
             private static SpriteSelector FigureSelector(Transform parent)
             {
-                var selector = Part<SpriteSelector>(parent, "Sprite Selector");
-                var controls = Part<SpriteUIControls>(parent, "Sprite Controls");
-                var limbs = Part<LimbsControlToggle>(parent, "Limb Controls");
-                Host.Set(selector, "uiControls", controls);
-                Host.Set(selector, "limbsControls", limbs);
-                Host.Set(controls, "spriteSelector", selector);
-                // The handles are UI elements, placed by their RectTransforms.
-                var handles = new[]
-                {
-                    ("topRightControl", typeof(SpriteResizeControl)), ("topLeftControl", typeof(SpriteResizeControl)),
-                    ("bottomRightControl", typeof(SpriteResizeControl)), ("bottomLeftControl", typeof(SpriteResizeControl)),
-                    ("flipControl", typeof(SpriteFlipControl)), ("rotationControl", typeof(SpriteRotationControl)), ("moveControl", typeof(SpriteMoveControl)),
-                };
-                foreach (var (field, type) in handles)
-                    Host.Set(controls, field, Part<RectTransform>(controls.transform, field).gameObject.AddComponent(type));
-                Host.Wire(controls);
-                foreach (var name in new[] { "rightHandKnob", "leftHandKnob", "rightFootKnob", "leftFootKnob" })
-                {
-                    var knob = Part<IkKnob>(limbs.transform, name);
-                    knob.gameObject.AddComponent<Image>();
-                    var rotation = Part<LimbRotationControl>(knob.transform, "Rotation");
-                    Host.Wire(Host.Set(knob.gameObject.AddComponent<LimbControl>(), "rotatorControl", rotation.gameObject));
-                    knob.spriteSelector = selector;
-                    knob.limbsControlToggle = limbs;
-                    knob.limbRotationControl = rotation;
-                    knob.limbUIControl = Host.Set(Host.Set(Part<LimbUIControl>(knob.transform, "Limb"), "spriteSelector", selector), "rotationControl", rotation);
-                    Host.Wire(knob);
-                    Host.Wire(knob.limbUIControl);
-                    Host.Wire(rotation);
-                    Host.Set(limbs, name, knob);
-                }
-                return selector;
+                var selector = Child<SpriteSelector>(parent, "Sprite Selector");
+                Host.Set(selector, "uiControls", StageParts.SelectionHandles(parent, selector));
+                return Host.Set(selector, "limbsControls", StageParts.LimbKnobs(parent, selector));
             }
         }
     }

@@ -60,27 +60,27 @@ namespace PrivaNia.Example
             Host.Set(movement, "cameraMovementSpeed", 10f);
             Host.Set(view, "cameraAnchoring", anchoring);
             Host.Set(view, "cameraFocusing", camera.gameObject.AddComponent<CameraFocusing>());
-            var capture = StageParts.Child<Camera>(camera, "Stage Capture");
+            var capture = Child<Camera>(camera, "Stage Capture");
             capture.targetTexture = new RenderTexture(192, 108, 24);
             Host.Set(view, "stageCapturer", capture.gameObject.AddComponent<StageScreenCapture>());
 
             // The minimap: a slider over a background, both of which hand the camera to the slider while pressed.
-            var minimap = StageParts.Child<Slider>(view, "Minimap");
+            var minimap = Child<Slider>(view, "Minimap");
             var minimapControls = minimap.gameObject.AddComponent<MinimapControls>();
-            var minimapBackground = Host.Set(StageParts.Child<MiniMapBackground>(minimap, "Background"), "minimapControls", minimapControls);
+            var minimapBackground = Host.Set(Child<MiniMapBackground>(minimap, "Background"), "minimapControls", minimapControls);
             Host.Set(minimapControls, "miniMapBackground", minimapBackground);
             Host.Set(anchoring, "miniMap", minimap);
             Host.Set(view, "miniMap", minimap.gameObject);
             Host.Set(view, "minimapControls", minimapControls);
 
             // Figures: characters stand at four spawn points, elements where they were placed.
-            var spawner = StageParts.Child<AssetSpawner>(view, "Asset Spawner");
-            var characters = StageParts.Child<Transform>(spawner, "Characters");
+            var spawner = Child<AssetSpawner>(view, "Asset Spawner");
+            var characters = Child<Transform>(spawner, "Characters");
             Host.Set(spawner, "charactersContainer", characters);
-            Host.Set(spawner, "objectsContainer", StageParts.Child<Transform>(spawner, "Objects"));
+            Host.Set(spawner, "objectsContainer", Child<Transform>(spawner, "Objects"));
             Host.Set(spawner, "characterSpawnPoints", Enumerable.Range(0, 4).Select(slot =>
             {
-                var point = StageParts.Child<Transform>(characters, "Slot " + slot);
+                var point = Child<Transform>(characters, "Slot " + slot);
                 point.localPosition = new Vector3(6f + 4f * slot, -2f, 0f);
                 return point;
             }).ToArray());
@@ -90,7 +90,7 @@ namespace PrivaNia.Example
 
             // Clicking a figure (on the default layer) selects it and shows the handles of the
             // selection and of its limbs; a click on the interface's layer clears the selection.
-            var selector = StageParts.Child<SpriteSelector>(view, "Sprite Selector");
+            var selector = Child<SpriteSelector>(view, "Sprite Selector");
             Host.Set(selector, "hitLayers", (LayerMask)(1 << 0 | 1 << LayerMask.NameToLayer("UI")));
             Host.Set(selector, "UILayer", (LayerMask)(1 << LayerMask.NameToLayer("UI")));
             Host.Set(selector, "maxClickHoldTime", 0.3f);
@@ -100,17 +100,17 @@ namespace PrivaNia.Example
             Host.Set(view, "spriteSelector", selector);
 
             // The pop-ups: the characters' slots, the story's texts with their words, and the words found on the scenario.
-            var charactersPopUp = Host.Set(StageParts.Child<AddCharacterPopUp>(view, "Characters Pop-up"), "characterSlots", new AddCharacterPopUpSlot[4]);
+            var charactersPopUp = Host.Set(Child<AddCharacterPopUp>(view, "Characters Pop-up"), "characterSlots", new AddCharacterPopUpSlot[4]);
             Host.Set(view, "addCharacterPopUp", Host.Wire(Host.Set(charactersPopUp, "expressionPanelArrows", new GameObject[4])));
-            var word = Host.Prefab("Word", prefab => StageParts.Child<TMP_Text>(prefab.AddComponent<RectTransform>(), "Text"));
-            var story = StageParts.StageTabs(Host.Set(StageParts.Child<MyStoryPopupView>(view, "My Story"), "wordChipPrefab", word));
+            var word = Host.Prefab("Word", prefab => Child<TMP_Text>(prefab.AddComponent<RectTransform>(), "Text"));
+            var story = StageParts.StageTabs(Host.Set(Child<MyStoryPopupView>(view, "My Story"), "wordChipPrefab", word));
             Host.Set(view, "myStoryPopupView", Host.Wire(story, Shared));
             var placeholders = ScriptableObject.CreateInstance<MyStoryPopUpData>();
             placeholders.stagePlaceholderTexts = new[] { "Había una vez...", "Pero un día...", "Y al final..." }.Select(text => new TextAsset(text)).ToArray();
             Host.Set(view, "myStoryPopUpData", placeholders);
-            var wordPopups = StageParts.Child<WordPopupController>(view, "Word Pop-ups");
-            var wordPopup = StageParts.Child<WordPopup>(wordPopups, "Word Pop-up");
-            Host.Set(wordPopup, "textMesh", StageParts.Child<TMP_Text>(wordPopup, "Text"));
+            var wordPopups = Child<WordPopupController>(view, "Word Pop-ups");
+            var wordPopup = Child<WordPopup>(wordPopups, "Word Pop-up");
+            Host.Set(wordPopup, "textMesh", Child<TMP_Text>(wordPopup, "Text"));
             wordPopup.gameObject.SetActive(false);
             Host.Set(wordPopups, "wordPopup", wordPopup);
             var wordTiming = ScriptableObject.CreateInstance<WordPopupData>();
@@ -120,26 +120,26 @@ namespace PrivaNia.Example
             Host.Set(view, "wordPopupController", wordPopups);
 
             // The finish button is off while a figure is selected.
-            var finish = StageParts.Child<Button>(view, "Finish");
+            var finish = Child<Button>(view, "Finish");
             Host.Set(Host.Set(finish.gameObject.AddComponent<EndButtonDisabler>(), "spriteSelector", selector), "immersiveStageView", view);
             Host.Set(view, "finishButton", finish);
 
             // The tutorials, each with its slides, and the welcome notice that leads into them.
-            var tutorials = StageParts.Child<TutorialControls>(view, "Tutorials");
+            var tutorials = Child<TutorialControls>(view, "Tutorials");
             foreach (var name in StageTutorials)
             {
-                var tutorial = StageParts.Child<Tutorial>(tutorials, name);
+                var tutorial = Child<Tutorial>(tutorials, name);
                 Host.Set(tutorial, "tutorialName", name);
                 Host.Set(tutorial, "stateData", tutorialStates[name]);
-                for (int slide = 0; slide < 2; slide++) StageParts.Child<RectTransform>(tutorial, "Slide " + slide);
+                for (int slide = 0; slide < 2; slide++) Child<RectTransform>(tutorial, "Slide " + slide);
             }
-            Host.Set(tutorials, "nextButton", StageParts.Child<Button>(tutorials, "Next"));
+            Host.Set(tutorials, "nextButton", Child<Button>(tutorials, "Next"));
             // The general tutorial's first balloon points at the finish button.
-            var balloon = StageParts.Child<TutorialBalloonPositioner>(tutorials.transform.Find("Tutorial General/Slide 0"), "Balloon");
-            StageParts.Child<RectTransform>(balloon, "Tail").localPosition = new Vector3(-50f, 0f, 0f);
+            var balloon = Child<TutorialBalloonPositioner>(tutorials.transform.Find("Tutorial General/Slide 0"), "Balloon");
+            Child<RectTransform>(balloon, "Tail").localPosition = new Vector3(-50f, 0f, 0f);
             Host.Set(balloon, "target", finish.transform);
 
-            var trigger = StageParts.Child<ImmersiveStageTutorialTrigger>(view, "Tutorial Trigger");
+            var trigger = Child<ImmersiveStageTutorialTrigger>(view, "Tutorial Trigger");
             Host.Set(trigger, "tutorialControls", tutorials);
             Host.Set(trigger, "bigNotificationState", welcomeState);
             Host.Set(trigger, "view", view);
@@ -153,26 +153,26 @@ namespace PrivaNia.Example
 
             // What joins the stage's parts: a selection stops the camera and blurs the rest, and
             // words pop up only while nothing is selected and no tutorial runs.
-            var leftMenuButton = StageParts.Child<Toggle>(view, "Left Menu Button");
-            var cleanButton = StageParts.Child<Button>(view, "Clean Stage");
+            var leftMenuButton = Child<Toggle>(view, "Left Menu Button");
+            var cleanButton = Child<Button>(view, "Clean Stage");
             Host.Set(view, "leftButton", leftMenuButton);
             Host.Set(view, "cleanStageButton", cleanButton);
             // The menus' toggles open and close them, the right one with the story's pop-up and its close button.
-            var leftMenu = StageParts.Child<RectTransform>(view, "Left Menu").gameObject;
+            var leftMenu = Child<RectTransform>(view, "Left Menu").gameObject;
             leftMenuButton.onValueChanged.AddListener(leftMenu.SetActive);
             Host.Set(view, "leftMenu", leftMenu);
-            var rightMenuButton = StageParts.Child<Toggle>(view, "Right Menu Button");
-            var rightMenu = StageParts.Child<RectTransform>(view, "Right Menu").gameObject;
-            var closeRightMenu = StageParts.Child<Button>(view, "Close Right Menu");
+            var rightMenuButton = Child<Toggle>(view, "Right Menu Button");
+            var rightMenu = Child<RectTransform>(view, "Right Menu").gameObject;
+            var closeRightMenu = Child<Button>(view, "Close Right Menu");
             foreach (var shown in new[] { rightMenu, story.gameObject, closeRightMenu.gameObject })
                 rightMenuButton.onValueChanged.AddListener(shown.SetActive);
             Host.Set(view, "rightButton", rightMenuButton);
             Host.Set(view, "rightMenu", rightMenu);
             Host.Set(view, "closeRightMenuAndStoryPopup", closeRightMenu);
-            var blur = StageParts.Child<Blur>(view, "Blur");
+            var blur = Child<Blur>(view, "Blur");
             blur.gameObject.AddComponent<SpriteRenderer>();
             blur.gameObject.SetActive(false);
-            var mediator = StageParts.Child<ImmersiveStageMediator>(view, "Mediator");
+            var mediator = Child<ImmersiveStageMediator>(view, "Mediator");
             foreach (var (field, value) in new (string, object)[] { ("wordPopupController", wordPopups), ("spriteSelector", selector), ("blurEffect", blur),
                          ("tutorialControls", tutorials), ("workAreaButton", leftMenuButton), ("cameraMovement", movement), ("cleanButton", cleanButton) })
                 Host.Set(mediator, field, value);
@@ -181,13 +181,6 @@ namespace PrivaNia.Example
         /// <summary>The parts the catalogs and the stage are made of.</summary>
         private static class StageParts
         {
-            public static T Child<T>(Component parent, string name) where T : Component
-            {
-                var child = typeof(T) == typeof(Transform) ? (T)(Component)new GameObject(name).transform : new GameObject(name).AddComponent<T>();
-                child.transform.SetParent(parent.transform, false);
-                return child;
-            }
-
             /// <summary>
             /// The story pop-up's stage tabs, one on at a time, each showing its panel with the
             /// stage's text; the fourth panel is left hidden.
@@ -213,21 +206,30 @@ namespace PrivaNia.Example
                 return Host.Set(story, "storyPlaceholderTexts", placeholders);
             }
 
-            /// <summary>A menu that pages through its items, CatalogPageSize at a time, and marks the one selected.</summary>
-            public static ItemSelectorMenu Selector(Component view, string name)
+            /// <summary>
+            /// A menu that pages through its items, that many at a time, and marks the one selected;
+            /// with a tint, the items' icons can be tinted.
+            /// </summary>
+            public static ItemSelectorMenu Selector(Component parent, string name, int itemsPerPage = CatalogPageSize, Material tint = null)
             {
-                var menu = Child<ItemSelectorMenu>(view, name);
+                var menu = Child<ItemSelectorMenu>(parent, name);
                 var page = Child<RectTransform>(menu, "Page");
-                for (int i = 0; i < CatalogPageSize; i++)
-                    Host.Wire(Child<SelectorItemButton>(Child<RectTransform>(page, "Slot " + i), "Item"));
+                for (int i = 0; i < itemsPerPage; i++)
+                {
+                    var item = Host.Wire(Child<SelectorItemButton>(Child<RectTransform>(page, "Slot " + i), "Item"));
+                    if (tint == null) continue;
+                    var icon = (Image)Host.Get(item, "itemIcon");
+                    icon.material = tint;
+                    icon.gameObject.AddComponent<ReplaceSpriteColors>();
+                }
                 Host.Set(menu, "currentPageContainer", page);
                 return Host.Wire(menu);
             }
 
             /// <summary>A group of category buttons, one selected at a time.</summary>
-            public static CategoryButtonGroup Categories(Component view, string name, int count)
+            public static CategoryButtonGroup Categories(Component parent, string name, int count)
             {
-                var group = Child<CategoryButtonGroup>(view, name);
+                var group = Child<CategoryButtonGroup>(parent, name);
                 for (int i = 0; i < count; i++)
                 {
                     var button = Child<Image>(group, "Category " + i).gameObject;

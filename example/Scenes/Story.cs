@@ -141,13 +141,6 @@ namespace PrivaNia.Example
         /// <summary>The hand cursor's changer on the element's own object.</summary>
         private MouseCursorChanger HandOver(Component element) => Host.Set(element.gameObject.AddComponent<MouseCursorChanger>(), "cursor", handCursor);
 
-        private static T Child<T>(Component parent, string name) where T : Component
-        {
-            var child = new GameObject(name).AddComponent<T>();
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
         private static GameObject Hidden(Component parent, string name)
         {
             var child = new GameObject(name);
