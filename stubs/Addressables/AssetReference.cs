@@ -22,9 +22,6 @@ namespace UnityEngine.AddressableAssets
 
         public AsyncOperationHandle OperationHandle => m_Operation;
 
-        /// <summary>The loaded asset; null before the load has finished or after release.</summary>
-        public virtual Object Asset => m_Operation.IsValid() ? m_Operation.Result as Object : null;
-
         public virtual bool IsValid() => m_Operation.IsValid();
 
         public virtual AsyncOperationHandle<TObject> LoadAssetAsync<TObject>()

@@ -4,7 +4,6 @@
 // the load finishes on a later frame, or, when it had already finished, at the start of the next.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 using UnityEngine.AddressableAssets;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
@@ -21,7 +20,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool Released;
         public AsyncOperationStatus Status;
         public object Result;
-        public Exception Exception;
         private readonly List<(Delegate key, Action call)> completed = new List<(Delegate, Action)>();
 
         public AssetLoad(string key, Type type)
@@ -47,7 +45,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             IsDone = true;
             Result = asset;
-            Exception = exception;
             Status = exception == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             if (exception != null) Debug.LogException(exception);
             var calls = completed.ToArray();
@@ -68,7 +65,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         internal AsyncOperationHandle(AssetLoad load) => Load = load;
 
-        private AssetLoad Valid => IsValid() ? Load : throw new Exception("The operation handle is not valid: it was never started or it was released.");
+        internal AssetLoad Valid => IsValid() ? Load : throw new Exception("The operation handle is not valid: it was never started or it was released.");
 
         public bool IsValid() => Load != null && !Load.Released;
 
@@ -77,8 +74,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public AsyncOperationStatus Status => Valid.Status;
 
         public object Result => Valid.Result;
-
-        public Exception OperationException => Valid.Exception;
 
         public event Action<AsyncOperationHandle> Completed
         {
@@ -91,32 +86,25 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
     }
 
+    /// <summary>The plain handle of the same load, with its result typed.</summary>
     public struct AsyncOperationHandle<TObject>
     {
-        internal readonly AssetLoad Load;
+        private readonly AsyncOperationHandle handle;
 
-        internal AsyncOperationHandle(AssetLoad load) => Load = load;
+        internal AsyncOperationHandle(AssetLoad load) => handle = new AsyncOperationHandle(load);
 
-        private AssetLoad Valid => IsValid() ? Load : throw new Exception("The operation handle is not valid: it was never started or it was released.");
+        public AsyncOperationStatus Status => handle.Status;
 
-        public bool IsValid() => Load != null && !Load.Released;
-
-        public bool IsDone => Valid.IsDone;
-
-        public AsyncOperationStatus Status => Valid.Status;
-
-        public TObject Result => Valid.Result is TObject result ? result : default;
-
-        public Exception OperationException => Valid.Exception;
+        public TObject Result => handle.Result is TObject result ? result : default;
 
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
             add
             {
                 var self = this;
-                Valid.AddCompleted(value, () => value(self));
+                handle.Valid.AddCompleted(value, () => value(self));
             }
-            remove => Valid.RemoveCompleted(value);
+            remove => handle.Valid.RemoveCompleted(value);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace PrivaNia.Stubs
     public sealed class AppServer : IDisposable
     {
         /// <summary>The fixed lists a data file may hold, under these keys.</summary>
-        public static readonly string[] Catalogs =
+        private static readonly string[] Catalogs =
             { "activities", "stages", "assets", "character_bodies", "character_faces", "character_heads", "character_expressions", "achievements" };
 
         // The fields of the request and model classes, in their order.
@@ -83,7 +83,7 @@ namespace PrivaNia.Stubs
         /// <summary>"http://127.0.0.1:PORT", with no slash at the end: the base path the game's client is given.</summary>
         public string Url { get; }
 
-        public int Port { get; }
+        private int Port { get; }
 
         /// <summary>
         /// Starts serving on 127.0.0.1 at port (0 picks a free one), with the lists of dataFile (null:

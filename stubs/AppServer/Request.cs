@@ -14,7 +14,7 @@ using System.Text.RegularExpressions;
 namespace PrivaNia.Stubs
 {
     /// <summary>A file sent in a multipart form.</summary>
-    public sealed class Upload
+    internal sealed class Upload
     {
         public string FileName;
         public string ContentType;

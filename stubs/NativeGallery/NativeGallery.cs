@@ -10,7 +10,7 @@ namespace NativeGalleryNamespace
 {
     public static class NativeGallery
     {
-        public const string GalleryPathVariable = "PRIVANIA_GALLERY_PATH";
+        private const string GalleryPathVariable = "PRIVANIA_GALLERY_PATH";
 
         public delegate void MediaSaveCallback(bool success, string path);
 

@@ -36,17 +36,8 @@ namespace Proyecto26
 
     public class RequestException : Exception
     {
-        internal RequestException(string message, bool isHttpError, bool isNetworkError, long statusCode, string response) : base(message)
-        {
-            IsHttpError = isHttpError;
-            IsNetworkError = isNetworkError;
-            StatusCode = statusCode;
-            Response = response;
-        }
+        internal RequestException(string message, string response) : base(message) => Response = response;
 
-        public bool IsHttpError { get; }
-        public bool IsNetworkError { get; }
-        public long StatusCode { get; }
         /// <summary>The body of the answer, "" when none came.</summary>
         public string Response { get; }
     }

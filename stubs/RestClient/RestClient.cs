@@ -213,13 +213,13 @@ namespace Proyecto26
                 if (outcome.Failure != null)
                 {
                     response = new ResponseHelper(0, text, outcome.Failure);
-                    error = new RequestException(outcome.Failure, false, true, 0, text);
+                    error = new RequestException(outcome.Failure, text);
                 }
                 else if (outcome.Status >= 400)
                 {
                     string status = $"HTTP/1.1 {outcome.Status} {outcome.Reason}".TrimEnd();
                     response = new ResponseHelper(outcome.Status, text, status);
-                    if (!request.IgnoreHttpException) error = new RequestException(status, true, false, outcome.Status, text);
+                    if (!request.IgnoreHttpException) error = new RequestException(status, text);
                 }
                 else response = new ResponseHelper(outcome.Status, text, null);
                 try { request.Callback(error, response); }

@@ -13,7 +13,7 @@ namespace SFB
 {
     public static class StandaloneFileBrowser
     {
-        public const string SavePathVariable = "PRIVANIA_SAVE_PATH";
+        private const string SavePathVariable = "PRIVANIA_SAVE_PATH";
 
         static StandaloneFileBrowser()
         {

@@ -1,7 +1,7 @@
 // Stand-in for TextMesh Pro's input field (TMPro.TMP_InputField). There is no keyboard: a host types
-// by setting text, which, as in TMP, is cut to characterLimit and raises onValueChanged when it
-// changes (readOnly only stops a person's typing, so it does not stop this), and a host ends the
-// edit by invoking onEndEdit with the text, as the field does when it loses focus.
+// by setting text, which, as in TMP, raises onValueChanged when it changes (readOnly only stops a
+// person's typing, so it does not stop this), and a host ends the edit by invoking onEndEdit with
+// the text, as the field does when it loses focus.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -15,7 +15,6 @@ namespace TMPro
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = "";
-        [SerializeField] protected int m_CharacterLimit;
         [SerializeField] protected bool m_ReadOnly;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
@@ -26,14 +25,11 @@ namespace TMPro
             set
             {
                 value ??= "";
-                if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
                 if (m_Text == value) return;
                 m_Text = value;
                 m_OnValueChanged.Invoke(value);
             }
         }
-
-        public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = Math.Max(0, value); }
 
         public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
 

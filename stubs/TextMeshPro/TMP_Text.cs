@@ -113,5 +113,5 @@ namespace TMPro
     }
 
     [Flags]
-    public enum TMP_VertexDataUpdateFlags { None = 0, Colors32 = 16 }
+    public enum TMP_VertexDataUpdateFlags { Colors32 = 16 }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
     {
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        IPhonePlayer = 8,
-        Android = 11,
         LinuxPlayer = 13,
     }
 
@@ -25,7 +23,7 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
 
         /// <summary>True once a quit has been accepted, while OnApplicationQuit goes out and after.</summary>
-        public static bool IsQuitting { get; private set; }
+        private static bool IsQuitting { get; set; }
 
         /// <summary>True once the player has quit.</summary>
         public static bool HasQuit { get; private set; }

@@ -10,7 +10,7 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, WAV = 20 }
+    public enum AudioType { WAV = 20 }
 
     public sealed class AudioClip : Object
     {
@@ -53,20 +53,18 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        /// <summary>One start of a clip: by Play, or by PlayOneShot at the source's volume times its scale.</summary>
+        /// <summary>One start of a clip: by Play, or by PlayOneShot.</summary>
         public readonly struct Played
         {
             public readonly AudioSource Source;
             public readonly AudioClip Clip;
-            public readonly float Volume;
             public readonly bool OneShot;
             public readonly float Time;
 
-            internal Played(AudioSource source, AudioClip clip, float volume, bool oneShot)
+            internal Played(AudioSource source, AudioClip clip, bool oneShot)
             {
                 Source = source;
                 Clip = clip;
-                Volume = volume;
                 OneShot = oneShot;
                 Time = UnityEngine.Time.time;
             }
@@ -118,7 +116,7 @@ namespace UnityEngine
             if (isPlaying) position = 0f;
             isPlaying = true;
             if (!playing.Contains(this)) playing.Add(this);
-            History.Add(new Played(this, clip, m_Volume, false));
+            History.Add(new Played(this, clip, false));
         }
 
         public void Stop()
@@ -137,7 +135,7 @@ namespace UnityEngine
                 return;
             }
             if (!CanPlay()) return;
-            History.Add(new Played(this, clip, m_Volume * volumeScale, true));
+            History.Add(new Played(this, clip, true));
         }
 
         private bool CanPlay()

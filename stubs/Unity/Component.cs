@@ -29,10 +29,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => owner.GetComponent<T>();
 
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
-
         public T[] GetComponents<T>() => owner.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
@@ -43,7 +39,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
 
-        public bool CompareTag(string value) => owner.CompareTag(value);
+        public bool CompareTag(string value) => tag == value;
     }
 
     public class Behaviour : Component
@@ -164,8 +160,6 @@ namespace UnityEngine
         {
             if (routine != null) Coroutines.Stop(routine);
         }
-
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
 
         public void StopAllCoroutines() => Coroutines.StopAll(this);
     }

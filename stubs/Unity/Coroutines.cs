@@ -1,6 +1,6 @@
 // Stand-in for the engine's coroutine scheduler and its yield instructions: a coroutine runs at
-// once up to its first yield, then resumes after Update (null, WaitForSeconds, WaitUntil,
-// WaitWhile, an AsyncOperation, another Coroutine) or at the end of the frame (WaitForEndOfFrame).
+// once up to its first yield, then resumes after Update (null, WaitForSeconds, WaitUntil, an
+// AsyncOperation, another Coroutine) or at the end of the frame (WaitForEndOfFrame).
 // A yielded IEnumerator runs nested, at once.
 using System;
 using System.Collections;
@@ -14,7 +14,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour Owner;
-        internal IEnumerator Root;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Waiting;
         internal int YieldFrame;
@@ -47,13 +46,6 @@ namespace UnityEngine
         public override bool keepWaiting => !predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => predicate();
-    }
-
     internal static class Coroutines
     {
         private static readonly List<Coroutine> running = new List<Coroutine>();
@@ -61,7 +53,7 @@ namespace UnityEngine
 
         public static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { Owner = owner, Root = routine };
+            var co = new Coroutine { Owner = owner };
             co.Stack.Push(routine);
             running.Add(co);
             Step(co);
@@ -69,11 +61,6 @@ namespace UnityEngine
         }
 
         public static void Stop(Coroutine co) => Finish(co, resumeWaiters: false);
-
-        public static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in running.Where(c => c.Owner == (object)owner && c.Root == routine).ToArray()) Stop(co);
-        }
 
         public static void StopAll(MonoBehaviour owner)
         {

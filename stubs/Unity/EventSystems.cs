@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.EventSystems: the pointer handler interfaces and their event data. There
 // is no input module; a host raises pointer events by calling the handlers, and EventSystem.current
 // answers whether the pointer is over a UI object from what the host says.
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -12,20 +11,11 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
     }
 
     public class UIBehaviour : MonoBehaviour
@@ -47,7 +37,5 @@ namespace UnityEngine.EventSystems
         }
 
         public bool IsPointerOverGameObject() => PointerOverObject != null && PointerOverObject.activeInHierarchy;
-
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
     }
 }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -19,8 +18,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
 
@@ -45,8 +42,6 @@ namespace UnityEngine
         }
 
         public GameObject gameObject => this;
-
-        public Scene scene => new Scene(SceneRecord);
 
         public bool activeSelf => active;
 
@@ -93,7 +88,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                foreach (var needed in new[] { require.m_Type0, require.m_Type1 })
                     if (needed != null && GetComponent(needed) == null && !needed.IsAbstract) AddComponent(needed);
             if (typeof(RectTransform).IsAssignableFrom(type))
             {
@@ -141,20 +136,9 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => ComponentList.Where(c => !c.IsDestroyed).OfType<T>().ToArray();
 
-        public Component[] GetComponents(Type type) => ComponentList.Where(c => type.IsInstanceOfType(c) && !c.IsDestroyed).ToArray();
-
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-            => InChildren(includeInactive).SelectMany(g => g.ComponentList).FirstOrDefault(c => type.IsInstanceOfType(c) && !c.IsDestroyed);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
             => InChildren(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
@@ -180,8 +164,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
             => Host.gameObjects.FirstOrDefault(g => !g.IsDestroyed && g.activeInHierarchy && g.name == name);
-
-        public bool CompareTag(string value) => tag == value;
 
         /// <summary>An object put under a prefab becomes part of that asset: it is no longer live.</summary>
         internal void MakeAsset()

@@ -3,7 +3,7 @@
 // (scene loads, Start, Update, coroutines, LateUpdate, destruction, end of frame), with the
 // scripts' Start, Update and LateUpdate in the project's script execution order, and plays the
 // inspector's part: building objects whose serialized fields are set before they wake, and
-// registering the scenes, resources and assets that the engine would load.
+// registering the scenes and assets that the engine would load.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +14,7 @@ namespace UnityEngine
     public static partial class Host
     {
         /// <summary>Seconds that one frame lasts when a frame is run without its own length.</summary>
-        public static float FrameSeconds = 1f / 30f;
+        private const float FrameSeconds = 1f / 30f;
 
         /// <summary>Everything that Debug.LogError and Debug.LogException wrote since the last reset.</summary>
         public static readonly List<string> Errors = new List<string>();
@@ -33,7 +33,6 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<ScriptableObject> scriptableObjects = new List<ScriptableObject>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
-        internal static readonly Dictionary<string, List<Object>> resources = new Dictionary<string, List<Object>>();
 
         /// <summary>
         /// The project's Script Execution Order settings, which the host sets: scripts of a type with
@@ -111,13 +110,6 @@ namespace UnityEngine
             return prefab;
         }
 
-        /// <summary>Makes an object of the resources folder loadable with Resources.Load and LoadAll.</summary>
-        public static void AddResource(string path, Object asset)
-        {
-            if (!resources.TryGetValue(path, out var list)) resources[path] = list = new List<Object>();
-            list.Add(asset);
-        }
-
         /// <summary>Sets a field as the inspector does, whether public, protected or private.</summary>
         public static T Set<T>(T target, string field, object value)
         {
@@ -148,7 +140,6 @@ namespace UnityEngine
             behaviours.Clear();
             scriptableObjects.Clear();
             pendingDestroy.Clear();
-            resources.Clear();
             builtObjects.Clear();
             buildDepth = 0;
             Coroutines.Clear();

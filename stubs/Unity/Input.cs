@@ -11,16 +11,12 @@ namespace UnityEngine
         Space = 32,
         A = 97,
         D = 100,
-        S = 115,
-        W = 119,
         Escape = 27,
         Keypad1 = 257,
         Keypad2 = 258,
         Keypad3 = 259,
         Keypad4 = 260,
         Keypad5 = 261,
-        UpArrow = 273,
-        DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
         Mouse0 = 323,
@@ -96,13 +92,12 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key) => upThisFrame.Contains(key);
 
-        /// <summary>Horizontal and Vertical follow the arrow keys (and A/D, W/S) at once, without smoothing.</summary>
+        /// <summary>Horizontal follows the arrow keys (and A/D) at once, without smoothing.</summary>
         public static float GetAxis(string axisName)
         {
             switch (axisName)
             {
                 case "Horizontal": return Direction(KeyCode.RightArrow, KeyCode.D) - Direction(KeyCode.LeftArrow, KeyCode.A);
-                case "Vertical": return Direction(KeyCode.UpArrow, KeyCode.W) - Direction(KeyCode.DownArrow, KeyCode.S);
                 default: throw new System.ArgumentException($"Input Axis {axisName} is not setup.");
             }
         }

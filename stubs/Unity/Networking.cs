@@ -22,8 +22,6 @@ namespace UnityEngine.Networking
     {
         public byte[] data { get; internal set; }
 
-        public string text => data == null ? "" : Encoding.UTF8.GetString(data);
-
         /// <summary>Turns what was fetched into what this handler gives; an error message if it cannot.</summary>
         internal virtual string Process(UnityWebRequest request) => null;
 
@@ -89,7 +87,6 @@ namespace UnityEngine.Networking
         }
 
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
 
         /// <summary>The host could not be reached, or the file could not be read.</summary>
@@ -153,7 +150,6 @@ namespace UnityEngine.Networking
 
         private void Finish((long code, byte[] body, string error, bool networkError) result)
         {
-            responseCode = result.code;
             error = result.error;
             isNetworkError = result.networkError;
             isHttpError = !result.networkError && result.code >= 400;

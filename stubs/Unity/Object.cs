@@ -75,30 +75,18 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
 
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-            => (T)Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
+            => (T)Cloner.Instantiate(original, parent, instantiateInWorldSpace);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Cloner.Instantiate(original, null, true, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Instantiate(original, parent, true, position, rotation);
-
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindAll(typeof(T), includeInactive).OfType<T>().FirstOrDefault();
+        public static Object FindObjectOfType(Type type) => FindAll(type).FirstOrDefault();
 
-        public static Object FindObjectOfType(Type type) => FindAll(type, false).FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => FindAll(typeof(T)).OfType<T>().ToArray();
 
-        public static T[] FindObjectsOfType<T>() where T : Object => FindAll(typeof(T), false).OfType<T>().ToArray();
-
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => FindAll(typeof(T), includeInactive).OfType<T>().ToArray();
-
-        public static Object[] FindObjectsOfType(Type type) => FindAll(type, false).ToArray();
-
-        /// <summary>Live objects only, in the order they were made; prefabs and other assets are never found.</summary>
-        private static IEnumerable<Object> FindAll(Type type, bool includeInactive)
+        /// <summary>Live, active objects only, in the order they were made; prefabs and other assets are never found.</summary>
+        private static IEnumerable<Object> FindAll(Type type)
         {
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
@@ -108,7 +96,7 @@ namespace UnityEngine
             }
             foreach (var go in Host.gameObjects.ToArray())
             {
-                if (go.IsDestroyed || (!includeInactive && !go.activeInHierarchy)) continue;
+                if (go.IsDestroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) { yield return go; continue; }
                 foreach (var c in go.ComponentList.ToArray())
                     if (type.IsInstanceOfType(c)) yield return c;

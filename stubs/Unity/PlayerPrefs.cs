@@ -20,7 +20,7 @@ namespace UnityEngine
         }
 
         /// <summary>The file the values are kept in.</summary>
-        public static string FilePath => Path.Combine(Application.persistentDataPath, FileName);
+        private static string FilePath => Path.Combine(Application.persistentDataPath, FileName);
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 

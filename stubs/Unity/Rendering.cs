@@ -1,9 +1,8 @@
 // Stand-in for the engine's rendering objects. There is no renderer: a Camera keeps its settings,
 // maps points between world and screen with an orthographic projection, and, each frame it is
-// enabled, lets its scripts' OnPostRender run (cameras in order of depth); Sprite and Material keep
-// what they were made with and what was set on them; a SpriteRenderer knows its world bounds from
-// its sprite and transform; a SortingGroup keeps its sorting settings.
-using System;
+// enabled, lets its scripts' OnPostRender run (cameras in order of depth); a Sprite keeps what it
+// was made with, a Material its name and the colours set on it; a SpriteRenderer knows its world
+// bounds from its sprite and transform; a SortingGroup keeps its sorting settings.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -11,7 +10,6 @@ namespace UnityEngine
 {
     public class Material : Object
     {
-        private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Material(Shader shader) => name = shader != null ? shader.name : "";
@@ -21,13 +19,11 @@ namespace UnityEngine
         {
             if (source == null) return;
             name = source.name;
-            foreach (var pair in source.textures) textures[pair.Key] = pair.Value;
             foreach (var pair in source.colors) colors[pair.Key] = pair.Value;
         }
 
-        public void SetTexture(string name, Texture value) => textures[name] = value;
-
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var value) ? value : null;
+        /// <summary>Nothing is drawn, so the texture is not kept.</summary>
+        public void SetTexture(string name, Texture value) { }
 
         public void SetColor(string name, Color value) => colors[name] = value;
 
@@ -125,7 +121,7 @@ namespace UnityEngine
         }
     }
 
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+    public enum SpriteDrawMode { Simple = 0, Sliced = 1 }
 
     public class Renderer : Component
     {
@@ -181,7 +177,7 @@ namespace UnityEngine
         public Color color { get => m_Color; set => m_Color = value; }
         public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
 
-        /// <summary>The drawn size in local units: the sprite's own in Simple mode, the set size in Sliced and Tiled.</summary>
+        /// <summary>The drawn size in local units: the sprite's own in Simple mode, the set size in Sliced.</summary>
         public Vector2 size
         {
             get => m_DrawMode == SpriteDrawMode.Simple && m_Sprite != null ? m_Sprite.rect.size / m_Sprite.pixelsPerUnit : m_Size;

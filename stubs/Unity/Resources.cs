@@ -1,22 +1,13 @@
-// Stand-in for UnityEngine.Resources and TextAsset. The resources folder is what the host
-// registered with Host.AddResource; a text asset is made from its text.
-using System.Linq;
+// Stand-in for UnityEngine.Resources and TextAsset. The resources folder is empty: nothing here is
+// loaded from it; a text asset is made from its text.
+using System;
 
 namespace UnityEngine
 {
     public static class Resources
     {
-        /// <summary>Every asset of type T at the path, or in the folder of that path and below, in the order registered.</summary>
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            path = (path ?? "").Trim('/');
-            return Host.resources
-                .Where(pair => path.Length == 0 || pair.Key == path || pair.Key.StartsWith(path + "/"))
-                .SelectMany(pair => pair.Value)
-                .OfType<T>()
-                .Where(asset => asset)
-                .ToArray();
-        }
+        /// <summary>Every asset of type T at the path: none, as the folder is empty.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object => Array.Empty<T>();
     }
 
     public class TextAsset : Object

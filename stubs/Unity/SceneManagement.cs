@@ -15,13 +15,10 @@ namespace UnityEngine
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
 
-        public event Action<AsyncOperation> completed;
-
         internal void Complete()
         {
             progress = 1f;
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 }
@@ -33,7 +30,6 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneRecord
     {
         public string Name;
-        public bool Loaded;
     }
 
     public struct Scene
@@ -50,11 +46,6 @@ namespace UnityEngine.SceneManagement
             var record = Record;
             return Host.gameObjects.Where(g => !g.IsDestroyed && g.SceneRecord == record && g.transform.parent == null).ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) => a.Record == b.Record;
-        public static bool operator !=(Scene a, Scene b) => a.Record != b.Record;
-        public override bool Equals(object other) => other is Scene s && s.Record == Record;
-        public override int GetHashCode() => Record?.GetHashCode() ?? 0;
     }
 
     public static class SceneManager
@@ -64,10 +55,9 @@ namespace UnityEngine.SceneManagement
         private static readonly List<(AsyncOperation op, Action step)> operations = new List<(AsyncOperation, Action)>();
         private static SceneRecord building;
         private static SceneRecord first;
-        internal static readonly SceneRecord DontDestroyOnLoadScene = new SceneRecord { Name = "DontDestroyOnLoad", Loaded = true };
+        internal static readonly SceneRecord DontDestroyOnLoadScene = new SceneRecord { Name = "DontDestroyOnLoad" };
 
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
 
         static SceneManager()
         {
@@ -80,7 +70,6 @@ namespace UnityEngine.SceneManagement
                 building = null;
                 first = null;
                 sceneLoaded = null;
-                sceneUnloaded = null;
             };
         }
 
@@ -95,7 +84,7 @@ namespace UnityEngine.SceneManagement
                 if (building != null) return building;
                 if (first == null || !loaded.Contains(first))
                 {
-                    first = new SceneRecord { Name = "Main", Loaded = true };
+                    first = new SceneRecord { Name = "Main" };
                     loaded.Insert(0, first);
                 }
                 return first;
@@ -136,7 +125,6 @@ namespace UnityEngine.SceneManagement
                 building = record;
                 try { Host.Build(build); }
                 finally { building = previous; }
-                record.Loaded = true;
                 Remove(op);
                 sceneLoaded?.Invoke(new Scene(record), mode);
                 op.Complete();
@@ -162,14 +150,10 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
-
         private static void Unload(SceneRecord record)
         {
             foreach (var go in new Scene(record).GetRootGameObjects()) Object.DestroyImmediate(go);
-            record.Loaded = false;
             loaded.Remove(record);
-            sceneUnloaded?.Invoke(new Scene(record));
         }
 
         private static void Remove(AsyncOperation op) => operations.RemoveAll(o => o.op == op);

@@ -6,7 +6,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -113,15 +112,15 @@ namespace UnityEngine
     /// <summary>Instantiate: a copy of an object's serialized state, made live.</summary>
     internal static class Cloner
     {
-        public static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        public static Object Instantiate(Object original, Transform parent, bool worldSpace)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             switch (original)
             {
                 case GameObject go:
-                    return CloneHierarchy(go, parent, worldSpace, position, rotation, out _);
+                    return CloneHierarchy(go, parent, worldSpace, out _);
                 case Component c:
-                    CloneHierarchy(c.gameObject, parent, worldSpace, position, rotation, out var map);
+                    CloneHierarchy(c.gameObject, parent, worldSpace, out var map);
                     return map[c];
                 case ScriptableObject so:
                     var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
@@ -139,7 +138,7 @@ namespace UnityEngine
             }
         }
 
-        private static GameObject CloneHierarchy(GameObject source, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation, out Dictionary<Object, Object> map)
+        private static GameObject CloneHierarchy(GameObject source, Transform parent, bool worldSpace, out Dictionary<Object, Object> map)
         {
             map = new Dictionary<Object, Object>();
             var pairs = new List<(Component from, Component to)>();
@@ -159,8 +158,6 @@ namespace UnityEngine
                 }
                 root.name = source.name + "(Clone)";
                 if (parent != null) root.transform.SetParent(parent, worldSpace);
-                if (position.HasValue) root.transform.position = position.Value;
-                if (rotation.HasValue) root.transform.rotation = rotation.Value;
             }
             finally { Host.buildDepth--; }
             if (Host.buildDepth == 0) Host.WakeBuiltObjects();
@@ -180,8 +177,6 @@ namespace UnityEngine
             {
                 cr.sizeDelta = sr.sizeDelta;
                 cr.pivot = sr.pivot;
-                cr.anchorMin = sr.anchorMin;
-                cr.anchorMax = sr.anchorMax;
             }
             foreach (var c in source.ComponentList)
             {

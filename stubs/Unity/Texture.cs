@@ -9,7 +9,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -21,21 +21,16 @@ namespace UnityEngine
     {
         internal Color32[] Pixels;
 
-        public TextureFormat format { get; }
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
             Pixels = new Color32[width * height];
         }
 
         public void Apply() { }
-
-        public void Apply(bool updateMipmaps) { }
 
         public bool Reinitialize(int newWidth, int newHeight)
         {
@@ -48,24 +43,22 @@ namespace UnityEngine
         /// <summary>Nothing is rendered, so there is nothing to read: the pixels stay as they are.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
 
-        /// <summary>The pixels as a PNG file, top row first: RGB for an RGB24 texture, RGBA otherwise.</summary>
+        /// <summary>The pixels as an RGBA PNG file, top row first.</summary>
         public byte[] EncodeToPNG()
         {
-            int components = format == TextureFormat.RGB24 ? 3 : 4;
-            var data = new byte[width * height * components];
+            var data = new byte[width * height * 4];
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                 {
                     var c = Pixels[(height - 1 - y) * width + x];
-                    int i = (y * width + x) * components;
+                    int i = (y * width + x) * 4;
                     data[i] = c.r;
                     data[i + 1] = c.g;
                     data[i + 2] = c.b;
-                    if (components == 4) data[i + 3] = c.a;
+                    data[i + 3] = c.a;
                 }
             using var stream = new MemoryStream();
-            new StbImageWriteSharp.ImageWriter().WritePng(data, width, height,
-                components == 3 ? StbImageWriteSharp.ColorComponents.RedGreenBlue : StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
+            new StbImageWriteSharp.ImageWriter().WritePng(data, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
             return stream.ToArray();
         }
 

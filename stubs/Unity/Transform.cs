@@ -146,21 +146,6 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) => position += rotation * translation;
 
-        public void Translate(Vector3 translation, Space relativeTo)
-            => position += relativeTo == Space.World ? translation : rotation * translation;
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            if (relativeTo == Space.World) rotation = Quaternion.Euler(eulers) * rotation;
-            else Rotate(eulers);
-        }
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -171,16 +156,12 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
-
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
-        /// <summary>The rectangle in local space around the pivot; anchors are not stretched in the stand-in.</summary>
+        /// <summary>The rectangle in local space around the pivot.</summary>
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
         public void GetWorldCorners(Vector3[] corners)

@@ -59,7 +59,6 @@ namespace UnityEngine.UI
         [SerializeField] private string m_Text = "";
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get; set; } = 14;
     }
 
     public class Selectable : UIBehaviour

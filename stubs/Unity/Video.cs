@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Video: a VideoPlayer that keeps its state and keeps time. Video is a
 // device: nothing is decoded or shown. The url must name an existing file (a path or a file://
-// URL), or Prepare and Play raise errorReceived once preparing is over (VideoPlayer.PrepareSeconds
-// of frame time, as a real player takes a moment to open a file). A prepared video lasts
+// URL), or Prepare and Play raise errorReceived once preparing is over (a tenth of a second of
+// frame time, as a real player takes a moment to open a file). A prepared video lasts
 // VideoPlayer.DefaultLength seconds of frame time; at its end loopPointReached is raised and the
 // player stops.
 using System;
@@ -18,8 +18,8 @@ namespace UnityEngine.Video
         /// <summary>Set by the host: how many seconds every video lasts.</summary>
         public static float DefaultLength = 1f;
 
-        /// <summary>Set by the host: how many seconds preparing a video takes.</summary>
-        public static float PrepareSeconds = 0.1f;
+        /// <summary>How many seconds preparing a video takes.</summary>
+        private const float PrepareSeconds = 0.1f;
 
         private static readonly List<VideoPlayer> players = new List<VideoPlayer>();
 
@@ -41,7 +41,6 @@ namespace UnityEngine.Video
             {
                 players.Clear();
                 DefaultLength = 1f;
-                PrepareSeconds = 0.1f;
             };
         }
 
@@ -55,8 +54,6 @@ namespace UnityEngine.Video
                 Stop();
             }
         }
-
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
 
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
