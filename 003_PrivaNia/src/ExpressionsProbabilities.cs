@@ -121,9 +121,11 @@ namespace PrivaNia
             {
                 percentageAccumulator += probabilities[i].probabilityPercentage;
                 if (probabilities[i].probabilityPercentage > 0f)
+                {
                     characterExpression = probabilities[i].expression;
-                if (randomNum < percentageAccumulator)
-                    break;
+                    if (randomNum < percentageAccumulator)
+                        break;
+                }
             }
 
             return characterExpression;

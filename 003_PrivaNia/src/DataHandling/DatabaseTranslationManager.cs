@@ -746,21 +746,23 @@ namespace PrivaNia.DataHandling
             }, () => {
                 (onError)?.Invoke();
             });
-            if (hasMusic) musicFetcher.FetchContent(phase.music_asset_id, (music) => {
-                stageLoadProgress.musicLoaded = true;
-                storyData.stagesMusic[stageIndex] = new StageMusic {
-                    contentObject = music
-                };
+            if (hasMusic) {
+                musicFetcher.FetchContent(phase.music_asset_id, (music) => {
+                    stageLoadProgress.musicLoaded = true;
+                    storyData.stagesMusic[stageIndex] = new StageMusic {
+                        contentObject = music
+                    };
                 
-                // Get a reference to the assets so that the system doesn't remove them when the story is still playing.
-                AddressableAssetsManager.Instance.AddActiveReference(music.ItemReference);
-                AddressableAssetsManager.Instance.AddActiveReference(music.ContentReference);
+                    // Get a reference to the assets so that the system doesn't remove them when the story is still playing.
+                    AddressableAssetsManager.Instance.AddActiveReference(music.ItemReference);
+                    AddressableAssetsManager.Instance.AddActiveReference(music.ContentReference);
                 
-                if(stageLoadProgress.IsStageReady())
-                    (onLoaded)?.Invoke();
-            }, () => {
-                (onError)?.Invoke();
-            });
+                    if(stageLoadProgress.IsStageReady())
+                        (onLoaded)?.Invoke();
+                }, () => {
+                    (onError)?.Invoke();
+                });
+            }
         }
     }
 }
