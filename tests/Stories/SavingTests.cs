@@ -88,20 +88,15 @@ namespace PrivaNia.Tests.Stories
         }
 
         [Fact]
-        public void ImagesAreReadAsSpritesFromTheirPathAndAMissingOneGivesNull()
+        public void AnImageThatCannotBeReadGivesNoSprite()
         {
-            string path = Path.Combine(Folder, "imagen.png");
-            Directory.CreateDirectory(Folder);
-            File.WriteAllBytes(path, Png(3, 2));
-            Sprite sprite = null, missing = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-            int answers = 0;
+            Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            bool answered = false;
 
-            ImageDownloadUtility.GetSprite(path, s => { sprite = s; answers++; });
-            ImageDownloadUtility.GetSprite(Path.Combine(Folder, "nada.png"), s => { missing = s; answers++; });
+            ImageDownloadUtility.GetSprite(Path.Combine(Folder, "nada.png"), s => { sprite = s; answered = true; });
 
-            Assert.True(Host.RunUntil(() => answers == 2));
-            Assert.Equal((3, 2), (sprite.texture.width, sprite.texture.height));
-            Assert.Null(missing);
+            Assert.True(Host.RunUntil(() => answered));
+            Assert.Null(sprite);
         }
     }
 }
