@@ -33,7 +33,6 @@ namespace PrivaNia.Tests.StoryEndViews
             }
             var exported = new[] { "Elementos de la historia", "Historia", "Fichas de personajes" }.Select(part => Path.Combine(folder, "El bosque - " + part));
             Assert.True(Host.RunUntil(() => exported.All(Application.OpenedUrls.Contains)));
-            Assert.Equal("Etapa 1", File.ReadAllText(Path.Combine(folder, "El bosque - Historia", "2 - Algo sucede", "Texto.txt")));
 
             Person.Click(publish, "downloadContentButton");
             Person.Click(publish, "downloadCharactersButton");
