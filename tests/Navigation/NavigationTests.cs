@@ -65,7 +65,7 @@ namespace PrivaNia.Tests.Navigation
         }
 
         [Fact]
-        public void TheConfirmationLaysOverTheViewAndRunsTheCallersActionOnlyOnceItIsGone()
+        public void EscapeOrAQuitRequestLaysOneQuitConfirmationOverTheViewAndAcceptingQuitsOnlyOnceItIsGone()
         {
             StartApp();
             var login = Person.WaitFor<LoginView>();
@@ -80,30 +80,18 @@ namespace PrivaNia.Tests.Navigation
             Assert.True(login.gameObject.activeSelf);
             Assert.False(Application.HasQuit);
 
-            Input.TapKey(KeyCode.Escape);
-            confirmation = Person.WaitFor<ConfirmationScreenView>();
-            Person.Click(confirmation, "acceptButton");
-            Assert.False(Application.HasQuit);
-            Person.WaitUntil(() => Application.HasQuit);
-            Assert.Null(Object.FindObjectOfType<ConfirmationScreenView>());
-            Assert.True(login.gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void AQuitRequestOpensTheQuitConfirmationOnlyOnceAndAcceptingQuits()
-        {
-            StartApp();
-            Person.WaitFor<LoginView>();
-
             Assert.False(Application.RequestQuit());
-            Person.WaitFor<ConfirmationScreenView>();
+            confirmation = Person.WaitFor<ConfirmationScreenView>();
             Assert.False(Application.RequestQuit());
             Input.TapKey(KeyCode.Escape);
             Host.RunFrames(10);
             Assert.Single(Object.FindObjectsOfType<ConfirmationScreenView>());
 
-            Person.Click(Object.FindObjectOfType<ConfirmationScreenView>(), "acceptButton");
-            Assert.True(Person.WaitUntil(() => Application.HasQuit));
+            Person.Click(confirmation, "acceptButton");
+            Assert.False(Application.HasQuit);
+            Person.WaitUntil(() => Application.HasQuit);
+            Assert.Null(Object.FindObjectOfType<ConfirmationScreenView>());
+            Assert.True(login.gameObject.activeSelf);
         }
 
         [Fact]
