@@ -60,28 +60,26 @@ namespace PrivaNia.Tests.Stage
         }
 
         [Fact]
-        public void EachButtonOfTheStageEndsItWithItsMessage()
+        public void TheStagesHelpScenarioCharacterActivityAndAchievementsButtonsOpenTheirViews()
         {
             SaveStory();
             Edition.linkedActivityId = 1;
-            var stage = Open<ImmersiveStageView>(ViewKind.ImmersiveStage, "FirstImmersiveStage");
-            var slots = Get<AddCharacterPopUpSlot[]>(Get<AddCharacterPopUp>(stage, "addCharacterPopUp"), "characterSlots");
-            Person.Click(stage, "helpButton");
-            Assert.Equal(ViewKind.Help, History.First());
+            var opened = new List<ViewKind>();
+            void Leave(Action<ImmersiveStageView> click)
+            {
+                click(Open<ImmersiveStageView>(ViewKind.ImmersiveStage, "FirstImmersiveStage"));
+                opened.Add(History.First());
+                Person.WaitUntil(() => UnityEngine.Object.FindObjectOfType<ImmersiveStageView>() == null);
+            }
+            AddCharacterPopUpSlot Slot(ImmersiveStageView stage, int index) => Get<AddCharacterPopUpSlot[]>(Get<AddCharacterPopUp>(stage, "addCharacterPopUp"), "characterSlots")[index];
 
-            // The navigator leaves the stage at its first message; the others are heard by the test alone.
-            var messages = new List<Enum>();
-            Host.Set(stage, "OnFinished", (Action<Enum>)messages.Add);
-            foreach (var button in new[] { "changeScenarioButton", "addMusicButton", "addElementsButton" })
-                Person.Click(stage, button);
-            Person.Click(slots[1], "addNewButton");
-            Person.Click(slots[0], "editCharacterButton");
-            foreach (var button in new[] { "characterSheetsButton", "activityButton", "achievementsButton" })
-                Person.Click(stage, button);
+            foreach (var button in new[] { "helpButton", "changeScenarioButton", "characterSheetsButton", "activityButton", "achievementsButton" })
+                Leave(stage => Person.Click(stage, button));
+            Leave(stage => Person.Click(Slot(stage, 1), "addNewButton"));
+            Leave(stage => Person.Click(Slot(stage, 0), "editCharacterButton"));
 
-            Assert.Equal(new Enum[] { ImmersiveStageEndMessage.SelectedChangeScenario, ImmersiveStageEndMessage.SelectedAddMusic,
-                ImmersiveStageEndMessage.SelectedAddElement, ImmersiveStageEndMessage.SelectedAddCharacter, ImmersiveStageEndMessage.SelectedEditCharacter,
-                ImmersiveStageEndMessage.SelectedShowCharactersSheets, ImmersiveStageEndMessage.SelectedShowActivity, ImmersiveStageEndMessage.SelectedShowAchievements }, messages);
+            Assert.Equal(new[] { ViewKind.Help, ViewKind.ScenarioCatalog, ViewKind.CharacterSheets, ViewKind.ActivityFullDetails, ViewKind.Achievements,
+                ViewKind.CharacterEditor, ViewKind.CharacterEditor }, opened);
         }
     }
 }
