@@ -1,8 +1,8 @@
 // Stand-in for the app's server: the HTTP API that the game's ServerCommunicationManager calls
 // (register and login, activities and their search by code, stories, phases and their images, story
-// characters, the character parts, stages and assets, objectives and student achievements). It runs
-// in-process on 127.0.0.1, keeps what is posted in memory, and serves the activities and the other
-// fixed lists from a JSON data file given to it:
+// characters, the character parts, stages and assets, objectives, student achievements, and the
+// exports a browser opens). It runs in-process on 127.0.0.1, keeps what is posted in memory, and
+// serves the activities and the other fixed lists from a JSON data file given to it:
 //   { "activities": [...], "stages": [...], "assets": [...], "character_bodies": [...],
 //     "character_faces": [...], "character_heads": [...], "character_expressions": [...],
 //     "achievements": [...] }
@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -61,7 +62,7 @@ namespace PrivaNia.Stubs
             public readonly Dictionary<string, int> Ids = new Dictionary<string, int>();
         }
         private sealed class Objective { public int Id, StoryId, ObjectiveId; public string CreatedAt; }
-        private sealed class Reply { public int Status = 200; public string ContentType = "application/json; charset=utf-8"; public byte[] Body; }
+        private sealed class Reply { public int Status = 200; public string ContentType = "application/json; charset=utf-8"; public byte[] Body; public string FileName; }
         private sealed class Route { public string Method; public Regex Path; public bool NeedsUser; public Func<Request, User, Reply> Handle; }
 
         private readonly object gate = new object();
@@ -179,6 +180,7 @@ namespace PrivaNia.Stubs
                 HttpListenerResponse response = context.Response;
                 response.StatusCode = reply.Status;
                 response.ContentType = reply.ContentType;
+                if (reply.FileName != null) response.AddHeader("Content-Disposition", "attachment; filename=\"" + reply.FileName + "\"");
                 response.ContentLength64 = reply.Body.Length;
                 response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
                 response.Close();
@@ -237,6 +239,9 @@ namespace PrivaNia.Stubs
             foreach (string name in new[] { "stages", "assets", "character_bodies", "character_faces", "character_heads", "character_expressions" })
                 Map("GET", "/api/" + name, false, (r, u) => Ok("Listed.", name, catalogs[name].DeepClone()));
             Map("GET", "/api/assets/{id}", false, (r, u) => Found("assets", r.Id, "asset"));
+            Map("GET", "/api/stories/{id}/zip", false, ExportZip);
+            Map("GET", "/api/stories/{id}/pdf", false, ExportStoryText);
+            Map("GET", "/api/story_characters/{id}/pdf", false, ExportCharacterSheets);
             Map("GET", "/files/(?<name>[^/]+)", false, ServeFile);
 
             // A signed-in user's own records: "Authorization: Bearer <token>".
@@ -565,7 +570,7 @@ namespace PrivaNia.Stubs
             return Ok("Achievement unlocked.", "archievement", achievement);
         }
 
-        // ---- Files ----
+        // ---- Files and exports ----
 
         /// <summary>Keeps an uploaded file and gives the absolute URL it is served back at; null when no bytes came.</summary>
         private string StoreFile(Upload upload, string defaultName)
@@ -582,6 +587,53 @@ namespace PrivaNia.Stubs
         {
             if (!files.TryGetValue(r.Match.Groups["name"].Value, out Upload file)) return Fail(404, "File not found.");
             return new Reply { Body = file.Bytes, ContentType = file.ContentType ?? "application/octet-stream" };
+        }
+
+        private static Reply FileReply(byte[] body, string contentType, string fileName) =>
+            new Reply { Body = body, ContentType = contentType, FileName = fileName };
+
+        /// <summary>The story as a zip: story.json and the files it points to.</summary>
+        private Reply ExportZip(Request r, User none)
+        {
+            if (!stories.TryGetValue(r.Id, out Story story)) return Fail(404, "Story not found.");
+            var memory = new MemoryStream();
+            using (var zip = new ZipArchive(memory, ZipArchiveMode.Create, true))
+            {
+                using (var writer = new StreamWriter(zip.CreateEntry("story.json").Open()))
+                    writer.Write(StoryJson(story).ToJsonString(new JsonSerializerOptions(JsonOut) { WriteIndented = true }));
+                var urls = phases.Values.Where(p => p.StoryId == story.Id).SelectMany(ImagesOf).Select(i => i.FileUrl)
+                    .Concat(characters.Values.Where(c => c.StoryId == story.Id).SelectMany(c => new[] { c.ThumbUrl, c.IconUrl }));
+                foreach (string url in urls.Where(u => u != null))
+                {
+                    string key = url.Substring(url.LastIndexOf('/') + 1);
+                    using Stream entry = zip.CreateEntry("files/" + key).Open();
+                    entry.Write(files[key].Bytes);
+                }
+            }
+            return FileReply(memory.ToArray(), "application/zip", "story_" + story.Id + ".zip");
+        }
+
+        /// <summary>The story's text, stage by stage, as a plain text document.</summary>
+        private Reply ExportStoryText(Request r, User none)
+        {
+            if (!stories.TryGetValue(r.Id, out Story story)) return Fail(404, "Story not found.");
+            var text = new StringBuilder(story.Name).Append('\n');
+            foreach (JsonNode phase in StoryJson(story)["story_phase"].AsArray())
+                text.Append("\nStage ").Append(phase["order"]?.ToJsonString()).Append('\n').Append((string)phase["text"] ?? "").Append('\n');
+            return FileReply(Encoding.UTF8.GetBytes(text.ToString()), "text/plain; charset=utf-8", "story_" + story.Id + ".txt");
+        }
+
+        /// <summary>The sheets of a story's characters as a plain text document.</summary>
+        private Reply ExportCharacterSheets(Request r, User none)
+        {
+            if (!stories.TryGetValue(r.Id, out Story story)) return Fail(404, "Story not found.");
+            var text = new StringBuilder(story.Name).Append('\n');
+            foreach (Character c in characters.Values.Where(c => c.StoryId == story.Id).OrderBy(c => c.Id))
+            {
+                text.Append('\n');
+                foreach (string key in CharacterTexts) text.Append(key).Append(": ").Append(c.Texts.GetValueOrDefault(key)).Append('\n');
+            }
+            return FileReply(Encoding.UTF8.GetBytes(text.ToString()), "text/plain; charset=utf-8", "story_" + story.Id + "_characters.txt");
         }
     }
 }
