@@ -157,33 +157,19 @@ namespace PrivaNia.Example
             // exposed mixer parameter, with confirm and cancel buttons. The AudioButtons of the
             // main menu and the stage open it.
             var manager = new GameObject("Audio Control Pop-up Manager").AddComponent<AudioControlPopUpManager>();
-            var popup = new GameObject("Audio Control Pop-up").AddComponent<AudioControlPopup>();
-            popup.transform.SetParent(manager.transform, false);
+            var popup = Child<AudioControlPopup>(manager, "Audio Control Pop-up");
             Host.Set(popup, "parameterList", new[] { "MusicVolume", "SFXVolume" }.Select(parameter =>
             {
-                var control = new GameObject(parameter).AddComponent<MixerVolumeControl>();
-                control.transform.SetParent(popup.transform, false);
+                var control = Child<MixerVolumeControl>(popup, parameter);
                 Host.Set(control, "slider", control.gameObject.AddComponent<Slider>());
                 Host.Set(control, "audioMixer", mixer);
                 Host.Set(control, "parameterExposeName", parameter);
                 Host.Set(control, "volume", 1f);
                 return new VolumeParameter { volumeControl = control };
             }).ToList());
-            foreach (var (name, onClick) in new (string, UnityEngine.Events.UnityAction)[] { ("Aceptar", popup.ConfirmChanges), ("Cancelar", popup.ResetVolumes) })
-            {
-                var button = new GameObject(name).AddComponent<Button>();
-                button.transform.SetParent(popup.transform, false);
-                button.onClick.AddListener(onClick);
-            }
+            Child<Button>(popup, "Aceptar").onClick.AddListener(popup.ConfirmChanges);
+            Child<Button>(popup, "Cancelar").onClick.AddListener(popup.ResetVolumes);
             Host.Set(manager, "audioControlPopup", popup);
-        }
-
-        /// <summary>The button that opens the volume pop-up, on a screen.</summary>
-        private static AudioButton VolumeButton(Component view)
-        {
-            var button = new GameObject("Audio Button").AddComponent<AudioButton>();
-            button.transform.SetParent(view.transform, false);
-            return button;
         }
 
         /// <summary>Cross-fades of half a second along straight lines, sent to the group.</summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using PrivaNia.Audio;
 using PrivaNia.Presentation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -73,8 +73,8 @@ namespace PrivaNia.Example
             SetUp<ErrorScreenView>(view => Host.Set(view, "errorData", ErrorData));
             SetUp<ConfirmationScreenView>(view => Host.Set(view, "confirmationData", ConfirmationData));
             // The main menu and the stage have a button that opens the volume pop-up.
-            SetUp<NavigationView>(view => VolumeButton(view));
-            SetUp<ImmersiveStageView>(view => VolumeButton(view));
+            SetUp<NavigationView>(view => Child<AudioButton>(view, "Audio Button"));
+            SetUp<ImmersiveStageView>(view => Child<AudioButton>(view, "Audio Button"));
             SetUpStoryScenes();
             SetUpCharacterScenes();
             SetUpStageScenes();
@@ -113,90 +113,73 @@ namespace PrivaNia.Example
                 Host.Set(view, "screens", new GameObject[Enum.GetValues(screenType).Cast<int>().Count(value => value >= 0)]);
 
             if (viewSetUps.TryGetValue(viewType, out var setUp)) setUp(view);
-            SetWords(view);
+            if (words.TryGetValue(viewType, out var viewWords))
+                foreach (var (field, asset) in viewWords) Host.Set(view, field, asset);
             Host.Wire(view, Shared);
         }
 
         /// <summary>
-        /// The words of the errors and confirmations that each view holds, by field: a title and a
-        /// description, which holds {0} where the code puts a value. Error buttons keep their own words.
+        /// The words of the errors and confirmations that each view holds, by field: assets made once,
+        /// the same on every visit. A description holds {0} where the code puts a value; error buttons
+        /// keep their own words.
         /// </summary>
-        private static readonly Dictionary<Type, (string field, string title, string description)[]> Words = new Dictionary<Type, (string, string, string)[]>
+        private readonly Dictionary<Type, (string field, Object words)[]> words = new Dictionary<Type, (string, Object)[]>
         {
-            { typeof(LoginView), new[] {
-                ("registrationErrorData", "No pudimos registrarte", "Algo falló al crear o guardar tu credencial. Inténtalo de nuevo."),
-                ("loginErrorData", "Credencial incorrecta", "No hay nadie registrado con esa credencial. Revisa que esté bien escrita."),
-                ("connectionErrorData", "Sin conexión", "No pudimos conectar con el servidor. Revisa tu conexión a internet.") } },
-            { typeof(NavigationView), new[] {
-                ("getStoriesErrorData", "No pudimos abrir tus historias", "Algo falló al cargar tus historias."),
-                ("getStagesErrorData", "No pudimos abrir la historia", "Algo falló al cargar las etapas de la historia."),
-                ("getStoryCharactersErrorData", "No pudimos abrir la historia", "Algo falló al cargar los personajes de la historia."),
-                ("deleteStoryErrorData", "No pudimos borrar la historia", "Algo falló al borrar la historia."),
-                ("deleteStoryConfirmationData", "Borrar historia", "¿Quieres borrar esta historia? No podrás recuperarla.") } },
-            { typeof(StoryStarterView), new[] {
-                ("activityErrorData", "Código incorrecto", "No hay ninguna actividad con el código {0}."),
-                ("storyErrorData", "No pudimos crear la historia", "Algo falló al empezar tu historia."),
-                ("connectionErrorData", "Sin conexión", "No pudimos conectar con el servidor. Revisa tu conexión a internet.") } },
-            { typeof(StoryNamerView), new[] {
-                ("storyUpdateErrorData", "No pudimos guardar el nombre", "Algo falló al guardar el nombre de tu historia."),
-                ("loseChangesConfirmationData", "Salir sin guardar", "¿Quieres salir? Se perderá el nombre que has escrito.") } },
-            { typeof(ActivityFullDetailsView), new[] {
-                ("connectionErrorData", "Sin conexión", "No pudimos guardar tu diario. Revisa tu conexión a internet.") } },
-            { typeof(VideoScreenView), new[] { ("videoPlaybackError", "No se puede ver el video", "Algo falló al reproducir el video.") } },
-            { typeof(HelpView), new[] { ("videoPlaybackError", "No se puede ver el video", "Algo falló al reproducir el video.") } },
-            { typeof(AddCharacterView), new[] {
-                ("returnConfirmation", "Volver", "¿Quieres dejar los personajes y volver?"),
-                ("removeCharacterConfirmation", "Quitar personaje", "¿Quieres quitar este personaje de tu historia?"),
-                ("deleteCharacterError", "No pudimos quitar el personaje", "Algo falló al quitar el personaje.") } },
-            { typeof(CharacterEditorView), new[] {
-                ("getBodyPartsErrorData", "No pudimos abrir el editor", "Algo falló al cargar las partes del personaje."),
-                ("saveCharacterErrorData", "No pudimos guardar el personaje", "Algo falló al guardar tu personaje."),
-                ("getObjectsErrorData", "No pudimos abrir el editor", "Algo falló al cargar los objetos."),
-                ("deleteCharacterErrorData", "No pudimos quitar el personaje", "Algo falló al quitar el personaje."),
-                ("changeBodyTypeConfirmation", "Cambiar de cuerpo", "¿Quieres cambiar de tipo de cuerpo? Se perderá lo que has hecho en este personaje."),
-                ("loseCharacterEditionConfirmation", "Salir del editor", "¿Quieres salir? Se perderán los cambios de este personaje.") } },
-            { typeof(CharacterSheetsView), new[] {
-                ("saveCharactersErrorData", "No pudimos guardar las fichas", "Algo falló al guardar las fichas de tus personajes."),
-                ("loseChangesConfirmationData", "Salir sin guardar", "¿Quieres salir? Se perderán los cambios de las fichas.") } },
-            { typeof(ScenarioCatalogView), new[] {
-                ("getScenariosError", "No pudimos abrir los escenarios", "Algo falló al cargar los escenarios."),
-                ("getScenarioMusicError", "No pudimos abrir la música", "Algo falló al cargar la música del escenario.") } },
-            { typeof(ElementCatalogView), new[] { ("getElementsError", "No pudimos abrir los elementos", "Algo falló al cargar los elementos.") } },
-            { typeof(MusicCatalogView), new[] { ("getMusicError", "No pudimos abrir la música", "Algo falló al cargar la música.") } },
-            { typeof(ImmersiveStageView), new[] {
-                ("loseChangesConfirmation", "Salir de la etapa", "¿Quieres salir? Se perderán los cambios de esta etapa."),
-                ("removeCharacterConfirmation", "Quitar personaje", "¿Quieres quitar este personaje de tu historia?"),
-                ("cleanStageConfirmation", "Vaciar escenario", "¿Quieres quitar todo lo que hay en el escenario?"),
-                ("deleteCharacterError", "No pudimos quitar el personaje", "Algo falló al quitar el personaje."),
-                ("unlockLocalAchievementError", "No pudimos guardar tu estrella", "Algo falló al guardar el objetivo cumplido.") } },
-            { typeof(StageSummaryView), new[] {
-                ("stageSaveErrorData", "No pudimos guardar la etapa", "Algo falló al guardar esta etapa."),
-                ("continueConfirmation", "Seguir", "¿Quieres dar la etapa por terminada y seguir?") } },
-            { typeof(StoryChangesView), new[] {
-                ("removeScenarioConfirmation", "Quitar escenario", "¿Quieres quitar el escenario de esta etapa?"),
-                ("removeCharacterConfirmation", "Quitar personaje", "¿Quieres quitar este personaje de tu historia?"),
-                ("removeElementConfirmation", "Quitar elemento", "¿Quieres quitar este elemento de la etapa?"),
-                ("deleteCharacterError", "No pudimos quitar el personaje", "Algo falló al quitar el personaje.") } },
-            { typeof(StoryEndView), new[] { ("storyUpdateErrorData", "No pudimos guardar la historia", "Algo falló al guardar tu historia.") } },
+            { typeof(LoginView), new (string, Object)[] {
+                ("registrationErrorData", Error("No pudimos registrarte", "Algo falló al crear o guardar tu credencial. Inténtalo de nuevo.")),
+                ("loginErrorData", Error("Credencial incorrecta", "No hay nadie registrado con esa credencial. Revisa que esté bien escrita.")),
+                ("connectionErrorData", Error("Sin conexión", "No pudimos conectar con el servidor. Revisa tu conexión a internet.")) } },
+            { typeof(NavigationView), new (string, Object)[] {
+                ("getStoriesErrorData", Error("No pudimos abrir tus historias", "Algo falló al cargar tus historias.")),
+                ("getStagesErrorData", Error("No pudimos abrir la historia", "Algo falló al cargar las etapas de la historia.")),
+                ("getStoryCharactersErrorData", Error("No pudimos abrir la historia", "Algo falló al cargar los personajes de la historia.")),
+                ("deleteStoryErrorData", Error("No pudimos borrar la historia", "Algo falló al borrar la historia.")),
+                ("deleteStoryConfirmationData", Confirmation("Borrar historia", "¿Quieres borrar esta historia? No podrás recuperarla.")) } },
+            { typeof(StoryStarterView), new (string, Object)[] {
+                ("activityErrorData", Error("Código incorrecto", "No hay ninguna actividad con el código {0}.")),
+                ("storyErrorData", Error("No pudimos crear la historia", "Algo falló al empezar tu historia.")),
+                ("connectionErrorData", Error("Sin conexión", "No pudimos conectar con el servidor. Revisa tu conexión a internet.")) } },
+            { typeof(StoryNamerView), new (string, Object)[] {
+                ("storyUpdateErrorData", Error("No pudimos guardar el nombre", "Algo falló al guardar el nombre de tu historia.")),
+                ("loseChangesConfirmationData", Confirmation("Salir sin guardar", "¿Quieres salir? Se perderá el nombre que has escrito.")) } },
+            { typeof(ActivityFullDetailsView), new (string, Object)[] { ("connectionErrorData", Error("Sin conexión", "No pudimos guardar tu diario. Revisa tu conexión a internet.")) } },
+            { typeof(VideoScreenView), new (string, Object)[] { ("videoPlaybackError", Error("No se puede ver el video", "Algo falló al reproducir el video.")) } },
+            { typeof(HelpView), new (string, Object)[] { ("videoPlaybackError", Error("No se puede ver el video", "Algo falló al reproducir el video.")) } },
+            { typeof(AddCharacterView), new (string, Object)[] {
+                ("returnConfirmation", Confirmation("Volver", "¿Quieres dejar los personajes y volver?")),
+                ("removeCharacterConfirmation", Confirmation("Quitar personaje", "¿Quieres quitar este personaje de tu historia?")),
+                ("deleteCharacterError", Error("No pudimos quitar el personaje", "Algo falló al quitar el personaje.")) } },
+            { typeof(CharacterEditorView), new (string, Object)[] {
+                ("getBodyPartsErrorData", Error("No pudimos abrir el editor", "Algo falló al cargar las partes del personaje.")),
+                ("saveCharacterErrorData", Error("No pudimos guardar el personaje", "Algo falló al guardar tu personaje.")),
+                ("getObjectsErrorData", Error("No pudimos abrir el editor", "Algo falló al cargar los objetos.")),
+                ("deleteCharacterErrorData", Error("No pudimos quitar el personaje", "Algo falló al quitar el personaje.")),
+                ("changeBodyTypeConfirmation", Confirmation("Cambiar de cuerpo", "¿Quieres cambiar de tipo de cuerpo? Se perderá lo que has hecho en este personaje.")),
+                ("loseCharacterEditionConfirmation", Confirmation("Salir del editor", "¿Quieres salir? Se perderán los cambios de este personaje.")) } },
+            { typeof(CharacterSheetsView), new (string, Object)[] {
+                ("saveCharactersErrorData", Error("No pudimos guardar las fichas", "Algo falló al guardar las fichas de tus personajes.")),
+                ("loseChangesConfirmationData", Confirmation("Salir sin guardar", "¿Quieres salir? Se perderán los cambios de las fichas.")) } },
+            { typeof(ScenarioCatalogView), new (string, Object)[] {
+                ("getScenariosError", Error("No pudimos abrir los escenarios", "Algo falló al cargar los escenarios.")),
+                ("getScenarioMusicError", Error("No pudimos abrir la música", "Algo falló al cargar la música del escenario.")) } },
+            { typeof(ElementCatalogView), new (string, Object)[] { ("getElementsError", Error("No pudimos abrir los elementos", "Algo falló al cargar los elementos.")) } },
+            { typeof(MusicCatalogView), new (string, Object)[] { ("getMusicError", Error("No pudimos abrir la música", "Algo falló al cargar la música.")) } },
+            { typeof(ImmersiveStageView), new (string, Object)[] {
+                ("loseChangesConfirmation", Confirmation("Salir de la etapa", "¿Quieres salir? Se perderán los cambios de esta etapa.")),
+                ("removeCharacterConfirmation", Confirmation("Quitar personaje", "¿Quieres quitar este personaje de tu historia?")),
+                ("cleanStageConfirmation", Confirmation("Vaciar escenario", "¿Quieres quitar todo lo que hay en el escenario?")),
+                ("deleteCharacterError", Error("No pudimos quitar el personaje", "Algo falló al quitar el personaje.")),
+                ("unlockLocalAchievementError", Error("No pudimos guardar tu estrella", "Algo falló al guardar el objetivo cumplido.")) } },
+            { typeof(StageSummaryView), new (string, Object)[] {
+                ("stageSaveErrorData", Error("No pudimos guardar la etapa", "Algo falló al guardar esta etapa.")),
+                ("continueConfirmation", Confirmation("Seguir", "¿Quieres dar la etapa por terminada y seguir?")) } },
+            { typeof(StoryChangesView), new (string, Object)[] {
+                ("removeScenarioConfirmation", Confirmation("Quitar escenario", "¿Quieres quitar el escenario de esta etapa?")),
+                ("removeCharacterConfirmation", Confirmation("Quitar personaje", "¿Quieres quitar este personaje de tu historia?")),
+                ("removeElementConfirmation", Confirmation("Quitar elemento", "¿Quieres quitar este elemento de la etapa?")),
+                ("deleteCharacterError", Error("No pudimos quitar el personaje", "Algo falló al quitar el personaje.")) } },
+            { typeof(StoryEndView), new (string, Object)[] { ("storyUpdateErrorData", Error("No pudimos guardar la historia", "Algo falló al guardar tu historia.")) } },
         };
-
-        // Each view's errors and confirmations are assets: the same ones on every visit.
-        private readonly Dictionary<(Type, string), Object> wordAssets = new Dictionary<(Type, string), Object>();
-
-        private void SetWords(MonoBehaviour view)
-        {
-            var viewType = view.GetType();
-            if (!Words.TryGetValue(viewType, out var words)) return;
-            foreach (var (field, title, description) in words)
-            {
-                if (!wordAssets.TryGetValue((viewType, field), out var asset))
-                {
-                    bool isConfirmation = viewType.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType == typeof(ConfirmationData);
-                    wordAssets[(viewType, field)] = asset = isConfirmation ? (Object)Confirmation(title, description) : Error(title, description);
-                }
-                Host.Set(view, field, asset);
-            }
-        }
 
         /// <summary>An object of the scene with that component (or only its transform), under the parent.</summary>
         private static T Child<T>(Component parent, string name) where T : Component

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] private List<Delegate> listeners;
-        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         protected List<Delegate> Listeners => listeners ??= new List<Delegate>();
 
@@ -31,13 +30,23 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => Listeners.Clear();
 
         protected Delegate[] Snapshot() => Listeners.ToArray();
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         internal void AddPersistentCall(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
 
-        protected void InvokePersistentCalls(object[] arguments)
+        public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
+
+        public void Invoke()
         {
             foreach (var call in m_PersistentCalls.ToArray())
-                if (call.target) call.target.GetType().GetMethod(call.methodName).Invoke(call.target, arguments);
+                if (call.target) call.target.GetType().GetMethod(call.methodName).Invoke(call.target, null);
+            foreach (UnityAction call in Snapshot()) call();
         }
 
         [Serializable]
@@ -45,19 +54,6 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string methodName;
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
-
-        public void Invoke()
-        {
-            InvokePersistentCalls(null);
-            foreach (UnityAction call in Snapshot()) call();
         }
     }
 
