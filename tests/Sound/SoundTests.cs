@@ -62,6 +62,15 @@ namespace PrivaNia.Tests.Sound
             music.StopTrack();
             Host.RunSeconds(0.6f);
             Assert.False(sources[0].isPlaying || sources[1].isPlaying);
+
+            // Asked for again halfway through the fade to another track, the first track plays.
+            music.PlayTrack("calma");
+            Host.RunSeconds(0.6f);
+            music.PlayTrack("aventura");
+            Host.RunSeconds(0.25f);
+            music.PlayTrack("calma");
+            Host.RunSeconds(0.6f);
+            Assert.Equal(new[] { calm }, sources.Where(source => source.isPlaying).Select(source => source.clip));
         }
 
         [Fact]

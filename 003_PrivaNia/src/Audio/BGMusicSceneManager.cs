@@ -96,9 +96,17 @@ namespace PrivaNia.Audio
             // CASE 1: Music in the list
             if (music)
             {
-                // Asking for the track that is already playing does nothing, so the song does not
-                // restart from the beginning.
-                if (currentTrack.isPlaying && currentTrack.clip.name == music.name) return;
+                // Asking for the track that is already playing, or fading in, does nothing, so the
+                // song does not restart from the beginning.
+                if (nextTrack.clip && nextTrack.clip.name == music.name) return;
+
+                // A fade cut short keeps its incoming track, which becomes the current one and fades
+                // out from where it is; the outgoing one stops.
+                if (nextTrack.isPlaying)
+                {
+                    currentTrack.Stop();
+                    (currentTrack, nextTrack) = (nextTrack, currentTrack);
+                }
 
                 nextTrack.clip = music;
                 nextTrack.volume = 0f;
@@ -124,7 +132,7 @@ namespace PrivaNia.Audio
 
                 nextTrack.Play();
                 // Stopping the running fade first keeps two fades from writing volumes at the same
-                // moment. The fade that was cut short never copies its clip into currentTrack.
+                // moment.
                 StopAllCoroutines();
                 StartCoroutine(CrossFade());
             }
@@ -150,13 +158,15 @@ namespace PrivaNia.Audio
             // frame, the progress is 0.25. A duration of zero or less skips the loop and swaps
             // straight away.
             float time = 0f;
+            // The outgoing track fades from the volume it has, below 1 when a fade was cut short.
+            float currentVolume = currentTrack.volume;
 
             while (time < bgMusicSceneSettings.CrossFadeDuration)
             {
                 time += Time.deltaTime;
 
                 nextTrack.volume = bgMusicSceneSettings.CrossFadeInBehaviour.Evaluate(Mathf.Lerp(0f, 1f, time / bgMusicSceneSettings.CrossFadeDuration));
-                currentTrack.volume = bgMusicSceneSettings.CrossFadeOutBehaviour.Evaluate(Mathf.Lerp(1f, 0f, time / bgMusicSceneSettings.CrossFadeDuration));
+                currentTrack.volume = currentVolume * bgMusicSceneSettings.CrossFadeOutBehaviour.Evaluate(Mathf.Lerp(1f, 0f, time / bgMusicSceneSettings.CrossFadeDuration));
 
                 yield return null;
             }
