@@ -91,6 +91,17 @@ namespace PrivaNia.Tests.Sound
         }
 
         [Fact]
+        public void ASecondSoundEffectsManagerRemovesItselfWithoutMakingSourcesOfItsOwn()
+        {
+            var sfx = Effects();
+            var copy = Effects();
+            Assert.Equal(3, Object.FindObjectsOfType<AudioSource>().Length);
+            Host.Frame();
+            Assert.True(copy == null);
+            Assert.Same(sfx, AudioSourceSFX.Instance);
+        }
+
+        [Fact]
         public void AmbientSoundPlaysAtOnceOrCrossFadesAndStopsWithOrWithoutAFade()
         {
             var ambient = Make<AmbientSoundSceneManager>("Ambient", a => Host.Set(a, "ambientSoundSceneSettings", App.AudioSettings(null)));

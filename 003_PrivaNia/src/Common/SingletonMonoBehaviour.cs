@@ -30,7 +30,8 @@ namespace PrivaNia.Common
         private void Awake()
         {
             SetUpSingleton();
-            OnAwake();
+            // A duplicate, which SetUpSingleton destroys, does not run OnAwake.
+            if (instance == this) OnAwake();
         }
 
         private void OnApplicationQuit()
@@ -71,7 +72,6 @@ namespace PrivaNia.Common
             }
             else
             {
-                // Duplicates are destroyed, but OnAwake still runs on them afterwards.
                 Destroy(gameObject);
             }
         }
