@@ -93,9 +93,13 @@ namespace PrivaNia
             if (assetReference.OperationHandle.IsValid() && assetReference.OperationHandle.Status == AsyncOperationStatus.Succeeded)
                 onRetrieved?.Invoke((T)assetReference.OperationHandle.Result);
 
-            // the handle isn't valid or the asset operation has failed
+            // the handle isn't valid or the asset operation has failed; a failed load is let go,
+            // so that a later request loads the asset again
             else
+            {
+                if (assetReference.OperationHandle.IsValid()) assetReference.ReleaseAsset();
                 onError?.Invoke();
+            }
         }
 
         private void ReleaseAssetReferences(List<AssetReference> references)

@@ -113,6 +113,16 @@ namespace PrivaNia.Tests.Stories
             Assert.Same(Content.ContentOf<MusicContentData>(items[0]), content);
             Assert.Same(list.items[2], retriever.GetItemReference(2));
 
+            // A load that failed is let go: asked for again once its asset is there, it loads.
+            var later = new AssetReference("pista nueva");
+            bool failed = false;
+            MusicContentData retried = null;
+            retriever.GetContent(later, _ => Fail(), () => failed = true);
+            Assert.True(Host.RunUntil(() => failed));
+            Addressables.RegisterAsset("pista nueva", content);
+            retriever.GetContent(later, loaded => retried = loaded, Fail);
+            Assert.True(Host.RunUntil(() => retried != null));
+
             // A story and a preview use the first track: it stays loaded until the last of them lets it go.
             var story = new StoryData();
             story.stagesMusic[0] = new StageMusic { contentObject = new AddressableContent<MusicContentData, MusicItemData> { itemReference = list.items[0], item = item, content = content } };
