@@ -58,6 +58,8 @@ namespace PrivaNia
                 audioButton.onClick?.Invoke();
 
             animController.SetTrigger("ShowTrigger");
+            // No longer hidden once started, so the manager does not start it again.
+            hidden = false;
             StartCoroutine(ShowCR());
         }
 
@@ -66,7 +68,6 @@ namespace PrivaNia
             // The buttons stay disabled for 0.5 s while the show animation plays.
             yield return new WaitForSeconds(0.5f);
             EnableButtons();
-            hidden = false;
         }
 
         public void Dismiss()

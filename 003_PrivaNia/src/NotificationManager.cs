@@ -119,11 +119,11 @@ namespace PrivaNia
             notifications.Remove(n);
             n.transform.SetParent(inactiveNotificationsParent);
 
-            // After a removal, hidden notifications in the first maxNotificationCount places are
-            // started in queue order.
+            // After a removal, unless paused, hidden notifications in the first
+            // maxNotificationCount places are started in queue order.
             for (int i = 0; i < notifications.Count; i++)
             {
-                if (notifications[i].IsHidden() && i < maxNotificationCount)
+                if (!isPaused && notifications[i].IsHidden() && i < maxNotificationCount)
                 {
                     notifications[i].StartNotification();
                 }
