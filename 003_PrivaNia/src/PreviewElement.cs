@@ -29,8 +29,8 @@ namespace PrivaNia
         }
 
         /// <summary>
-        /// Animates from the current values, so a highlight started mid-animation continues
-        /// smoothly from where it was.
+        /// Animates from the current values, which for a highlight started mid-animation are the
+        /// targets of the one it stopped.
         /// </summary>
         private IEnumerator Highlighting(float duration)
         {
@@ -85,16 +85,16 @@ namespace PrivaNia
         }
 
         /// <summary>
-        /// New targets are stored before stopping, so an interrupted highlight snaps to the new
-        /// values rather than the old ones.
+        /// An interrupted highlight is stopped before the new targets are stored, so it snaps to its
+        /// own targets and the new highlight animates from there.
         /// </summary>
         public void StartHighlighting(float targetWidth, float targetScaleFactor, float duration, float targetAlpha = -1f)
         {
+            StopHighlighting();
+
             this.targetWidth = targetWidth;
             this.targetPreviewScale= Vector3.one * targetScaleFactor;
             this.targetAlpha = targetAlpha;
-
-            StopHighlighting();
 
             // A zero or negative duration applies the targets at once.
             if (duration > 0) highlighting = StartCoroutine(Highlighting(duration));
