@@ -19,7 +19,7 @@ namespace PrivaNia
 
             if (renderer != null)
             {
-                originalMaterial = renderer.material;
+                originalMaterial = renderer.sharedMaterial;
                 currentMaterial = renderer.material;
             }
             else if (image != null)
@@ -72,10 +72,12 @@ namespace PrivaNia
             Image image = GetComponent<Image>();
 
             if (renderer != null)
-                renderer.material = originalMaterial;
+                renderer.sharedMaterial = originalMaterial;
             else if (image != null)
                 image.material = originalMaterial;
 
+            // The tinted copy is no longer used by anything.
+            Destroy(currentMaterial);
             originalMaterial = null;
             currentMaterial = null;
         }

@@ -152,6 +152,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The material as it is, with no copy; once set, the next read of material copies it again.</summary>
+        public Material sharedMaterial
+        {
+            get => m_Material;
+            set
+            {
+                m_Material = value;
+                materialIsInstance = false;
+            }
+        }
+
         /// <summary>The axis-aligned box around the renderer in world space.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
