@@ -104,6 +104,15 @@ namespace PrivaNia
             if(deactivateOnHide)
                  onComplete += () => gameObject.SetActive(false);
 
+            // A panel that is already inactive can neither animate nor start the wait, so it
+            // completes at once.
+            if (!gameObject.activeInHierarchy)
+            {
+                transitionRoutine = null;
+                onComplete?.Invoke();
+                return;
+            }
+
             animator.SetTrigger(HidePanelTriggerName);
 
             // Interrupting a transition drops its onComplete, so an interrupted Show or Hide never

@@ -56,9 +56,9 @@ namespace PrivaNia.Tests
 
         private void UnloadAsset()
         {
-            // Release only once the load has finished. If the object is destroyed before then, or
-            // no load was started, nothing is released here.
-            if (assetReference.OperationHandle.IsValid() && assetReference.OperationHandle.IsDone)
+            // Released whether or not the load has finished; if no load was started, nothing is
+            // released here.
+            if (assetReference.OperationHandle.IsValid())
                 assetReference.ReleaseAsset();
         }
 

@@ -60,6 +60,10 @@ namespace PrivaNia.UI
                 // local.
                 c0 = colors[colorIndex];
 
+                // If the text got shorter, the stored index wraps into the new count before it is
+                // used.
+                currentCharacter %= characterCount;
+
                 int materialIndex = textInfo.characterInfo[currentCharacter].materialReferenceIndex;
                 Color32[] newVertexColors = textInfo.meshInfo[materialIndex].colors32;
 
@@ -89,8 +93,6 @@ namespace PrivaNia.UI
                     }
                 }
 
-                // If the text gets shorter, the stored index can fall outside the new count, and
-                // the modulo only applies after this step has been used.
                 currentCharacter = (currentCharacter + 1) % characterCount;
 
 
