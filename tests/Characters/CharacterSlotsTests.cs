@@ -43,6 +43,12 @@ namespace PrivaNia.Tests.Characters
             Confirm();
             Assert.NotNull(Person.WaitFor<StoryNamerView>());
             Assert.All(Characters.addedCharacters, Assert.Null);
+
+            Characters.addedCharacters = null;
+            Load(ViewKind.AddCharacter);
+            slots = AddObject(Person.WaitFor<AddCharacterView>(), 3);
+            Assert.True(((GameObject)Host.Get(Slot(slots, 0), "emptyPreview")).activeSelf);
+            Assert.NotNull(Characters.addedCharacters[3]);
         }
     }
 }

@@ -34,19 +34,21 @@ namespace PrivaNia.Presentation
 
             removedAssetsReleaser = new RemovedAssetsReleaser();
 
-            // Copied so removals here do not touch the caller's array until Output is built; it
-            // stays null if the input has none.
+            // Copied so removals here do not touch the caller's array until Output is built; an
+            // input with none gets every slot empty.
             if (storyCharacters.addedCharacters != null)
             {
                 addedCharacters = new CharacterData[storyCharacters.addedCharacters.Length];
                 Array.Copy(storyCharacters.addedCharacters, addedCharacters, addedCharacters.Length);
             }
+            else
+                addedCharacters = new CharacterData[StoryData.CharacterSlotsCount];
 
-            // Continue needs at least one non-null slot; a null array counts as none.
+            // Continue needs at least one non-null slot.
             SetContinueOptionAvailability();
 
-            // Passed even when null; the view indexes this array for each element, so it must be
-            // non-null and at least as long as the element list.
+            // The view indexes this array for each element, so it must be at least as long as the
+            // element list.
             view.LoadAddedCharacters(addedCharacters);
             SetInitialScreen();
         }
