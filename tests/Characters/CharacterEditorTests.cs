@@ -147,6 +147,18 @@ namespace PrivaNia.Tests.Characters
         }
 
         [Fact]
+        public void ANewCharacterWhoseSaveFailsIsNotKeptWhenThePersonTriesAgainAndLeaves()
+        {
+            var editor = Open(AtCharacterSlots(), 0);
+            Directory.Delete(Path.Combine(Application.persistentDataPath, App.Shared<UserData>().data.nameCode, "story_" + SavedStory.id), true);
+            SaveAnimal(editor);
+            Person.Click(Person.WaitFor<ErrorScreenView>(), "positiveActionButton");
+            Person.Click(Return(Person.WaitFor<CharacterEditorView>()));
+            Assert.NotNull(Person.WaitFor<AddCharacterView>());
+            Assert.All(Characters.addedCharacters, Assert.Null);
+        }
+
+        [Fact]
         public void ARandomExpressionIsARealOneWhenItsProbabilitiesAreTooFewOrShortOfAHundred()
         {
             var probabilities = JsonUtility.FromJson<ExpressionsProbabilities>("{\"probabilities\":[{\"expression\":0,\"probabilityPercentage\":99.6}]}");

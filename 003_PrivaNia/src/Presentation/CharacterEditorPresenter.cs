@@ -319,6 +319,8 @@ namespace PrivaNia.Presentation
                 }, () =>
                 {
                     view.HideLoading();
+                    // The unsaved character leaves the slot that WriteOutput gave it.
+                    addedCharacters[characterToAddIndex] = null;
                     view.ShowCharacterSaveError();
                 });
             }
