@@ -29,6 +29,8 @@ namespace PrivaNia.Tests.Characters
             Person.Type(Sheet(sheets), "nameField", "Rex");
             Person.Type(Sheet(sheets), "ageField", "3");
             Assert.True(continueButton.interactable);
+            Assert.False(((Button)Host.Get(sheets, "downloadButton")).interactable);
+            Assert.Equal("Continuar con próximo personaje", ((TMP_Text)Host.Get(sheets, "continueButtonText")).text);
 
             Person.Click(sheets, "continueButton");
             Assert.Equal(("", false), (Field(sheets, "nameField").text, continueButton.interactable));

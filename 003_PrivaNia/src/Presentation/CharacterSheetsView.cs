@@ -110,10 +110,9 @@ namespace PrivaNia.Presentation
         {
             var pendingCharacters = System.Array.FindAll(characterSelectorButtons, button => !button.IsFinished);
             // Only the one sheet being edited may still be unfinished, and then only if it is
-            // sufficiently complete; with a single pending button this lets the last character
-            // count as ready before it is saved.
+            // sufficiently complete; another character's pending sheet is never ready.
             return pendingCharacters.Length == 0 ||
-                   (pendingCharacters.Length == 1 && characterSheet.IsSufficientlyComplete());
+                   (pendingCharacters.Length == 1 && pendingCharacters[0] == currentlySelectedCharacterButton && characterSheet.IsSufficientlyComplete());
         }
 
         void SetSelectorButtonState(CharacterSheetSelectorButton button, CharacterSheetData sheetData, bool isSelected)
