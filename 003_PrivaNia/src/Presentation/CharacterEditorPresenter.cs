@@ -721,7 +721,7 @@ namespace PrivaNia.Presentation
         /// <summary>
         /// partsBeingRetrievedCount counts content fetches still in flight. Saving is allowed only
         /// once it reaches zero, which keeps a save from happening with content still missing. A
-        /// failed fetch never decrements the count, so saving stays disabled after that error.
+        /// failed fetch is taken off the count as well, but enables nothing.
         /// </summary>
         private void OnUpdateHumanoidPart<IT, CT>(BodyPart bodyPart, IT item, Color? color, 
             ContentRetriever<IT, CT> retriever, List<CT> contentRetrieved) where IT : ItemData where CT : ScriptableObject, ICharacterContent
@@ -748,7 +748,11 @@ namespace PrivaNia.Presentation
                     if (partsBeingRetrievedCount == 0)
                         view.SetSaveHumanoidButtonInteractable(true);
                 },
-                () => view.ShowBodyPartsError());
+                () =>
+                {
+                    partsBeingRetrievedCount--;
+                    view.ShowBodyPartsError();
+                });
             }
             else
             {

@@ -238,8 +238,7 @@ namespace PrivaNia.Presentation
 			int characterLayer = LayerMask.NameToLayer("Object Character Render");
 
 			// The UI Image cannot be captured directly, so its sprite is copied onto a temporary
-			// SpriteRenderer under the capture rect. This renderer is never destroyed here, so
-			// every save adds another one.
+			// SpriteRenderer under the capture rect, destroyed once the capture is taken.
 			GameObject spriteRenderer = new GameObject("Object Renderer", new[] { typeof(SpriteRenderer)});
 			SpriteRenderer sprtRenderer = spriteRenderer.GetComponent<SpriteRenderer>();
 			spriteRenderer.layer = characterLayer;
@@ -254,6 +253,7 @@ namespace PrivaNia.Presentation
 
 			spriteCapturer.CaptureSprite(objectCaptureRectTransform, characterLayer, (sprite) =>
 			{
+				Destroy(spriteRenderer);
 				characterPreviews.fullBodySprite = sprite;
 				// An object character has a single picture, used as both the full-body image and
 				// the thumbnail.
