@@ -142,7 +142,11 @@ namespace PrivaNia.CharacterExportTool
                     if (canChangeExpressions)
                         OnChangeExpression( (int)selectedCharacterData.expression.content.expression );
                     else
+                    {
+                        if ( currentlySelectedExpressionIndex != -1)
+                            expressionButtonsOutlines[currentlySelectedExpressionIndex].enabled = false;
                         currentlySelectedExpressionIndex = -1;
+                    }
                 }
                 else
                     spawnedCharacters[i].SetActive(false);

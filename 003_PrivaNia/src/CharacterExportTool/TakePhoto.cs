@@ -27,8 +27,7 @@ namespace PrivaNia.CharacterExportTool
 
         public void DownloadButtonClick()
         {
-            // Each click allocates a new texture. The previous one is only destroyed inside Save,
-            // so discarding a capture leaves it in memory.
+            // Each click allocates a new texture, destroyed by Save or by a discard.
             capture = Capture();
             previewImage.texture = capture;
             flashImage.texture = capture;
@@ -45,6 +44,7 @@ namespace PrivaNia.CharacterExportTool
 
         public void DiscardButtonClick()
         {
+            Destroy(capture);
             previewPanel.SetActive(false);
         }
 
