@@ -76,8 +76,12 @@ namespace PrivaNia.Tests.Stage
             Assert.True(App.Shared<FoundWordsData>().CheckWordExists("árbol"));
             Assert.Contains("árbol", Get<Transform>(Get<MyStoryPopupView>(stage, "myStoryPopupView"), "wordListContainer").GetComponentsInChildren<TMP_Text>(true).Select(chip => chip.text));
 
+            // A trigger without a story edition, which has no scenario to look for, takes the text too.
+            using (new ImmersiveStageHelpEventsTrigger(stage, null, Characters, Scenarios, Elements))
+                field.text = "Ana vio un perro en el bosque.";
+
             Person.Click(finish);
-            Assert.Equal("Ana vio un perro en el bosque", App.Shared<StoryTextData>().data.textsPerStage[0]);
+            Assert.Equal("Ana vio un perro en el bosque.", App.Shared<StoryTextData>().data.textsPerStage[0]);
         }
     }
 }

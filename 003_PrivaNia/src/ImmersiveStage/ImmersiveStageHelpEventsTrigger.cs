@@ -170,7 +170,12 @@ namespace PrivaNia.ImmersiveStage
             StoryEventsManager.Instance.AchievementManager.GetProperty("15Words2").Value = CountStoryWords(text);
             bool result;
             // Names with a space are matched as substrings; single words must match a whole word.
-            if (loadedScenario.ObjectName.Contains(" "))
+            // Without a story edition no scenario is loaded, so there is none to name.
+            if (loadedScenario == null)
+            {
+                result = false;
+            }
+            else if (loadedScenario.ObjectName.Contains(" "))
             {
                 result = ContainsPhrase(text, loadedScenario.ObjectName);
             }
@@ -285,7 +290,7 @@ namespace PrivaNia.ImmersiveStage
             targetWord = targetWord.ToLower();
 
             // Splitting characters
-            char[] delimiters = {' ', ',', '.', ';', '-', '\"',
+            char[] delimiters = {' ', '\n', '\r', ',', '.', ';', '-', '\"',
                         '\'', '!', '?', ')', '/', '\\', '¿', '¡', '('};
             string[] words = text.Split(delimiters,
                                 StringSplitOptions.RemoveEmptyEntries);
