@@ -33,6 +33,10 @@ namespace PrivaNia.Tests.Stage
             var pivot = ana.GetCenterWorldPos();
             Drag(Get<SpriteRotationControl>(handles, "rotationControl"), pivot + Vector3.right, pivot + Vector3.up);
             Assert.Equal(90f, ana.GetLocalRotation(), 1f);
+            var centre = ana.GetCenterWorldPos();
+            ana.Rotate(90f);
+            Assert.Equal(180f, ana.GetLocalRotation(), 1f);
+            Near(centre, ana.GetCenterWorldPos());
             Drag(Get<SpriteFlipControl>(handles, "flipControl"), pivot, pivot);
             Assert.True(ana.IsFlipped());
 
@@ -52,6 +56,18 @@ namespace PrivaNia.Tests.Stage
             Person.Click(finish);
             var saved = Characters.addedCharacters[0];
             Assert.Equal(pose, (saved.Positions[0].Value, saved.Flipped[0], saved.RightHandTargetPositions[0].Value, saved.RightHandTargetRotations[0].Value));
+        }
+
+        [Fact]
+        public void AClickOnAPropsArtAwayFromItsMiddleSelectsIt()
+        {
+            SaveStory();
+            Elements.elementsPerStage[0][0].contentObject.content.fullSprite = Content.Sprite("objeto_perro", 200, 100);
+            var stage = Open<ImmersiveStageView>(ViewKind.ImmersiveStage, "FirstImmersiveStage");
+            var dog = Get<Transform>(Get<AssetSpawner>(stage, "assetSpawner"), "objectsContainer").GetChild(0);
+
+            ClickAt(dog.position + new Vector3(0.4f, 0.2f, 0f));
+            Assert.True(stage.SpriteSelector.CharacterSelected());
         }
 
         [Fact]

@@ -134,10 +134,9 @@ namespace PrivaNia.ImmersiveStage
             SpriteRenderer spriteRenderer = asset.GetComponentInChildren<SpriteRenderer>(true);
 
             asset.SetActive(true);
-            // The collider is sized from the prefab's own sprite before the new sprite is
-            // assigned.
-            collider.size = spriteRenderer.bounds.size;
             spriteRenderer.sprite = assetData is CharacterData ? (assetData as CharacterData).fullBodySprite : (assetData as StageElement).contentObject.content.fullSprite;
+            // The collider is sized from the new sprite, so clicks land on the art that shows.
+            collider.size = spriteRenderer.bounds.size;
         }
 
         private void SaveBasicCharacterTransformations(CharacterData characterData, SpriteTransformer spriteTransformer, int stageIndex)

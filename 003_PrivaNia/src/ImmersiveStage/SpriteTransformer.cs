@@ -178,7 +178,7 @@ namespace PrivaNia.ImmersiveStage
 
         public void Rotate(float rotationValue)
         {
-            transform.Rotate(GetCenterWorldPos(), rotationValue);
+            transform.RotateAround(GetCenterWorldPos(), Vector3.forward, rotationValue);
         }
 
         public void ResetRotation()
