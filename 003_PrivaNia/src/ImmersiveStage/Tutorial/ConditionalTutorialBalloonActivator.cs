@@ -13,9 +13,11 @@ namespace PrivaNia.ImmersiveStage.Tutorial
 
         private void OnEnable()
         {
-            if (!target.gameObject.activeSelf)
+            // Skipping the last slide ends the tutorial, so the controls close it as the next
+            // button would.
+            if (!target.gameObject.activeSelf && !belongingTutorial.Advance())
             {
-                belongingTutorial.Advance();
+                belongingTutorial.GetComponentInParent<TutorialControls>().AdvanceCurrentTutorial();
             }
         }
     }

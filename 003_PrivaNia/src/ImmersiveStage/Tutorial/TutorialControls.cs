@@ -46,7 +46,7 @@ namespace PrivaNia.ImmersiveStage.Tutorial
         }
 
         //Next button callback
-        private void AdvanceCurrentTutorial()
+        public void AdvanceCurrentTutorial()
         {
             if (activeTutorial == null)
                 return;
