@@ -345,9 +345,8 @@ namespace PrivaNia
 
         protected override void OnLoadItems(int highlightedIndex) {
             if (highlightedIndex >= 0)  {
-                // The upper clamp is itemsData.Count, not Count - 1, so an index equal to Count
-                // reaches LoadAllPreviews unchanged.
-                currentPreviewIndex = Mathf.Min(Mathf.Max(0, highlightedIndex), itemsData.Count);
+                // An index past the end is clamped to the last item; an empty list keeps 0.
+                currentPreviewIndex = Mathf.Max(0, Mathf.Min(highlightedIndex, itemsData.Count - 1));
             } else {
                 currentPreviewIndex = 0;
             }
