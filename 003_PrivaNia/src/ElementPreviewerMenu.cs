@@ -248,7 +248,7 @@ namespace PrivaNia
                 //If the loop option is set, we need to keep loading previews from beginning (or back)
                 //We clamp at last preview as the edge for placing the resting previews (e.g. configured
                 //preview elements = 3 and amount of data elements = 3 implies no circularity in loading
-                if(itemsData.Count - (i + 1) < 0)
+                if(itemsData.Count - (i + 1) <= 0)
                     dataIndex = -1;
                 else if(dataIndex >= itemsData.Count)
                     dataIndex = dataIndex % itemsData.Count;
