@@ -333,7 +333,7 @@ namespace PrivaNia
             //All the elements must behave the same way as a transition, so we set the duration at the
             //end to avoid moving/scaling immediately
             var targetAlpha = changeElementsAlpha
-                ? 1 - 1f / (moveInPreviews.Length + 1) : -1;
+                ? 1 - 1f / moveOutPreviews.Length : -1;
             // The main element shrinks to the first secondary slot's size and alpha over the same
             // duration as the slide, so it arrives as a secondary preview.
             mainPreviewElement.StartHighlighting(secondaryPreviewWidth, secondaryPreviewsScaleFactors[0], displacementDuration, targetAlpha);
