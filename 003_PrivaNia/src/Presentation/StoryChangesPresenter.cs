@@ -158,10 +158,10 @@ namespace PrivaNia.Presentation {
             if (updatedScenario == null) {
                 int currentStageIndex = storyEdition.stageBeingEditedIndex;
 
-                if (isContinuing) {
+                if (isContinuing && currentStageIndex > 0) {
                     // When continuing without a scenario, the stage copies the previous stage's
-                    // scenario and music. The index is clamped to 0..2, so stage 0 copies itself
-                    // and stage 3 copies stage 2.
+                    // scenario and music. The first stage has none to copy. The index is clamped
+                    // to 0..2, so stage 3 copies stage 2.
                     int sourceIndex = Math.Min(Math.Max(currentStageIndex - 1, 0), 2);
 
                     updatedScenarios[currentStageIndex] = updatedScenarios[sourceIndex];
