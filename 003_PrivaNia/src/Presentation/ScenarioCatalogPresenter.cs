@@ -267,6 +267,11 @@ namespace PrivaNia.Presentation
                     view.Finalize(ScenarioCatalogEndMessage.SelectedScenario);
                 },
                 () => {
+                    // The scenario locked above is not used without its music, so it is let go.
+                    var assetsManager = AddressableAssetsManager.Instance;
+                    assetsManager.AddReferenceToRemove(addedScenario.ItemReference);
+                    assetsManager.AddReferenceToRemove(addedScenario.ContentReference);
+                    assetsManager.ReleaseRemovedAssets();
                     view.ShowScenarioMusicError();
                 });
             },
