@@ -84,10 +84,8 @@ namespace PrivaNia.Presentation
 
         private void OnChangeScenarioType(int typeIndex)
         {
-            // A type change with no current selection (index -1) is ignored, so the scenario list
-            // is not reloaded in that case.
-            if (scenariosMenu.CurrentSelectionIndex != -1)
-                OnScenarioTypeChanged?.Invoke((ScenarioType)typeIndex, scenariosMenu.CurrentSelectionIndex);
+            // With no current selection (index -1) the other list is loaded at its first item.
+            OnScenarioTypeChanged?.Invoke((ScenarioType)typeIndex, Mathf.Max(scenariosMenu.CurrentSelectionIndex, 0));
         }
 
         private void OnSelectScenario()
