@@ -124,6 +124,7 @@ namespace PrivaNia.Tests.Stage
             Assert.Same(Content.ContentOf<MusicContentData>((MusicItemData)menu.CurrentSelection).audioClip, ambient.GetCurrentAmbient());
 
             Person.Click(catalog, "returnButton");
+            Assert.Equal("musica_pajaros", AudioSource.PlayedClips.Last().name);
             stage = Person.WaitFor<ImmersiveStageView>();
             Host.RunSeconds(0.6f);
             Assert.Equal(("Pájaros", "musica_pajaros"), (Music.musicPerStage[0].ObjectName, ambient.GetCurrentAmbient().name));

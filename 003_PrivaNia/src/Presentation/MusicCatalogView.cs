@@ -78,10 +78,11 @@ namespace PrivaNia.Presentation
         #endregion
 
         /// <summary>
-        /// This is set only by PlayMusic, so returning before any preview cross-fades to whatever
-        /// value it still holds.
+        /// This is set only by the first PlayMusic, so returning before any preview cross-fades to
+        /// whatever value it still holds.
         /// </summary>
         private AudioClip previousAmbient;
+        private bool wasPreviousAmbientSaved;
 
         protected override void OnInitialize()
         {
@@ -157,8 +158,12 @@ namespace PrivaNia.Presentation
         public void PlayMusic(AudioClip audioClip)
         {
             //We save the previous ambient music, so if the coach doesn't choose a music, it remains unaltered
-
-            previousAmbient = AmbientSoundSceneManager.sceneInstance.GetCurrentAmbient();
+            //Only the first preview saves it, since later ones would save the track previewed before
+            if (!wasPreviousAmbientSaved)
+            {
+                previousAmbient = AmbientSoundSceneManager.sceneInstance.GetCurrentAmbient();
+                wasPreviousAmbientSaved = true;
+            }
 
             AmbientSoundSceneManager.sceneInstance.PlayAmbientSound(audioClip);
         }
