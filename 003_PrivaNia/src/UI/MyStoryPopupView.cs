@@ -48,8 +48,7 @@ namespace PrivaNia.UI
 
         private void OnDestroy()
         {
-            // The listener is removed only from the last edited field. A field edited during an
-            // earlier setup keeps its listener.
+            // Only the last edited field holds the listener, since each setup removes the earlier one.
             if(stageBeingEditedIndex != -1)
                 storyInputFields[stageBeingEditedIndex].onValueChanged.RemoveListener(OnUpdateStoryText);
         }
@@ -71,6 +70,8 @@ namespace PrivaNia.UI
                 return;
             }
 
+            if (this.stageBeingEditedIndex != -1)
+                storyInputFields[this.stageBeingEditedIndex].onValueChanged.RemoveListener(OnUpdateStoryText);
             this.stageBeingEditedIndex = stageBeingEditedIndex;
 
             //Toggles Availability and On
@@ -118,8 +119,6 @@ namespace PrivaNia.UI
 
                     if (isEditing)
                     {
-                        // Each setup adds another listener, so calling setup again for the same
-                        // stage sends each edit more than once.
                         storyInputFields[i].onValueChanged.AddListener(OnUpdateStoryText);
                     }
                 }
