@@ -36,12 +36,12 @@ namespace PrivaNia {
 
         /// <summary>
         /// Maps a data index to a page. Example: 4 items per page and 3 pages, index 5 gives
-        /// floor(lerp(0, 2, 5/8)) = 1. With a single page the division is by zero, and the Lerp
-        /// clamps the result to page 0.
+        /// floor(lerp(0, 2, 5/8)) = 1. With a single page the divisor counts one page, so every
+        /// index gives page 0.
         /// </summary>
         private IEnumerator SettingCurrentlySelected(int dataIndex, Action onFinish) {
             //Recalculate the needed page
-            var pageIndex = Mathf.FloorToInt(Mathf.Lerp(0, totalPages - 1, dataIndex / (float)(pageItemsCount * (totalPages - 1))));
+            var pageIndex = Mathf.FloorToInt(Mathf.Lerp(0, totalPages - 1, dataIndex / (float)(pageItemsCount * Mathf.Max(totalPages - 1, 1))));
             MoveToPage(pageIndex);
             //When changing pages, we need to rebuild the layouts for allowing immediate change (instead of frame+1)
             LayoutRebuilder.ForceRebuildLayoutImmediate(currentPageContainer);
