@@ -126,8 +126,8 @@ namespace PrivaNia {
         }
 
         /// <summary>
-        /// ForceStop lets the transitioner settle both pages. SwapPages does not run in this case,
-        /// because it lives in the completion callback.
+        /// ForceStop lets the transitioner settle both pages and run the completion callback, so
+        /// SwapPages runs in this case too.
         /// </summary>
         private void StopDisplacing() {
             //We consider two possible cases for stopping displacement early (e.g. clicking when
