@@ -60,5 +60,16 @@ namespace PrivaNia.Tests.StoryEndViews
             Assert.Null(Characters.addedCharacters[1]);
             Assert.Empty(Elements.elementsPerStage[1]);
         }
+
+        [Fact]
+        public void TheChangesShowTheStagesFirstElementWhenTheStageLeftNoneMarkedAsAddedThroughThem()
+        {
+            SaveStages(1);
+            // As the stage leaves its elements when the author goes to another view from it.
+            Elements.elementsPerStage[1] = new List<StageElement> { new StageElement { contentObject = Loaded<ElementContentData, ElementItemData>(App.Shared<ElementItemsDataList>(), 1) } };
+
+            var changes = Open<StoryChangesView>(ViewKind.StoryChanges, "SecondStage");
+            Assert.Equal("Gato", Get<TMP_Text>(Get<StoryChangesNode>(changes, "findSomething"), "nameText").text);
+        }
     }
 }

@@ -136,9 +136,9 @@ namespace PrivaNia.Presentation {
 
         private void LoadAddedElement(int currentStageIndex) {
             addedElementsForStage = stageElements.elementsPerStage[currentStageIndex];
-            // The node always shows elementAddedThroughChanges, not the first element in the
-            // stage's list, so the list only decides whether the slot is empty.
-            StageElement baseElement = stageElements.elementAddedThroughChanges;
+            // The node shows elementAddedThroughChanges, or the first element in the stage's list
+            // when the stage left none; the list decides whether the slot is empty.
+            StageElement baseElement = stageElements.elementAddedThroughChanges ?? addedElementsForStage?.FirstOrDefault();
 
             if (addedElementsForStage != null && addedElementsForStage.Count > 0) {
                 view.LoadElementForStage(baseElement.ThumbnailSprite, baseElement.ObjectName);
