@@ -248,7 +248,7 @@ namespace PrivaNia
                 //If the loop option is set, we need to keep loading previews from beginning (or back)
                 //We clamp at last preview as the edge for placing the resting previews (e.g. configured
                 //preview elements = 3 and amount of data elements = 3 implies no circularity in loading
-                if(itemsData.Count - (i + 1) < 0)
+                if(itemsData.Count - (i + 1) <= 0)
                     dataIndex = -1;
                 else if(dataIndex >= itemsData.Count)
                     dataIndex = dataIndex % itemsData.Count;
@@ -333,7 +333,7 @@ namespace PrivaNia
             //All the elements must behave the same way as a transition, so we set the duration at the
             //end to avoid moving/scaling immediately
             var targetAlpha = changeElementsAlpha
-                ? 1 - 1f / (moveInPreviews.Length + 1) : -1;
+                ? 1 - 1f / moveOutPreviews.Length : -1;
             // The main element shrinks to the first secondary slot's size and alpha over the same
             // duration as the slide, so it arrives as a secondary preview.
             mainPreviewElement.StartHighlighting(secondaryPreviewWidth, secondaryPreviewsScaleFactors[0], displacementDuration, targetAlpha);
@@ -345,9 +345,8 @@ namespace PrivaNia
 
         protected override void OnLoadItems(int highlightedIndex) {
             if (highlightedIndex >= 0)  {
-                // The upper clamp is itemsData.Count, not Count - 1, so an index equal to Count
-                // reaches LoadAllPreviews unchanged.
-                currentPreviewIndex = Mathf.Min(Mathf.Max(0, highlightedIndex), itemsData.Count);
+                // An index past the end is clamped to the last item; an empty list keeps 0.
+                currentPreviewIndex = Mathf.Max(0, Mathf.Min(highlightedIndex, itemsData.Count - 1));
             } else {
                 currentPreviewIndex = 0;
             }

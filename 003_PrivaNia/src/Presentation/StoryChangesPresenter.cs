@@ -136,9 +136,9 @@ namespace PrivaNia.Presentation {
 
         private void LoadAddedElement(int currentStageIndex) {
             addedElementsForStage = stageElements.elementsPerStage[currentStageIndex];
-            // The node always shows elementAddedThroughChanges, not the first element in the
-            // stage's list, so the list only decides whether the slot is empty.
-            StageElement baseElement = stageElements.elementAddedThroughChanges;
+            // The node shows elementAddedThroughChanges, or the first element in the stage's list
+            // when the stage left none; the list decides whether the slot is empty.
+            StageElement baseElement = stageElements.elementAddedThroughChanges ?? addedElementsForStage?.FirstOrDefault();
 
             if (addedElementsForStage != null && addedElementsForStage.Count > 0) {
                 view.LoadElementForStage(baseElement.ThumbnailSprite, baseElement.ObjectName);
@@ -158,10 +158,10 @@ namespace PrivaNia.Presentation {
             if (updatedScenario == null) {
                 int currentStageIndex = storyEdition.stageBeingEditedIndex;
 
-                if (isContinuing) {
+                if (isContinuing && currentStageIndex > 0) {
                     // When continuing without a scenario, the stage copies the previous stage's
-                    // scenario and music. The index is clamped to 0..2, so stage 0 copies itself
-                    // and stage 3 copies stage 2.
+                    // scenario and music. The first stage has none to copy. The index is clamped
+                    // to 0..2, so stage 3 copies stage 2.
                     int sourceIndex = Math.Min(Math.Max(currentStageIndex - 1, 0), 2);
 
                     updatedScenarios[currentStageIndex] = updatedScenarios[sourceIndex];
