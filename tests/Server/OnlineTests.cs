@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using PrivaNia.Communication;
 using PrivaNia.Communication.Model;
 using PrivaNia.Communication.Requests;
 using PrivaNia.Communication.Responses;
 using PrivaNia.DataHandling.Online;
+using PrivaNia.Example;
 using Proyecto26;
 using UnityEngine;
 using Xunit;
@@ -24,7 +26,7 @@ namespace PrivaNia.Tests.Server
         }
 
         [Fact]
-        public void RegisteringOrLoggingInOnlineSendsTheTokenOnLaterCallsAndAWrongNameCodeReachesTheErrorCode()
+        public void RegisteringOrLoggingInOnlineSendsTheTokenOnLaterCallsAndAWrongNameCodeReachesTheErrorCodeAndAnUnservedLoginTheError()
         {
             var authenticator = new AuthenticatorOnline();
             UserRegisterResponse registered = null;
@@ -48,6 +50,12 @@ namespace PrivaNia.Tests.Server
             loader.GetStories(s => stories = s, null);
             Answer();
             Assert.Equal(registered.register.name_code, Assert.Single(stories).student.name_code);
+
+            System.Exception failure = null;
+            Host.Set(UrlsManager.Instance, "urlsData", App.Urls(Server.Url + "/v2"));
+            authenticator.Login(registered.register.name_code, null, null, e => failure = e);
+            Answer();
+            Assert.Equal("HTTP/1.1 404 Not Found", failure.Message);
         }
 
         [Fact]

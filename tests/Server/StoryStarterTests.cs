@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using PrivaNia.Communication;
 using PrivaNia.Example;
 using PrivaNia.Presentation;
 using PrivaNia.UI;
@@ -30,6 +31,19 @@ namespace PrivaNia.Tests.Server
             Assert.NotNull(Person.WaitFor<StoryNamerView>());
             Assert.Equal(2, App.Shared<StoryEditionData>().data.linkedActivityId);
             Assert.Equal("PLAYA22", App.Shared<ActivityData>().data.code);
+        }
+
+        [Fact]
+        public void AnActivitySearchTheServerDoesNotServeShowsTheConnectionError()
+        {
+            using var server = new Stubs.AppServer(0, Path.Combine(AppContext.BaseDirectory, "data.json"));
+            var starter = AtStoryStarter(server);
+            Host.Set(UrlsManager.Instance, "urlsData", App.Urls(server.Url + "/v2"));
+
+            Person.Type(starter, "activityCodeInputField", "PLAYA22");
+            Person.Click(starter, "viewActivityButton");
+            Assert.True(Person.WaitUntil(() => RestClient.WaitForResponses() && UnityEngine.Object.FindObjectOfType<ErrorScreenView>() != null));
+            Assert.Equal("Sin conexión", ((TMP_Text)Host.Get(Person.WaitFor<ErrorScreenView>(), "titleField")).text);
         }
     }
 }

@@ -78,8 +78,8 @@ namespace PrivaNia.Communication
 
         /// <summary>
         /// Logs in by name code. HTTP errors are not thrown here, so the status code decides the
-        /// outcome: 200 stores the token and returns the response, and 402 passes the raw body to
-        /// errorCodeOutput.
+        /// outcome: 200 stores the token and returns the response, 402 passes the raw body to
+        /// errorCodeOutput, and any other status goes to errorOutput.
         /// </summary>
         public void Login(string nameCode, Action<UserLoginResponse> output, Action<string> errorCodeOutput, Action<Exception> errorOutput)
         {
@@ -96,7 +96,6 @@ namespace PrivaNia.Communication
                 Timeout = 10
             };
 
-            // Any other status code invokes none of the callbacks, so the caller is left waiting.
             RestClient.Post(request, (err, res) =>
             {
                 // Only transport-level failures arrive here, because IgnoreHttpException is set.
@@ -118,7 +117,9 @@ namespace PrivaNia.Communication
                         Debug.Log("ERROR: " + res.Error);
                         errorCodeOutput?.Invoke(res.Text);
                         break;
-
+                    default:
+                        errorOutput?.Invoke(new Exception(res.Error));
+                        break;
                 }
             });
         }
@@ -173,8 +174,8 @@ namespace PrivaNia.Communication
                 IgnoreHttpException = true
             };
 
-            // HTTP errors are ignored, so only 200 and 406 produce a callback. Other statuses
-            // invoke nothing.
+            // HTTP errors are not thrown, so 200 and 406 are read here and any other status goes
+            // to errorOutput.
             RestClient.Get(requestHelper, (err, res) =>
             {
                 if(err == null)
@@ -197,6 +198,9 @@ namespace PrivaNia.Communication
                         case 406:
                             Debug.Log("ERROR: " + res.Error);
                             errorCodeOutput?.Invoke(res.Text);
+                            break;
+                        default:
+                            errorOutput?.Invoke(new Exception(res.Error));
                             break;
                     }
                 }
