@@ -57,7 +57,7 @@ namespace PrivaNia.Communication
             var request = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + "/api/register",
-                BodyString = "{\"name\":\"" + name + "\"}",
+                BodyString = JsonUtility.ToJson(new UserRegister { name = name }),
                 Timeout = 10
             };
 
@@ -165,8 +165,7 @@ namespace PrivaNia.Communication
         {
             string url = Endpoints.GetBasePath() + "/api/activities_search";
 
-            // The code is appended without URL encoding.
-            string urlParameters = "?filter_text=" + activityCode;
+            string urlParameters = "?filter_text=" + Uri.EscapeDataString(activityCode);
 
             RequestHelper requestHelper = new RequestHelper()
             {
