@@ -24,7 +24,7 @@ namespace PrivaNia.Tests.StoryViews
             return SignIn("Ana");
         }
 
-        /// <summary>A story with Luna in its second character slot, its first stages (text and picture) and its fifth star.</summary>
+        /// <summary>A story with Luna in its second character slot, its first stages (text, music and picture) and its fifth star.</summary>
         protected static int SaveStory(string name, int stages)
         {
             var saver = Saver;
@@ -32,7 +32,7 @@ namespace PrivaNia.Tests.StoryViews
             Answer<StoryCharacter>((o, e) => saver.SaveStoryCharacter(CharacterRequest(story.id, "Luna"), story.id, o, e));
             for (int i = 0; i < stages; i++)
             {
-                var phase = Answer<Phase>((o, e) => saver.SavePhase(new PhaseRequest { story_id = story.id, stage_id = Content.DatabaseId(1), order = i, text = "Etapa " + i }, o, e));
+                var phase = Answer<Phase>((o, e) => saver.SavePhase(new PhaseRequest { story_id = story.id, stage_id = Content.DatabaseId(1), music_asset_id = Content.DatabaseId(Content.Items<MusicItemData>()[0].id), order = i, text = "Etapa " + i }, o, e));
                 Answer<PhaseImage>((o, e) => saver.SavePhaseImage(story.id, phase.id, Png(2, 2), $"{story.id}_{i}.png", o, e));
             }
             Done((o, e) => saver.SaveStoryObjective(story.id, Translation.GetStoryObjectiveId(4), o, e));

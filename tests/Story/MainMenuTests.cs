@@ -42,7 +42,7 @@ namespace PrivaNia.Tests.StoryViews
         }
 
         [Fact]
-        public void DeletingAStoryAfterTheConfirmationTakesItOffTheGalleryAndContinuingAnotherGoesOnAfterItsLastStage()
+        public void DeletingAStoryAfterTheConfirmationTakesItOffTheGalleryAndAnotherLeftAtItsStageContinuesUnfinishedAfterItsLastStage()
         {
             string nameCode = SignedUp();
             SaveStory("El bosque", 3);
@@ -59,10 +59,14 @@ namespace PrivaNia.Tests.StoryViews
 
             Person.Click(Items(menu)[1], "editButton");
             Person.WaitUntil(() => Shown(menu, NavigationScreen.StoryView));
+            Person.Click(Get<Button[]>(menu, "stageEditButtons")[0]);
+            Person.Click(Person.WaitFor<ImmersiveStageView>(), "returnButton");
+            Person.Click(Person.WaitFor<ConfirmationScreenView>(), "acceptButton");
+            menu = Person.WaitFor<NavigationView>();
             Person.Click(menu, "continueStoryInViewButton");
             Assert.Equal(ViewKind.StoryChanges, History.First());
             var edition = App.Shared<StoryEditionData>().data;
-            Assert.Equal((1, 0), (edition.stageBeingEditedIndex, edition.lastCompletedStageIndex));
+            Assert.Equal((1, 0, false), (edition.stageBeingEditedIndex, edition.lastCompletedStageIndex, edition.isComplete));
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace PrivaNia.Presentation
             // Check for unfinished story creation
             if (storyEdition != null && !storyEdition.isNewStory)
             {
-                // The incoming story is always marked completed here, whatever its stages hold.
+                // The incoming story is completed when its last stage, index 2, is completed.
                 storyBeingViewed = new StoryData
                 {
                     id = storyEdition.storyId,
@@ -86,7 +86,7 @@ namespace PrivaNia.Presentation
                     storyCharactersIds = storyCharacters.storyCharactersIds,
                     phaseCharactersIdsPerStage = storyCharacters.phaseCharactersIdsPerStage,
                     activityId = storyEdition.linkedActivityId,
-                    completed = true
+                    completed = storyEdition.lastCompletedStageIndex == 2
                 };
             }
             else
