@@ -442,6 +442,7 @@ namespace PrivaNia.Presentation
                 StagesMusicOutput = null;
                 StoryTextOutput = null;
                 ActivityOutput = null;
+                LocalAchievementsStatusOutput = null;
 
                 // Move to next scene
                 onFinish?.Invoke();
