@@ -161,7 +161,9 @@ namespace PrivaNia.Presentation {
                 stagesIds = storyEdition.stagesIds,
                 stageImagesIds = storyEdition.stageImagesIds
             };
-            StoryNameEditionOutput = storyNameEdition;
+            StoryNameEditionOutput = new StoryNameEdition {
+                storyName = !string.IsNullOrEmpty(updatedStoryName) ? updatedStoryName : storyNameEdition.storyName
+            };
 
             // Any index outside 0 to 2 falls back to editing the first stage.
             StoryEndEndMessage endMessage = stageIndex switch {
