@@ -171,15 +171,14 @@ namespace PrivaNia.DataHandling.Online
 			});
 		}
 
-		/// <summary>
-		/// Unlike SavePhase, the success flag is not checked, so output may receive the phase of a
-		/// failed response.
-		/// </summary>
 		public void UpdatePhase(int phaseId, Communication.Requests.PhaseRequest phaseRequest, Action<Phase> output, Action errorOutput)
 		{
 			Singleton<ServerCommunicationManager>.Instance.PutPhase(phaseId, phaseRequest, response =>
 			{
-				output?.Invoke(response.phase);
+				if (response.success)
+					output?.Invoke(response.phase);
+				else
+					errorOutput?.Invoke();
 			}, exception =>
 			{
 				errorOutput?.Invoke();
