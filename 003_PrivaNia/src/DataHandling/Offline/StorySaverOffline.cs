@@ -100,6 +100,7 @@ namespace PrivaNia.DataHandling.Offline
 				// clip.
 				if (!request.isNetworkError)
 					audioClip = UnityEngine.Networking.DownloadHandlerAudioClip.GetContent(request);
+				request.Dispose();
 				
 				onRetrieved?.Invoke(audioClip);
 			}
@@ -167,7 +168,7 @@ namespace PrivaNia.DataHandling.Offline
 				// The helper object is destroyed only after the callback has run.
 				clipRequester.StartCoroutine(clipRequester.GetClip(sourcePath, audioType, clip =>
 				{
-					Debug.Log(clip.length);
+					if (clip != null) Debug.Log(clip.length);
 					onRetrieved?.Invoke(clip);
 					UnityEngine.Object.Destroy(clipRequester.gameObject);
 				}));
