@@ -47,6 +47,7 @@ public static class ImageDownloadUtility
                 var spritePivot = new Vector2(0.5f,0.5f);
                 sprite = Sprite.Create(texture, spriteRect, spritePivot);
             }
+            webRequest.Dispose();
             callback?.Invoke(sprite);
         }
 
