@@ -108,6 +108,7 @@ namespace PrivaNia.Tests.Stage
         {
             var stage = OpenStage();
             var ambient = AmbientSoundSceneManager.sceneInstance;
+            Assert.True(Person.WaitUntil(() => ambient.GetCurrentAmbient()?.name == "musica_pajaros"));
             Person.Click(stage, "addMusicButton");
             var catalog = Person.WaitFor<MusicCatalogView>();
             var menu = Get<ItemSelectorMenu>(catalog, "musicMenu");
