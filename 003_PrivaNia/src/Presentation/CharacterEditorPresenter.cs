@@ -248,7 +248,7 @@ namespace PrivaNia.Presentation
             int editionIndex = storyEdition.stageBeingEditedIndex;
             // The next slot stays the same only while a single sheet is being edited; otherwise -1
             // marks that there is no pending slot.
-            int index = storyCharacters.isEditingSingleSheet ? characterToAddIndex : -1;
+            int nextSlotIndex = storyCharacters.isEditingSingleSheet ? characterToAddIndex : -1;
 
             addedCharacter.slotIndex = characterToAddIndex;
             addedCharacter.wasAddedThroughStoryChanges = storyCharacters.isAddingThroughChanges;
@@ -260,7 +260,7 @@ namespace PrivaNia.Presentation
 
             // Zero counts as "no position given", so a requested X of exactly 0 is never written.
             if (storyCharacters.nextCharacterPositionX != 0)
-                addedCharacter.Positions[editionIndex] = new Vector3?(new Vector3(storyCharacters.nextCharacterPositionX, 0, 0));
+                addedCharacter.Positions[editionIndex] = new Vector3(storyCharacters.nextCharacterPositionX, 0, 0);
 
             if (addedCharacter.bodyType != BodyType.Abstract)
             {
@@ -276,8 +276,7 @@ namespace PrivaNia.Presentation
             // stages 2 and up are shown.
             for (int i = 0; i < addedCharacter.IsHidden.Length; i++)
             {
-                int from = addedCharacter.stageIndexOfAddition;
-                addedCharacter.IsHidden[i] = from < editionIndex ? addedCharacter.IsHidden[i] : i < editionIndex;
+                addedCharacter.IsHidden[i] = addedCharacter.stageIndexOfAddition < editionIndex ? addedCharacter.IsHidden[i] : i < editionIndex;
             }
 
             addedCharacters[characterToAddIndex] = addedCharacter;
@@ -287,7 +286,7 @@ namespace PrivaNia.Presentation
             StoryCharactersOutput = new StoryCharacters
             {
                 addedCharacters = addedCharacters,
-                nextSlotToAddIndex = index,
+                nextSlotToAddIndex = nextSlotIndex,
                 isEditingSingleSheet = storyCharacters.isEditingSingleSheet,
                 isAddingThroughChanges = storyCharacters.isAddingThroughChanges,
                 storyCharactersIds = storyCharacters.storyCharactersIds,
@@ -302,8 +301,7 @@ namespace PrivaNia.Presentation
         /// </summary>
         private void SaveStoryCharacter(CharacterData characterData, Action finalizeAction)
         {
-            int storyId = storyEdition.storyId;
-            StoryCharacterRequest storyCharacterRequest = SingletonMonoBehaviour<DatabaseTranslationManager>.Instance.GetStoryCharacterRequest(characterData, storyId);
+            StoryCharacterRequest storyCharacterRequest = SingletonMonoBehaviour<DatabaseTranslationManager>.Instance.GetStoryCharacterRequest(characterData, storyEdition.storyId);
 
             view.ShowLoading();
 
@@ -727,11 +725,11 @@ namespace PrivaNia.Presentation
             ContentRetriever<IT, CT> retriever, List<CT> contentRetrieved) where IT : ItemData where CT : ScriptableObject, ICharacterContent
         {
             CT contentAlreadyRetrieved = contentRetrieved.Find(c => c.Id == item.id);
-            bool CharacterContentIsAvailable = contentAlreadyRetrieved != null;
+            bool characterContentIsAvailable = contentAlreadyRetrieved != null;
 
-            view.SetSaveHumanoidButtonInteractable(CharacterContentIsAvailable && partsBeingRetrievedCount == 0); //Disable button when loading part content
+            view.SetSaveHumanoidButtonInteractable(characterContentIsAvailable && partsBeingRetrievedCount == 0); //Disable button when loading part content
 
-            if (!CharacterContentIsAvailable)
+            if (!characterContentIsAvailable)
             {
                 partsBeingRetrievedCount++;
 

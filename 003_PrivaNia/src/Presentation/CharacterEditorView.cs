@@ -100,9 +100,8 @@ namespace PrivaNia.Presentation
 			var bodyRetrieversDictionary = new System.Collections.Generic.Dictionary<BodyType, ContentRetriever<CharacterBodyItemData, CharacterBodyContentData>>();
 			var expressionContentRetriever = new ContentRetriever<CharacterExpressionItemData, CharacterExpressionContentData>(humanoidExpressions);
 			var objectRetriever = new ContentRetriever<ElementItemData, ElementContentData>(objectItemsList);
-			// Body types 0 to 3 are visited by casting the loop index. Adding a BodyType value, or
-			// moving one out of that range, means changing this bound too.
-			for (int bodyType = 0; bodyType < 4; bodyType++)
+			// Every body type below COUNT is visited by casting the loop index.
+			for (int bodyType = 0; bodyType < (int)BodyType.COUNT; bodyType++)
 			{
                 // Abstract gets no retrievers, so its key is also never looked up in the three
                 // inspector dictionaries.
@@ -239,21 +238,21 @@ namespace PrivaNia.Presentation
 
 			// The UI Image cannot be captured directly, so its sprite is copied onto a temporary
 			// SpriteRenderer under the capture rect, destroyed once the capture is taken.
-			GameObject spriteRenderer = new GameObject("Object Renderer", new[] { typeof(SpriteRenderer)});
-			SpriteRenderer sprtRenderer = spriteRenderer.GetComponent<SpriteRenderer>();
-			spriteRenderer.layer = characterLayer;
-			spriteRenderer.transform.parent = objectCaptureRectTransform;
+			GameObject rendererObject = new GameObject("Object Renderer", new[] { typeof(SpriteRenderer)});
+			SpriteRenderer spriteRenderer = rendererObject.GetComponent<SpriteRenderer>();
+			rendererObject.layer = characterLayer;
+			rendererObject.transform.parent = objectCaptureRectTransform;
 
-			spriteRenderer.transform.localPosition = Vector3.zero;
+			rendererObject.transform.localPosition = Vector3.zero;
 			// The sprite is scaled up 100 times; with this scale a sprite's world size matches UI
 			// pixel units at 100 pixels per unit.
-			spriteRenderer.transform.localScale = Vector3.one * 100;
-			sprtRenderer.sprite = objectCharacterPreview.sprite;
-			sprtRenderer.sortingLayerName = "Overlay UI";
+			rendererObject.transform.localScale = Vector3.one * 100;
+			spriteRenderer.sprite = objectCharacterPreview.sprite;
+			spriteRenderer.sortingLayerName = "Overlay UI";
 
 			spriteCapturer.CaptureSprite(objectCaptureRectTransform, characterLayer, (sprite) =>
 			{
-				Destroy(spriteRenderer);
+				Destroy(rendererObject);
 				characterPreviews.fullBodySprite = sprite;
 				// An object character has a single picture, used as both the full-body image and
 				// the thumbnail.

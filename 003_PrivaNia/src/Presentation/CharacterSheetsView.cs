@@ -148,8 +148,8 @@ namespace PrivaNia.Presentation
         #region LifeCycle Methods
         void OnSheetValueChange(bool isComplete)
         {
-            // The button is a Unity object, so this cast also treats a destroyed button as absent.
-            if (!(bool)currentlySelectedCharacterButton) return;
+            // The button is a Unity object, so this test also treats a destroyed button as absent.
+            if (!currentlySelectedCharacterButton) return;
 
             // Nothing changes while the sheet stays incomplete and was not finished before; a
             // finished sheet that loses a field drops back to in progress.
@@ -269,7 +269,7 @@ namespace PrivaNia.Presentation
         {
             // The accept action is stored on shared confirmation data, so each call replaces the
             // previous callback.
-            loseChangesConfirmationData.acceptAction = new UnityEngine.Events.UnityAction(()=> {onAccept?.Invoke();});
+            loseChangesConfirmationData.acceptAction = () => { onAccept?.Invoke(); };
             OnConfirmationThrown?.Invoke(loseChangesConfirmationData);
         }
         #endregion

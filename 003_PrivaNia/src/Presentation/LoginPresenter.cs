@@ -101,7 +101,7 @@ namespace PrivaNia.Presentation
             view.ShowRegistrationLoading();
 
             // The loading view stays up until one of these callbacks runs and replaces it.
-            authenticator.Register(name, UpdateviewAfterRegister, OnRegistrationError);
+            authenticator.Register(name, UpdateViewAfterRegister, OnRegistrationError);
         }
 
         private void OnAttemptLogin(string nameCode)
@@ -117,7 +117,7 @@ namespace PrivaNia.Presentation
                 // it.
                 authenticator.Login(nameCode, userLoginResponse =>
                 {
-                    UpdateviewAfterLogin(userLoginResponse, nameCode);
+                    UpdateViewAfterLogin(userLoginResponse, nameCode);
                 }, OnLoginError, OnConnectionError);
             }
 
@@ -165,7 +165,7 @@ namespace PrivaNia.Presentation
             view.Finalize(LoginEndMessage.Registered);
         }
 
-        private void UpdateviewAfterRegister(UserRegisterResponse response)
+        private void UpdateViewAfterRegister(UserRegisterResponse response)
         {
             // These fields must be set before the credential is shown, since both printing and
             // continuing read them.
@@ -174,7 +174,7 @@ namespace PrivaNia.Presentation
             view.ShowCreatedCredential(nameCode);
         }
 
-        private void UpdateviewAfterLogin(UserLoginResponse response, string loginNameCode)
+        private void UpdateViewAfterLogin(UserLoginResponse response, string loginNameCode)
         {
             // The login response does not return which nameCode is associated with the
             // role "coach", so we need to know which coach just logged in
