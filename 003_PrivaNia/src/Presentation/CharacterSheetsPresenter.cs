@@ -96,7 +96,7 @@ namespace PrivaNia.Presentation
 			bool hasMadeChanges = false;
 			// This assumes exactly 4 slots in both arrays. Slots that are null on either side
 			// count as unchanged.
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < StoryData.CharacterSlotsCount; i++)
 				if (storyCharacters.addedCharacters[i] != null && charactersToEdit[i] != null && 
 					!storyCharacters.addedCharacters[i].sheetData.Equals(charactersToEdit[i].sheetData))
 				{
@@ -136,7 +136,7 @@ namespace PrivaNia.Presentation
 							// Completion is counted against 4 instead of charactersToEdit.Length,
 							// so the array must have exactly 4 slots or onAllUpdated never runs.
 							// Empty slots add to the count straight away.
-							if (charactersUpdatedCount == 4)
+							if (charactersUpdatedCount == StoryData.CharacterSlotsCount)
 							{
 								view.HideLoading();
 								onAllUpdated?.Invoke();
@@ -153,7 +153,7 @@ namespace PrivaNia.Presentation
 				else
 				{
 					charactersUpdatedCount++;
-					if (charactersUpdatedCount == 4)
+					if (charactersUpdatedCount == StoryData.CharacterSlotsCount)
 					{
 						view.HideLoading();
 						onAllUpdated?.Invoke();

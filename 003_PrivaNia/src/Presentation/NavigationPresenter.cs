@@ -280,7 +280,7 @@ namespace PrivaNia.Presentation
             }
             view.SetStoryProgress(storyProgressState);
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
                 view.SetEditStageButtonActive(i, storyData.stageIds[i] != -1);
 
             view.InitializeStoryDetailsPopUp(storyData.lastCompletedStageIndex);
@@ -459,8 +459,8 @@ namespace PrivaNia.Presentation
 
             // The per-stage character id arrays are recreated before loading, giving three stages
             // of four slots each.
-            for (int i = 0; i < 3; i++)
-                storyData.phaseCharactersIdsPerStage[i] = new int[4];
+            for (int i = 0; i < StoryData.StagesCount; i++)
+                storyData.phaseCharactersIdsPerStage[i] = new int[StoryData.CharacterSlotsCount];
 
             SingletonMonoBehaviour<DatabaseTranslationManager>.Instance.LoadCharactersForStory(storyData,
 
@@ -469,7 +469,7 @@ namespace PrivaNia.Presentation
                 {
                     // Stages load in parallel; the counter counts both loaded and missing stages
                     // so the view appears only after all three are accounted for.
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < StoryData.StagesCount; i++)
                     {
                         // If stage is valid, load it
                         if (storyData.stageIds[i] != -1)
@@ -483,7 +483,7 @@ namespace PrivaNia.Presentation
                                         () =>
                                         {
                                             // When all stages loaded, update view
-                                            if (++stagesLoadedCount == 3)
+                                            if (++stagesLoadedCount == StoryData.StagesCount)
                                             {
                                                 view.HideLoading();
                                                 ShowStoryViewScreen(storyData);
@@ -508,7 +508,7 @@ namespace PrivaNia.Presentation
                         else
                         {
                             // When all stages loaded, update view
-                            if (++stagesLoadedCount == 3)
+                            if (++stagesLoadedCount == StoryData.StagesCount)
                             {
                                 view.HideLoading();
                                 ShowStoryViewScreen(storyData);

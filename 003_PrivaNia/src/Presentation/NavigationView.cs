@@ -284,7 +284,7 @@ namespace PrivaNia.Presentation
             if (stageCaptures == null)
                 return;
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
                 stagePreviews[i].sprite = stageCaptures[i] != null ? stageCaptures[i] : stageThumbnailPlaceholder;
         }
 

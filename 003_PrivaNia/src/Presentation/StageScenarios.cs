@@ -14,9 +14,9 @@ namespace PrivaNia.Presentation
 		
 		public StageScenarios()
 		{
-            scenariosPerStage = new StageScenario[3];
-            stageScreenshotsPerStage = new Sprite[3];
-            cameraPositionsPerStage = new Vector3?[3];
+            scenariosPerStage = new StageScenario[StoryData.StagesCount];
+            stageScreenshotsPerStage = new Sprite[StoryData.StagesCount];
+            cameraPositionsPerStage = new Vector3?[StoryData.StagesCount];
 		}
 
 		/// <summary>
@@ -27,7 +27,7 @@ namespace PrivaNia.Presentation
 		{
             byte[] encodedPicture = null;
             fileName = null;
-			if (stageIndex >= 0 && stageIndex < 3 && stageScreenshotsPerStage[stageIndex] != null)
+			if (stageIndex >= 0 && stageIndex < StoryData.StagesCount && stageScreenshotsPerStage[stageIndex] != null)
 			{
 				// Encodes the sprite's whole texture, which must be readable for EncodeToPNG to
 				// work.

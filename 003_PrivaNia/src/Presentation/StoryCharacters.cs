@@ -30,9 +30,9 @@ namespace PrivaNia.Presentation
 		public int lastSheetInViewIndex = -1;
 		public StoryCharacters()
 		{
-            storyCharactersIds = new int[4];
-            addedCharacters = new CharacterData[4];
-            phaseCharactersIdsPerStage = new int[3][];
+            storyCharactersIds = new int[StoryData.CharacterSlotsCount];
+            addedCharacters = new CharacterData[StoryData.CharacterSlotsCount];
+            phaseCharactersIdsPerStage = new int[StoryData.StagesCount][];
 		}
 
 		/// <summary>

@@ -15,8 +15,8 @@ namespace PrivaNia.Presentation
         /// <summary>
         /// One entry per stage; the story has three stages.
         /// </summary>
-        public int[] stagesIds = new int[3];
-        public int[] stageImagesIds = new int[3];
+        public int[] stagesIds = new int[StoryData.StagesCount];
+        public int[] stageImagesIds = new int[StoryData.StagesCount];
 
         public int stageBeingEditedIndex;
         public int lastCompletedStageIndex = -1;

@@ -155,8 +155,8 @@ namespace PrivaNia.Presentation
 
             // Fills three stage slots with four character ids each, which assumes
             // phaseCharactersIdsPerStage already has at least three entries after construction.
-            for (int i = 0; i < 3; i++)
-                StoryCharactersOutput.phaseCharactersIdsPerStage[i] = new int[4];
+            for (int i = 0; i < StoryData.StagesCount; i++)
+                StoryCharactersOutput.phaseCharactersIdsPerStage[i] = new int[StoryData.CharacterSlotsCount];
 
             view.Finalize(StoryStarterEndMessage.StartedNewStory);
         }
