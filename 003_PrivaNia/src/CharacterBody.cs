@@ -114,8 +114,6 @@ namespace PrivaNia
         /// </summary>
         public Vector2 GetFullBoundsSize()
         {
-            Vector2 size = Vector2.zero;
-
             // With no child renderers the min and max values stay at their extremes and the
             // resulting rect is meaningless.
             SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>();
@@ -143,8 +141,7 @@ namespace PrivaNia
             Vector3[] worldCorners = new Vector3[4] { new Vector3(minX, minY, 0), new Vector3(minX, maxY, 0), new Vector3(maxX, maxY, 0), new Vector3(maxX, minY, 0) };
             rect = CustomRectTransformUtility.GetScreenSpaceCameraRect(worldCorners, canvasRectTransform, Camera.main);
 
-            size = rect.size;
-            return size;
+            return rect.size;
         }
 
         /// <summary>
@@ -152,7 +149,6 @@ namespace PrivaNia
         /// </summary>
         public Vector2 GetHeadBoundsSize()
         {
-            Vector2 size = Vector2.zero;
             RectTransform canvasRectTransform = GetComponentInParent<Canvas>().transform as RectTransform;
 
             Rect rect;
@@ -165,8 +161,7 @@ namespace PrivaNia
             };
             rect = CustomRectTransformUtility.GetScreenSpaceCameraRect(worldCorners, canvasRectTransform, Camera.main);
 
-            size = rect.size;
-            return size;
+            return rect.size;
         }
     }
 }

@@ -25,12 +25,12 @@ namespace PrivaNia
 
             // A mirrored object (negative x scale) turns the opposite way, so the 90 degree
             // correction flips sign with the facing.
-            float angle = transform.lossyScale.x >= 0 ? -1 : 1;
+            float facingSign = transform.lossyScale.x >= 0 ? -1 : 1;
             // The offset is multiplied by the scale so it shrinks, grows and mirrors with the
             // character; for scale x = -1 an offset of 0.2 moves the follower left.
             Vector3 offsetX = transform.right * offset.x * transform.lossyScale.x;
             Vector3 offsetY = transform.up * offset.y * transform.lossyScale.y;
-            transform.rotation = joint.rotation * Quaternion.AngleAxis(90 * angle, Vector3.forward);
+            transform.rotation = joint.rotation * Quaternion.AngleAxis(90 * facingSign, Vector3.forward);
             transform.position = joint.position + offsetX + offsetY;
         }
     }

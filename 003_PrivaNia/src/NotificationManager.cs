@@ -114,10 +114,10 @@ namespace PrivaNia
             }
         }
 
-        public void RemoveNotification(Notification n)
+        public void RemoveNotification(Notification notification)
         {
-            notifications.Remove(n);
-            n.transform.SetParent(inactiveNotificationsParent);
+            notifications.Remove(notification);
+            notification.transform.SetParent(inactiveNotificationsParent);
 
             // After a removal, unless paused, hidden notifications in the first
             // maxNotificationCount places are started in queue order.

@@ -6,9 +6,9 @@ namespace PrivaNia
     {
         Pool pool = null;
 
-        public void SetPool(Pool po)
+        public void SetPool(Pool pool)
         {
-            pool = po;
+            this.pool = pool;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace PrivaNia
         /// A Renderer's material property already returns a per-object copy; an Image shares its
         /// material, so it is copied here by hand so tints affect only this image.
         /// </summary>
-        private void ChacheMaterials()
+        private void CacheMaterials()
         {
             Renderer renderer = GetComponent<Renderer>();
             Image image = GetComponent<Image>();
@@ -35,7 +35,7 @@ namespace PrivaNia
             // Materials are cached lazily, so SetMask and ReplaceColors work even if called before
             // any other setup.
             if (!currentMaterial)
-                ChacheMaterials();
+                CacheMaterials();
 
             if (currentMaterial)
                 currentMaterial.SetTexture("_MaskTex", mask ? mask.texture : null);
@@ -47,7 +47,7 @@ namespace PrivaNia
         public void ReplaceColors(Color? skinColor, Color? hairColor)
         {
             if (!currentMaterial)
-                ChacheMaterials();
+                CacheMaterials();
 
             if (currentMaterial)
             {

@@ -103,41 +103,41 @@ namespace PrivaNia
         /// </summary>
         private List<AssetReference> GetCharacterReferencesToRemove()
         {
-            List<AssetReference> charaterReferencesToRemove = new List<AssetReference>();
+            List<AssetReference> characterReferencesToRemove = new List<AssetReference>();
             for (int i = 0; i < addedCharacters.Length; i++)
             {
                 if (addedCharacters[i] == null) continue;
                 if (addedCharacters[i].bodyType == BodyType.Abstract)
                 {
-                    if (addedCharacters[i].objectItemReference != null) charaterReferencesToRemove.Add(addedCharacters[i].objectItemReference);
-                    if (addedCharacters[i].objectReference != null) charaterReferencesToRemove.Add(addedCharacters[i].objectReference);
+                    if (addedCharacters[i].objectItemReference != null) characterReferencesToRemove.Add(addedCharacters[i].objectItemReference);
+                    if (addedCharacters[i].objectReference != null) characterReferencesToRemove.Add(addedCharacters[i].objectReference);
                 }
                 else
                 {
                     if (addedCharacters[i].head != null)
                     {
-                        if (addedCharacters[i].head.ItemReference != null) charaterReferencesToRemove.Add(addedCharacters[i].head.ItemReference);
-                        if (addedCharacters[i].head.ContentReference != null) charaterReferencesToRemove.Add(addedCharacters[i].head.ContentReference);
+                        if (addedCharacters[i].head.ItemReference != null) characterReferencesToRemove.Add(addedCharacters[i].head.ItemReference);
+                        if (addedCharacters[i].head.ContentReference != null) characterReferencesToRemove.Add(addedCharacters[i].head.ContentReference);
                     }
                     if (addedCharacters[i].face != null)
                     {
-                        if (addedCharacters[i].face.ItemReference != null) charaterReferencesToRemove.Add(addedCharacters[i].face.ItemReference);
-                        if (addedCharacters[i].face.ContentReference != null) charaterReferencesToRemove.Add(addedCharacters[i].face.ContentReference);
+                        if (addedCharacters[i].face.ItemReference != null) characterReferencesToRemove.Add(addedCharacters[i].face.ItemReference);
+                        if (addedCharacters[i].face.ContentReference != null) characterReferencesToRemove.Add(addedCharacters[i].face.ContentReference);
                     }
                     if (addedCharacters[i].body != null)
                     {
-                        if (addedCharacters[i].body.ItemReference != null) charaterReferencesToRemove.Add(addedCharacters[i].body.ItemReference);
-                        if (addedCharacters[i].body.ContentReference != null) charaterReferencesToRemove.Add(addedCharacters[i].body.ContentReference);
+                        if (addedCharacters[i].body.ItemReference != null) characterReferencesToRemove.Add(addedCharacters[i].body.ItemReference);
+                        if (addedCharacters[i].body.ContentReference != null) characterReferencesToRemove.Add(addedCharacters[i].body.ContentReference);
                     }
                     if (addedCharacters[i].expression != null)
                     {
-                        if (addedCharacters[i].expression.ItemReference != null) charaterReferencesToRemove.Add(addedCharacters[i].expression.ItemReference);
-                        if (addedCharacters[i].expression.ContentReference != null) charaterReferencesToRemove.Add(addedCharacters[i].expression.ContentReference);
+                        if (addedCharacters[i].expression.ItemReference != null) characterReferencesToRemove.Add(addedCharacters[i].expression.ItemReference);
+                        if (addedCharacters[i].expression.ContentReference != null) characterReferencesToRemove.Add(addedCharacters[i].expression.ContentReference);
                     }
                 }
             }
 
-            return charaterReferencesToRemove;
+            return characterReferencesToRemove;
         }
         private List<AssetReference> GetScenarioReferencesToRemove()
         {

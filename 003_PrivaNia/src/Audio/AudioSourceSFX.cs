@@ -31,16 +31,16 @@ namespace PrivaNia.Audio
             audioSourceUI.playOnAwake = false;
             audioSourceUI.outputAudioMixerGroup = mixerGroupUI;
 
-            GameObject newIngameObjUI = new GameObject("Audio Source InGame");
-            newIngameObjUI.transform.SetParent(transform);
-            audioSourceInGame = newIngameObjUI.AddComponent<AudioSource>();
+            GameObject newObjInGame = new GameObject("Audio Source InGame");
+            newObjInGame.transform.SetParent(transform);
+            audioSourceInGame = newObjInGame.AddComponent<AudioSource>();
             audioSourceInGame.loop = false;
             audioSourceInGame.playOnAwake = false;
             audioSourceInGame.outputAudioMixerGroup = mixerGroupInGame;
 
-            GameObject newLocutionsObjUI = new GameObject("Audio Source Locutions");
-            newLocutionsObjUI.transform.SetParent(transform);
-            audioSourceLocutions = newLocutionsObjUI.AddComponent<AudioSource>();
+            GameObject newObjLocutions = new GameObject("Audio Source Locutions");
+            newObjLocutions.transform.SetParent(transform);
+            audioSourceLocutions = newObjLocutions.AddComponent<AudioSource>();
             audioSourceLocutions.loop = false;
             audioSourceLocutions.playOnAwake = false;
             audioSourceLocutions.outputAudioMixerGroup = mixerGroupLocutions;

@@ -75,13 +75,13 @@ namespace PrivaNia.Audio
 
             if (!nextTrack)
             {
-                GameObject currentTrackGO = new GameObject("Next Track");
-                nextTrack = currentTrackGO.AddComponent<AudioSource>();
+                GameObject nextTrackGO = new GameObject("Next Track");
+                nextTrack = nextTrackGO.AddComponent<AudioSource>();
                 nextTrack.volume = 0f;
                 nextTrack.playOnAwake = false;
                 nextTrack.loop = true;
                 nextTrack.outputAudioMixerGroup = bgMusicSceneSettings.AudioMixerGroup;
-                currentTrackGO.transform.SetParent(transform);
+                nextTrackGO.transform.SetParent(transform);
             }
         }
 
