@@ -29,11 +29,11 @@ namespace PrivaNia
             // and the constructor is NOT called.
 
             // Initializes the array with the probabilities evenly distributed.
-            float evenProbability = 100f / 6;
+            float evenProbability = 100f / (int)CharacterExpression.COUNT;
 
-            // Hard-coded to 6 expressions, the same count MakeValid enforces; each starts at
+            // One entry per expression, the same count MakeValid enforces; each starts at
             // 100/6, about 16.67.
-            probabilities = new ExpressionProbabilityPair[6];
+            probabilities = new ExpressionProbabilityPair[(int)CharacterExpression.COUNT];
             for (int i = 0; i < probabilities.Length; i++) 
                 probabilities[i] = new ExpressionProbabilityPair(){
                     expression = (CharacterExpression)i,
@@ -53,11 +53,11 @@ namespace PrivaNia
                 return;
             }
 
-            if (probabilities.Length != 6)
+            if (probabilities.Length != (int)CharacterExpression.COUNT)
             {
                 Debug.LogWarning("The amount of probabilities isn't the same as the amount of expressions. Fixing...");
                 // Slots added by the resize get their index's expression at 0%.
-                System.Array.Resize(ref probabilities, 6);
+                System.Array.Resize(ref probabilities, (int)CharacterExpression.COUNT);
                 for (int i = 0; i < probabilities.Length; i++)
                     if (probabilities[i] == null) probabilities[i] = new ExpressionProbabilityPair { expression = (CharacterExpression)i };
             }
@@ -70,14 +70,14 @@ namespace PrivaNia
                     Debug.LogWarning("The expression was set at the incorrect index. Fixing...");
                     // Swaps with the entry that holds expression i, so each percentage stays
                     // attached to its own expression.
-                    var expressionIndex = System.Array.Find(probabilities, p => p.expression == (CharacterExpression)i);
-                    if (expressionIndex != null)
+                    var matchingPair = System.Array.Find(probabilities, p => p.expression == (CharacterExpression)i);
+                    if (matchingPair != null)
                     {
                         var expression = probabilities[i].expression;
                         var percentage = probabilities[i].probabilityPercentage;
-                        probabilities[i].probabilityPercentage = expressionIndex.probabilityPercentage;
-                        expressionIndex.expression = expression;
-                        expressionIndex.probabilityPercentage = percentage;
+                        probabilities[i].probabilityPercentage = matchingPair.probabilityPercentage;
+                        matchingPair.expression = expression;
+                        matchingPair.probabilityPercentage = percentage;
                     }
 
                     probabilities[i].expression = (CharacterExpression)i;
