@@ -18,7 +18,7 @@ namespace PrivaNia.ImmersiveStage
         [SerializeField] private Transform charactersContainer = null;
         [SerializeField] private Transform objectsContainer = null;
 
-        [SerializeField] private Transform[] characterSpawnPoints = new Transform[4];
+        [SerializeField] private Transform[] characterSpawnPoints = new Transform[StoryData.CharacterSlotsCount];
 
 
         [Header("Settings")]
@@ -152,12 +152,12 @@ namespace PrivaNia.ImmersiveStage
             characterData.IsHidden[stageIndex] = !spriteTransformer.gameObject.activeSelf;
         }
 
-        private void SaveBasicObjectTransformations(StageElement stgaeElement, SpriteTransformer spriteTransformer)
+        private void SaveBasicObjectTransformations(StageElement stageElement, SpriteTransformer spriteTransformer)
         {
-            stgaeElement.Position = spriteTransformer.GetLocalPosition();
-            stgaeElement.Rotation = spriteTransformer.GetLocalRotation();
-            stgaeElement.ScaleFactor = spriteTransformer.GetScaleFactor();
-            stgaeElement.Flipped = spriteTransformer.IsFlipped();
+            stageElement.Position = spriteTransformer.GetLocalPosition();
+            stageElement.Rotation = spriteTransformer.GetLocalRotation();
+            stageElement.ScaleFactor = spriteTransformer.GetScaleFactor();
+            stageElement.Flipped = spriteTransformer.IsFlipped();
         }
 
         private void SaveHumanoidTransformations(CharacterData characterData, SpriteTransformer spriteTransformer, int stageIndex)
@@ -269,7 +269,7 @@ namespace PrivaNia.ImmersiveStage
         public void SpawnCharacter(CharacterData characterData, int stageIndex)
         {
             // The hard limit of 4 matches the default number of spawn points.
-            if (spawnedCharacters.Count >= 4)
+            if (spawnedCharacters.Count >= StoryData.CharacterSlotsCount)
             {
                 Debug.LogWarning("The spawn limit for the characters has been reached.", gameObject);
                 return;
@@ -285,7 +285,7 @@ namespace PrivaNia.ImmersiveStage
 
         public GameObject SpawnCharacter(CharacterData characterData)
         {
-            if (spawnedCharacters.Count >= 4)
+            if (spawnedCharacters.Count >= StoryData.CharacterSlotsCount)
             {
                 Debug.LogWarning("The spawn limit for the characters has been reached.", gameObject);
                 return null;
@@ -341,10 +341,10 @@ namespace PrivaNia.ImmersiveStage
             // Handle object transformations
             for (int i = 0; i < spawnedObjects.Count; i++)
             {
-                StageElement stgaeElement = spawnedObjects[i].assetData;
+                StageElement stageElement = spawnedObjects[i].assetData;
                 SpriteTransformer spriteTransformer = spawnedObjects[i].spriteTransformer;
 
-                SaveBasicObjectTransformations(stgaeElement, spriteTransformer);
+                SaveBasicObjectTransformations(stageElement, spriteTransformer);
             }
         }
 
@@ -374,12 +374,12 @@ namespace PrivaNia.ImmersiveStage
 
             if (pair.spriteTransformer)
             {
-                CharacterBody characterFace = pair.spriteTransformer.GetComponentInChildren<CharacterBody>(true);
+                CharacterBody characterBody = pair.spriteTransformer.GetComponentInChildren<CharacterBody>(true);
 
                 CharacterFaceContentData faceContentData = characterData.face.content;
 
                 // Abstract figures have no CharacterBody, so the null-conditional skips them.
-                characterFace?.ChangeFace(faceContentData.facialExpressions[(int)characterExpression]);
+                characterBody?.ChangeFace(faceContentData.facialExpressions[(int)characterExpression]);
             }
         }
 

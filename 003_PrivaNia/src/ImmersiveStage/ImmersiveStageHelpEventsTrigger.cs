@@ -49,7 +49,7 @@ namespace PrivaNia.ImmersiveStage
                 loadedScenario = scenarios.scenariosPerStage[storyEdition.stageBeingEditedIndex];
                 stageElements = new List<StageElement>();
                 // Elements are collected from all three stages, not only the one being edited.
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < StoryData.StagesCount; i++)
                 {
                     if (elements != null && elements.elementsPerStage != null && elements.elementsPerStage[i] != null && elements.elementsPerStage[i].Count > 0)
                     {
@@ -168,22 +168,22 @@ namespace PrivaNia.ImmersiveStage
             StoryEventsManager.Instance.AchievementManager.GetProperty("15Words").Value = CountStoryWords(text);
             StoryEventsManager.Instance.AchievementManager.GetProperty("30Words").Value = CountStoryWords(text);
             StoryEventsManager.Instance.AchievementManager.GetProperty("15Words2").Value = CountStoryWords(text);
-            bool result;
+            bool namedScenario;
             // Names with a space are matched as substrings; single words must match a whole word.
             // Without a story edition no scenario is loaded, so there is none to name.
             if (loadedScenario == null)
             {
-                result = false;
+                namedScenario = false;
             }
             else if (loadedScenario.ObjectName.Contains(" "))
             {
-                result = ContainsPhrase(text, loadedScenario.ObjectName);
+                namedScenario = ContainsPhrase(text, loadedScenario.ObjectName);
             }
             else
             {
-                result = ContainsWord(text, loadedScenario.ObjectName);
+                namedScenario = ContainsWord(text, loadedScenario.ObjectName);
             }
-            if (result)
+            if (namedScenario)
             {
                 StoryEventsManager.Instance.AchievementManager.GetProperty("NamedScenario").Value = 1;
             }
@@ -193,16 +193,16 @@ namespace PrivaNia.ImmersiveStage
                 {
                     continue;
                 }
-                bool result2;
+                bool namedCharacter;
                 if (character.sheetData.name.Contains(" "))
                 {
-                    result2 = ContainsPhrase(text, character.sheetData.name);
+                    namedCharacter = ContainsPhrase(text, character.sheetData.name);
                 }
                 else
                 {
-                    result2 = ContainsWord(text, character.sheetData.name);
+                    namedCharacter = ContainsWord(text, character.sheetData.name);
                 }
-                if (result2)
+                if (namedCharacter)
                 {
                     StoryEventsManager.Instance.AchievementManager.GetProperty("NamedAnyCharacter").Value = 1;
                 }
@@ -216,16 +216,16 @@ namespace PrivaNia.ImmersiveStage
             {
                 foreach (StageElement element in stageElements)
                 {
-                    bool result3;
+                    bool namedObject;
                     if (element.ObjectName.Contains(" "))
                     {
-                        result3 = ContainsPhrase(text, element.ObjectName);
+                        namedObject = ContainsPhrase(text, element.ObjectName);
                     }
                     else
                     {
-                        result3 = ContainsWord(text, element.ObjectName);
+                        namedObject = ContainsWord(text, element.ObjectName);
                     }
-                    if (result3)
+                    if (namedObject)
                     {
                         StoryEventsManager.Instance.AchievementManager.GetProperty("NamedAnyObject").Value = 1;
                     }

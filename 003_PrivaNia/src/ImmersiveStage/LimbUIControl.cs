@@ -34,9 +34,9 @@ namespace PrivaNia.ImmersiveStage
             rotationControl.OnRotateEnd -= ResetOffsetRotation;
         }
 
-        private void Rotate(Vector3 rotationValue)
+        private void Rotate(Vector3 startRotPos)
         {
-            ApplyRotation(rotationValue, offsetRotation);
+            ApplyRotation(startRotPos, offsetRotation);
         }
 
         /// <summary>

@@ -8,6 +8,6 @@ namespace PrivaNia.ImmersiveStage
         /// <summary>
         /// Three entries, one per stage index used elsewhere (0 to 2).
         /// </summary>
-        public TextAsset[] stagePlaceholderTexts = new TextAsset[3]; // placeholder Texts
+        public TextAsset[] stagePlaceholderTexts = new TextAsset[StoryData.StagesCount]; // placeholder Texts
     }
 }

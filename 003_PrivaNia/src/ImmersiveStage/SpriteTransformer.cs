@@ -189,35 +189,35 @@ namespace PrivaNia.ImmersiveStage
         public void Move(Vector3 worldPosition)
         {
             // z is kept. The bounding-box centre is then clamped inside the camera view.
-            // cuteArrowMod is the pivot-to-centre offset, so the pivot lands where the centre
+            // pivotToCenter is the pivot-to-centre offset, so the pivot lands where the centre
             // meets the edge. Half width is orthographicSize * screen aspect, e.g. 5 * 1920 / 1080
             // ≈ 8.89.
             transform.position = new Vector3(worldPosition.x, worldPosition.y, transform.position.z);
 
-            var topPoint = GetCenterWorldPos();
-            var cuteArrowMod = topPoint - transform.position;
+            var center = GetCenterWorldPos();
+            var pivotToCenter = center - transform.position;
 
             var orthoGraphicWidth = Camera.main.orthographicSize * Screen.width / Screen.height;
             var orthoGraphicHeight = Camera.main.orthographicSize;
 
-            if (topPoint.x < Camera.main.transform.position.x - orthoGraphicWidth)
+            if (center.x < Camera.main.transform.position.x - orthoGraphicWidth)
             {
-                transform.position = new Vector3(Camera.main.transform.position.x - orthoGraphicWidth - cuteArrowMod.x, transform.position.y, transform.position.z);
+                transform.position = new Vector3(Camera.main.transform.position.x - orthoGraphicWidth - pivotToCenter.x, transform.position.y, transform.position.z);
             }
 
-            if (topPoint.x > Camera.main.transform.position.x + orthoGraphicWidth)
+            if (center.x > Camera.main.transform.position.x + orthoGraphicWidth)
             {
-                transform.position = new Vector3(Camera.main.transform.position.x + orthoGraphicWidth - cuteArrowMod.x, transform.position.y, transform.position.z);
+                transform.position = new Vector3(Camera.main.transform.position.x + orthoGraphicWidth - pivotToCenter.x, transform.position.y, transform.position.z);
             }
 
-            if (topPoint.y < Camera.main.transform.position.y - orthoGraphicHeight)
+            if (center.y < Camera.main.transform.position.y - orthoGraphicHeight)
             {
-                transform.position = new Vector3(transform.position.x, Camera.main.transform.position.y - orthoGraphicHeight - cuteArrowMod.y, transform.position.z);
+                transform.position = new Vector3(transform.position.x, Camera.main.transform.position.y - orthoGraphicHeight - pivotToCenter.y, transform.position.z);
             }
 
-            if (topPoint.y > Camera.main.transform.position.y + orthoGraphicHeight)
+            if (center.y > Camera.main.transform.position.y + orthoGraphicHeight)
             {
-                transform.position = new Vector3(transform.position.x, Camera.main.transform.position.y + orthoGraphicHeight - cuteArrowMod.y, transform.position.z);
+                transform.position = new Vector3(transform.position.x, Camera.main.transform.position.y + orthoGraphicHeight - pivotToCenter.y, transform.position.z);
             }
         }
         
@@ -336,32 +336,32 @@ namespace PrivaNia.ImmersiveStage
 
         private float GetTopBound()
         {
-            var rx = spriteRenderers[0].bounds.max.y;
+            var topY = spriteRenderers[0].bounds.max.y;
 			for (var i = 1; i < spriteRenderers.Length; i++)
 			{
-				if (spriteRenderers[i].bounds.max.y > rx) rx = spriteRenderers[i].bounds.max.y;
+				if (spriteRenderers[i].bounds.max.y > topY) topY = spriteRenderers[i].bounds.max.y;
 			}
-			return rx;
+			return topY;
         }
 
         private float GetLeftBound()
         {
-			var rx = spriteRenderers[0].bounds.min.x;
+			var leftX = spriteRenderers[0].bounds.min.x;
 			for (var i = 1; i < spriteRenderers.Length; i++)
 			{
-				if (spriteRenderers[i].bounds.min.x < rx) rx = spriteRenderers[i].bounds.min.x;
+				if (spriteRenderers[i].bounds.min.x < leftX) leftX = spriteRenderers[i].bounds.min.x;
 			}
-			return rx;
+			return leftX;
         }
 
         private float GetBottomBound()
         {
-			var rx = spriteRenderers[0].bounds.min.y;
+			var bottomY = spriteRenderers[0].bounds.min.y;
 			for (var i = 1; i < spriteRenderers.Length; i++)
 			{
-				if (spriteRenderers[i].bounds.min.y < rx) rx = spriteRenderers[i].bounds.min.y;
+				if (spriteRenderers[i].bounds.min.y < bottomY) bottomY = spriteRenderers[i].bounds.min.y;
 			}
-			return rx;
+			return bottomY;
         }
 
         private Vector3 DisplaceVector(Vector3 origin, Vector3 direction, float distance)

@@ -184,41 +184,41 @@ namespace PrivaNia.ImmersiveStage
         {
             // Handle RectTransforms hold screen positions set by SetControlPositions, so
             // converting them back gives the box's full world width and height.
-            Vector3 topRightScreenPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
-            Vector3 bottomLeftScreenPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
-            var extents = topRightScreenPos - bottomLeftScreenPos;
+            Vector3 topRightWorldPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
+            Vector3 bottomLeftWorldPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
+            var frameSize = topRightWorldPos - bottomLeftWorldPos;
 
-            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.TopRight, extents.x, extents.y);
+            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.TopRight, frameSize.x, frameSize.y);
             SetControlPositions(); //update bounds
         }
 
         private void ResizeTopLeft(Vector3 mouseWorldPosition)
         {
-            Vector3 topRightScreenPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
-            Vector3 bottomLeftScreenPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
-            var extents = topRightScreenPos - bottomLeftScreenPos;
+            Vector3 topRightWorldPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
+            Vector3 bottomLeftWorldPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
+            var frameSize = topRightWorldPos - bottomLeftWorldPos;
 
-            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.TopLeft, extents.x, extents.y);
+            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.TopLeft, frameSize.x, frameSize.y);
             SetControlPositions(); //update bounds
         }
 
         private void ResizeBottomRight(Vector3 mouseWorldPosition)
         {
-            Vector3 topRightScreenPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
-            Vector3 bottomLeftScreenPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
-            var extents = topRightScreenPos - bottomLeftScreenPos;
+            Vector3 topRightWorldPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
+            Vector3 bottomLeftWorldPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
+            var frameSize = topRightWorldPos - bottomLeftWorldPos;
 
-            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.BottomRight, extents.x, extents.y);
+            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.BottomRight, frameSize.x, frameSize.y);
             SetControlPositions(); //update bounds
         }
 
         private void ResizeBottomLeft(Vector3 mouseWorldPosition)
         {
-            Vector3 topRightScreenPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
-            Vector3 bottomLeftScreenPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
-            var extents = topRightScreenPos - bottomLeftScreenPos;
+            Vector3 topRightWorldPos = Camera.main.ScreenToWorldPoint(topRightRectTransform.transform.position);
+            Vector3 bottomLeftWorldPos = Camera.main.ScreenToWorldPoint(bottomLeftRectTransform.transform.position);
+            var frameSize = topRightWorldPos - bottomLeftWorldPos;
 
-            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.BottomLeft, extents.x, extents.y);
+            spriteToControl.Resize(mouseWorldPosition, SpriteControlPosition.BottomLeft, frameSize.x, frameSize.y);
             SetControlPositions(); //update bounds
         }
 
@@ -227,11 +227,11 @@ namespace PrivaNia.ImmersiveStage
             spriteToControl.Flip();
         }
 
-        private void Rotate(Vector3 rotationValue)
+        private void Rotate(Vector3 startRotPos)
         {
             // The drag value becomes ApplyRotation's start screen position, and the current cursor
             // is read inside ApplyRotation.
-            spriteToControl.ApplyRotation(rotationPivot, rotationValue, offsetRotation);
+            spriteToControl.ApplyRotation(rotationPivot, startRotPos, offsetRotation);
             SetControlPositions();
         }
 

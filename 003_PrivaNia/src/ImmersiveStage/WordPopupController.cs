@@ -132,8 +132,7 @@ namespace PrivaNia.ImmersiveStage
 
         public void ShowAt(string word, float x, float y, float z)
         {
-            Vector3 p = new Vector3(x, y, z);
-            ShowAt(word, p);
+            ShowAt(word, new Vector3(x, y, z));
         }
 
         private IEnumerator WordFadeRoutine(float duration)

@@ -55,12 +55,12 @@ namespace PrivaNia.ImmersiveStage.Tutorial
             {
                 nextButton.gameObject.SetActive(false);
                 activeTutorial.gameObject.SetActive(false);
-                var temp = activeTutorial.GetName();
+                var finishedTutorialName = activeTutorial.GetName();
                 // Cleared before the event is raised, so handlers can start the next tutorial from
                 // inside it.
                 activeTutorial = null;
 
-                OnFinishTutorial?.Invoke(temp);
+                OnFinishTutorial?.Invoke(finishedTutorialName);
 
                 if (AllTutorialsFinished())
                     OnFinishAllTutorials?.Invoke();
