@@ -42,7 +42,7 @@ namespace PrivaNia.Tests
             // Every toggle is re-sent on any change. The star index is the toggle's sibling
             // position, not its place in starToggles.
             foreach (Toggle starToggle in starToggles)
-                storyLocalAchievementsContainerXsView.ChangeStartStateFromStep(stage, starToggle.transform.GetSiblingIndex(), starToggle.isOn);
+                storyLocalAchievementsContainerXsView.ChangeStarStateFromStep(stage, starToggle.transform.GetSiblingIndex(), starToggle.isOn);
         }
     }
 }

@@ -26,10 +26,10 @@ namespace PrivaNia.UI
         /// both arrays must line up with the enum values.
         /// </summary>
         [SerializeField]
-        private Button[] expressionButtons = new Button[6];
+        private Button[] expressionButtons = new Button[(int)CharacterExpression.COUNT];
 
         [SerializeField]
-        private Outline[] expressionButtonsOutlines = new Outline[6];
+        private Outline[] expressionButtonsOutlines = new Outline[(int)CharacterExpression.COUNT];
 
         [SerializeField]
         private GameObject[] expressionPanelArrows = null;
@@ -237,11 +237,10 @@ namespace PrivaNia.UI
                 {
                     string characterName = charactersData[i].sheetData.name;
                     Sprite thumbnailSprite = charactersData[i].thumbnailSprite;
-                    // Abstract bodies get -1 cast to the enum, since they have no expression for
-                    // the stage.
-                    CharacterExpression characterExpression = (CharacterExpression)(charactersData[i].bodyType != BodyType.Abstract ?
-                                                                                    (int)charactersData[i].Expressions[stageIndex] :
-                                                                                    -1);
+                    // Abstract bodies get None, since they have no expression for the stage.
+                    CharacterExpression characterExpression = charactersData[i].bodyType != BodyType.Abstract ?
+                                                              charactersData[i].Expressions[stageIndex] :
+                                                              CharacterExpression.None;
                     bool isVisible = !charactersData[i].IsHidden[stageIndex];
 
                     characterSlots[i].SetCharacterData(characterName, thumbnailSprite, characterExpression, isVisible);

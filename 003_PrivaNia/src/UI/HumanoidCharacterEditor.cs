@@ -44,7 +44,7 @@ namespace PrivaNia.UI
         {
             // The settings array is indexed by category, so its order must follow the category
             // enum.
-            System.Array.Resize(ref categoriesSettings, 5); //We want 4 categories, and 1 for the facial expressions
+            System.Array.Resize(ref categoriesSettings, (int)HumanoidEditorCategory.COUNT); //We want 4 categories, and 1 for the facial expressions
             expressionsProbabilities.MakeValid();
         }
 
@@ -223,8 +223,8 @@ namespace PrivaNia.UI
         private void ColorizeItems(System.Collections.Generic.List<CharacterItemData> items, RectTransform targetContainer)
         {
             //In case the category has standard colors to use
-            Color headColor = SetUpsPerCategory[0].itemColor.Value;
-            Color torsoColor = SetUpsPerCategory[2].itemColor.Value;
+            Color skinColor = SetUpsPerCategory[(int)HumanoidEditorCategory.Skin].itemColor.Value;
+            Color hairColor = SetUpsPerCategory[(int)HumanoidEditorCategory.Head].itemColor.Value;
 
             ReplaceSpriteColors[] correspondingColorReplacers = GetCorrespondingColorReplacers(targetContainer);
 
@@ -255,7 +255,7 @@ namespace PrivaNia.UI
                 // with an earlier item's.
                 correspondingColorReplacers[i].ResetCachedMaterials();
                 correspondingColorReplacers[i].SetMask(itemMask);
-                correspondingColorReplacers[i].ReplaceColors(headColor, torsoColor);
+                correspondingColorReplacers[i].ReplaceColors(skinColor, hairColor);
             }
         }
 

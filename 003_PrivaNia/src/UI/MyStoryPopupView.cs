@@ -12,14 +12,14 @@ namespace PrivaNia.UI
     public class MyStoryPopupView : MonoBehaviour
     {
         [Header("UI References")]
-        [SerializeField] private TMP_InputField[] storyInputFields = new TMP_InputField[3];
-        [SerializeField] private TMP_Text[] storyStageTitleTexts = new TMP_Text[3];
-        [SerializeField] private TMP_Text[] storyPlaceholderTexts = new TMP_Text[3];
+        [SerializeField] private TMP_InputField[] storyInputFields = new TMP_InputField[StoryData.StagesCount];
+        [SerializeField] private TMP_Text[] storyStageTitleTexts = new TMP_Text[StoryData.StagesCount];
+        [SerializeField] private TMP_Text[] storyPlaceholderTexts = new TMP_Text[StoryData.StagesCount];
         [SerializeField] private Transform wordListContainer = null;
         [SerializeField] private GameObject wordChipPrefab = null;
 
-        [SerializeField] private Toggle[] stageTabToggles = new Toggle[3];
-        [SerializeField] private TabModifier[] tabModifiers = new TabModifier[3];
+        [SerializeField] private Toggle[] stageTabToggles = new Toggle[StoryData.StagesCount];
+        [SerializeField] private TabModifier[] tabModifiers = new TabModifier[StoryData.StagesCount];
         /// <summary>
         /// There are four tab panels but only three stage indices select them here. Every panel,
         /// the fourth included, is hidden on setup.
@@ -64,9 +64,9 @@ namespace PrivaNia.UI
         /// </summary>
         public void SetUpTextsFields(string[] storyTexts, int stageBeingEditedIndex, int lastCompletedStageIndex)
         {
-            if (storyTexts.Length != 3)
+            if (storyTexts.Length != StoryData.StagesCount)
             {
-                Debug.LogError($"The array of texts must have a length of {3}.", gameObject);
+                Debug.LogError($"The array of texts must have a length of {StoryData.StagesCount}.", gameObject);
                 return;
             }
 
@@ -93,9 +93,9 @@ namespace PrivaNia.UI
             //Tabs Panels
             foreach (var panel in tabPanels)
             {
-                panel.gameObject.SetActive(false);
+                panel.SetActive(false);
             }
-            tabPanels[stageBeingEditedIndex].gameObject.SetActive(true);
+            tabPanels[stageBeingEditedIndex].SetActive(true);
 
             //Fields:
 

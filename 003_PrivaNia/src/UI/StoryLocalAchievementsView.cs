@@ -29,12 +29,12 @@ namespace PrivaNia.UI
                 {
                     bool state = localAchievementsStatusData.data.unlocked[i];
                     // Flat index maps to stage and star, e.g. entry 7 becomes stage 2, star 1.
-                    ChangeStartStateFromStep(i / 3, i % 3, state);
+                    ChangeStarStateFromStep(i / StoryData.LocalAchievementsPerStage, i % StoryData.LocalAchievementsPerStage, state);
                 }
             }
         }
 
-        public void ChangeStartStateFromStep(int indexStep, int indexStar, bool fill)
+        public void ChangeStarStateFromStep(int indexStep, int indexStar, bool fill)
         {
             // Entries past the last stage view are ignored, so a longer unlocked list does not
             // throw.

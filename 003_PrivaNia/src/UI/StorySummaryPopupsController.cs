@@ -11,8 +11,8 @@ namespace PrivaNia.UI
     public class StorySummaryPopupsController : MonoBehaviour
     {
         [Header("UI References")]
-        [SerializeField] private Button[] stageDetailsButtons = new Button[3];
-        [SerializeField] private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[3];
+        [SerializeField] private Button[] stageDetailsButtons = new Button[StoryData.StagesCount];
+        [SerializeField] private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[StoryData.StagesCount];
 
         private StageDetailsPopUp storyDetailsPopUp;
         public event Action<int> OnStageDetailsSelected;
@@ -30,7 +30,7 @@ namespace PrivaNia.UI
             this.storyDetailsPopUp.gameObject.SetActive(false);
 
             // Assumes exactly three buttons and cursor changers, whatever length the arrays have.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
             {
                 bool available = i <= lastCompletedStageIndex;
                 // Disabling the component turns off the click and the cursor change together for
