@@ -17,35 +17,35 @@ namespace PrivaNia.Communication
         private RequestHelper GetStoryCharactersRequestHelper(string url, StoryCharacterRequest storyCharacterRequest, int storyId, string method = "POST")
         {
             RequestHelper requestHelper = new RequestHelper();
-            WWWForm wWWForm = new WWWForm();
-            if (method != "POST") wWWForm.AddField("_method", method);
-            wWWForm.AddField("story_id", storyId);
+            WWWForm formData = new WWWForm();
+            if (method != "POST") formData.AddField("_method", method);
+            formData.AddField("story_id", storyId);
 
             // Empty or null text fields are left out of the form rather than sent as empty values,
             // so an update cannot clear one of them by passing an empty string.
-            if (!string.IsNullOrEmpty(storyCharacterRequest.name)) wWWForm.AddField("name", storyCharacterRequest.name);
-            if (!string.IsNullOrEmpty(storyCharacterRequest.age)) wWWForm.AddField("age", storyCharacterRequest.age);
-            if (!string.IsNullOrEmpty(storyCharacterRequest.likes)) wWWForm.AddField("likes", storyCharacterRequest.likes);
-            if (!string.IsNullOrEmpty(storyCharacterRequest.dislikes)) wWWForm.AddField("dislikes", storyCharacterRequest.dislikes);
-            if (!string.IsNullOrEmpty(storyCharacterRequest.other)) wWWForm.AddField("other", storyCharacterRequest.other);
+            if (!string.IsNullOrEmpty(storyCharacterRequest.name)) formData.AddField("name", storyCharacterRequest.name);
+            if (!string.IsNullOrEmpty(storyCharacterRequest.age)) formData.AddField("age", storyCharacterRequest.age);
+            if (!string.IsNullOrEmpty(storyCharacterRequest.likes)) formData.AddField("likes", storyCharacterRequest.likes);
+            if (!string.IsNullOrEmpty(storyCharacterRequest.dislikes)) formData.AddField("dislikes", storyCharacterRequest.dislikes);
+            if (!string.IsNullOrEmpty(storyCharacterRequest.other)) formData.AddField("other", storyCharacterRequest.other);
             // Slot index and contexture id are always sent, because they have no "unset" value
             // here.
-            wWWForm.AddField("slot_index", storyCharacterRequest.slot_index);            
-            wWWForm.AddField("character_contexture_id", storyCharacterRequest.character_contexture_id);
+            formData.AddField("slot_index", storyCharacterRequest.slot_index);            
+            formData.AddField("character_contexture_id", storyCharacterRequest.character_contexture_id);
             // A part id of -1 means "not chosen", and the field is left out of the form.
-            if (!(storyCharacterRequest.character_head_id == -1)) wWWForm.AddField("character_head_id", storyCharacterRequest.character_head_id);
-            if (!(storyCharacterRequest.character_face_id == -1)) wWWForm.AddField("character_face_id", storyCharacterRequest.character_face_id);
-            if (!(storyCharacterRequest.character_body_id == -1)) wWWForm.AddField("character_body_id", storyCharacterRequest.character_body_id);
-            if (!(storyCharacterRequest.character_expression_id == -1)) wWWForm.AddField("character_expression_id", storyCharacterRequest.character_expression_id);
-            if (!(storyCharacterRequest.asset_id == -1)) wWWForm.AddField("asset_id", storyCharacterRequest.asset_id);
-            if (!string.IsNullOrEmpty(storyCharacterRequest.skin_color)) wWWForm.AddField("skin_color", storyCharacterRequest.skin_color);
-            if (!string.IsNullOrEmpty(storyCharacterRequest.hair_color)) wWWForm.AddField("hair_color", storyCharacterRequest.hair_color);
+            if (!(storyCharacterRequest.character_head_id == -1)) formData.AddField("character_head_id", storyCharacterRequest.character_head_id);
+            if (!(storyCharacterRequest.character_face_id == -1)) formData.AddField("character_face_id", storyCharacterRequest.character_face_id);
+            if (!(storyCharacterRequest.character_body_id == -1)) formData.AddField("character_body_id", storyCharacterRequest.character_body_id);
+            if (!(storyCharacterRequest.character_expression_id == -1)) formData.AddField("character_expression_id", storyCharacterRequest.character_expression_id);
+            if (!(storyCharacterRequest.asset_id == -1)) formData.AddField("asset_id", storyCharacterRequest.asset_id);
+            if (!string.IsNullOrEmpty(storyCharacterRequest.skin_color)) formData.AddField("skin_color", storyCharacterRequest.skin_color);
+            if (!string.IsNullOrEmpty(storyCharacterRequest.hair_color)) formData.AddField("hair_color", storyCharacterRequest.hair_color);
             // Thumb and icon are always attached, even when the caller gave no bytes for them.
-            wWWForm.AddBinaryData("thumb", storyCharacterRequest.thumb, storyCharacterRequest.thumb_file_name);
-            wWWForm.AddBinaryData("icon", storyCharacterRequest.icon, storyCharacterRequest.icon_file_name);
+            formData.AddBinaryData("thumb", storyCharacterRequest.thumb, storyCharacterRequest.thumb_file_name);
+            formData.AddBinaryData("icon", storyCharacterRequest.icon, storyCharacterRequest.icon_file_name);
 
             requestHelper.Uri = url;
-            requestHelper.FormData = wWWForm;
+            requestHelper.FormData = formData;
 
             return requestHelper;
         }
@@ -56,7 +56,7 @@ namespace PrivaNia.Communication
         {
             var request = new RequestHelper
             {
-                Uri = Endpoints.GetBasePath() + "/api/register",
+                Uri = Endpoints.GetBasePath() + Endpoints.Auth.registerUrl,
                 BodyString = JsonUtility.ToJson(new UserRegister { name = name }),
                 Timeout = 10
             };
@@ -90,7 +90,7 @@ namespace PrivaNia.Communication
 
             var request = new RequestHelper
             {
-                Uri = Endpoints.GetBasePath() + "/api/login",
+                Uri = Endpoints.GetBasePath() + Endpoints.Auth.loginUrl,
                 IgnoreHttpException = true,
                 BodyString = JsonUtility.ToJson(userLogin),
                 Timeout = 10
@@ -128,7 +128,7 @@ namespace PrivaNia.Communication
 
         public void GetActivities(Action<GetActivitiesResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/activities";
+            string url = Endpoints.GetBasePath() + Endpoints.Activities.activitiesUrl;
 
             RestClient.Get<GetActivitiesResponse>(url)
             .Then(res =>
@@ -143,7 +143,7 @@ namespace PrivaNia.Communication
 
         public void GetActivity(int activityId, Action<GetActivityResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + string.Format("/api/activities/{0}", activityId);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.Activities.activityUrl, activityId);
 
             RestClient.Get<GetActivityResponse>(url)
             .Then(res =>
@@ -163,7 +163,7 @@ namespace PrivaNia.Communication
         /// </summary>
         public void SearchActivity(string activityCode, Action<Activity> output, Action<string> errorCodeOutput, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/activities_search";
+            string url = Endpoints.GetBasePath() + Endpoints.Activities.activitiesSearchUrl;
 
             string urlParameters = "?filter_text=" + Uri.EscapeDataString(activityCode);
 
@@ -216,7 +216,7 @@ namespace PrivaNia.Communication
 
         public void GetStories(Action<GetStoriesResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/stories";
+            string url = Endpoints.GetBasePath() + Endpoints.Stories.storiesUrl;
 
             RestClient.Get<GetStoriesResponse>(url)
             .Then(res =>
@@ -231,7 +231,7 @@ namespace PrivaNia.Communication
 
         public void GetStory(int storyID, Action<GetStoryResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + string.Format("/api/stories/{0}", storyID);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.Stories.storyUrl, storyID);
 
             RestClient.Get<GetStoryResponse>(url)
             .Then(res =>
@@ -271,7 +271,7 @@ namespace PrivaNia.Communication
             // as a POST.
             storyRequest._method = "POST";
             string jsonBody = JsonUtility.ToJson(storyRequest);
-            string url = Endpoints.GetBasePath() + "/api/stories";
+            string url = Endpoints.GetBasePath() + Endpoints.Stories.storiesUrl;
 
             RestClient.Post<PostStoryResponse>(url, jsonBody)
             .Then(res =>
@@ -295,7 +295,7 @@ namespace PrivaNia.Communication
                 name = newName
             };
             string jsonBody = JsonUtility.ToJson(storyRequest);
-            string url = Endpoints.GetBasePath() + string.Format("/api/stories/{0}", storyId);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.Stories.storyUrl, storyId);
 
             RestClient.Post(url, jsonBody)
             .Then(res =>
@@ -310,7 +310,7 @@ namespace PrivaNia.Communication
 
         public void DeleteStory(int storyId, Action output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + string.Format("/api/stories/{0}", storyId);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.Stories.storyUrl, storyId);
 
             RestClient.Delete(url)
             .Then(res =>
@@ -327,7 +327,7 @@ namespace PrivaNia.Communication
 
         public void PostStoryCharacter(StoryCharacterRequest storyCharacterRequest, int storyId, Action<PostStoryCharacterResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/story_characters";
+            string url = Endpoints.GetBasePath() + Endpoints.StoryCharacters.storyCharactersUrl;
 
             RequestHelper requestHelper = GetStoryCharactersRequestHelper(url, storyCharacterRequest, storyId, "POST");
 
@@ -351,7 +351,7 @@ namespace PrivaNia.Communication
         /// </summary>
         public void PutStoryCharacter(int characterId, StoryCharacterRequest storyCharacterRequest, int storyId, Action output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + string.Format("/api/story_characters/{0}", characterId);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.StoryCharacters.storyCharacterUrl, characterId);
 
             RequestHelper requestHelper = GetStoryCharactersRequestHelper(url, storyCharacterRequest, storyId, "PUT");
 
@@ -368,7 +368,7 @@ namespace PrivaNia.Communication
 
         public void DeleteStoryCharacter(int characterId, Action output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + string.Format("/api/story_characters/{0}", characterId);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.StoryCharacters.storyCharacterUrl, characterId);
 
             RestClient.Delete(url)
             .Then(res =>
@@ -383,7 +383,7 @@ namespace PrivaNia.Communication
 
         public void GetStoryCharacters(Action<GetStoryCharactersResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/story_characters";
+            string url = Endpoints.GetBasePath() + Endpoints.StoryCharacters.storyCharactersUrl;
 
             RestClient.Get<GetStoryCharactersResponse>(url)
             .Then(res =>
@@ -400,7 +400,7 @@ namespace PrivaNia.Communication
 
         public void GetCharacterBodies(Action<GetCharacterBodiesResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/character_bodies";
+            string url = Endpoints.GetBasePath() + Endpoints.CharacterBodies.characterBodiesUrl;
 
             RestClient.Get<GetCharacterBodiesResponse>(url)
             .Then(res =>
@@ -417,7 +417,7 @@ namespace PrivaNia.Communication
 
         public void GetCharacterFaces(Action<GetCharacterFacesResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/character_faces";
+            string url = Endpoints.GetBasePath() + Endpoints.CharacterFaces.characterFacesUrl;
 
             RestClient.Get<GetCharacterFacesResponse>(url)
             .Then(res =>
@@ -434,7 +434,7 @@ namespace PrivaNia.Communication
 
         public void GetCharacterHeads(Action<GetCharacterHeadsResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/character_heads";
+            string url = Endpoints.GetBasePath() + Endpoints.CharacterHeads.characterHeadsUrl;
 
             RestClient.Get<GetCharacterHeadsResponse>(url)
             .Then(res =>
@@ -451,7 +451,7 @@ namespace PrivaNia.Communication
 
         public void GetStages(Action<GetStagesResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/stages";
+            string url = Endpoints.GetBasePath() + Endpoints.Stages.stagesUrl;
 
             RestClient.Get<GetStagesResponse>(url)
             .Then(res =>
@@ -468,7 +468,7 @@ namespace PrivaNia.Communication
 
         public void GetAssets(Action<GetAssetsResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + "/api/assets";
+            string url = Endpoints.GetBasePath() + Endpoints.Assets.assetsUrl;
 
             RestClient.Get<GetAssetsResponse>(url)
             .Then(res =>
@@ -483,7 +483,7 @@ namespace PrivaNia.Communication
 
         public void GetAsset(int assetId, Action<GetAssetResponse> output, Action<Exception> errorOutput)
         {
-            string url = Endpoints.GetBasePath() + string.Format("/api/assets/{0}", assetId);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.Assets.assetUrl, assetId);
 
             RestClient.Get<GetAssetResponse>(url)
             .Then(res =>
@@ -502,7 +502,7 @@ namespace PrivaNia.Communication
         {
             // The base path is part of the format string, so any brace in it would break
             // string.Format.
-            string url = string.Format(Endpoints.GetBasePath() + "/api/phases/{0}", phaseId);
+            string url = string.Format(Endpoints.GetBasePath() + Endpoints.Phases.phaseUrl, phaseId);
 
             RestClient.Get<GetPhaseResponse>(url)
             .Then(res =>
@@ -522,7 +522,7 @@ namespace PrivaNia.Communication
         {
             phaseRequest._method = "POST";
             string jsonBody = JsonUtility.ToJson(phaseRequest);
-            string url = Endpoints.GetBasePath() + "/api/phases";
+            string url = Endpoints.GetBasePath() + Endpoints.Phases.phasesUrl;
 
             RestClient.Post<PhaseResponse>(url, jsonBody)
             .Then(res =>
@@ -543,7 +543,7 @@ namespace PrivaNia.Communication
         {
             phaseRequest._method = "PUT";
             string jsonBody = JsonUtility.ToJson(phaseRequest);
-            string url = Endpoints.GetBasePath() + string.Format("/api/phases/{0}", phaseId);
+            string url = Endpoints.GetBasePath() + string.Format(Endpoints.Phases.phaseUrl, phaseId);
 
             RestClient.Post<PhaseResponse>(url, jsonBody)
             .Then(res =>
@@ -567,7 +567,7 @@ namespace PrivaNia.Communication
 
             RequestHelper requestHelper = new RequestHelper
             {
-                Uri = Endpoints.GetBasePath() + "/api/phase_images",
+                Uri = Endpoints.GetBasePath() + Endpoints.PhasesImages.phasesImagesUrl,
                 FormData = formData
             };
 
@@ -594,7 +594,7 @@ namespace PrivaNia.Communication
 
             RequestHelper requestHelper = new RequestHelper
             {
-                Uri = Endpoints.GetBasePath() + string.Format("/api/phase_images/{0}", phaseImageId),
+                Uri = Endpoints.GetBasePath() + string.Format(Endpoints.PhasesImages.phaseImageUrl, phaseImageId),
                 FormData = formData
             };
 
@@ -615,7 +615,7 @@ namespace PrivaNia.Communication
         {
             // The path spelling "archievements" is what the request targets, and it must match the
             // server route.
-            string url = Endpoints.GetBasePath() + "/api/student_archievements";
+            string url = Endpoints.GetBasePath() + Endpoints.StudentAchievements.studentAchievementsUrl;
 
             RestClient.Get<GetStudentAchievementsResponse>(url)
             .Then(res =>
@@ -636,7 +636,7 @@ namespace PrivaNia.Communication
             };
 
             string jsonBody = JsonUtility.ToJson(studentAchievementRequest);
-            string url = Endpoints.GetBasePath() + "/api/student_archievements";
+            string url = Endpoints.GetBasePath() + Endpoints.StudentAchievements.studentAchievementsUrl;
 
             RestClient.Post<PostStudentAchievementResponse>(url, jsonBody)
             .Then(res =>
@@ -660,7 +660,7 @@ namespace PrivaNia.Communication
             };
 
             string jsonBody = JsonUtility.ToJson(storyObjectiveRequest);
-            string url = Endpoints.GetBasePath() + "/api/story_objectives";
+            string url = Endpoints.GetBasePath() + Endpoints.StoryObjectives.storyObjectivesUrl;
 
             RestClient.Post<PostStoryObjectiveResponse>(url, jsonBody)
             .Then(res =>

@@ -38,14 +38,14 @@ namespace PrivaNia.DataHandling.Online
 
 		public void ExportStoryContent(int storyId)
 		{
-			var url = Endpoints.GetBasePath() + string.Format("/api/stories/{0}", storyId.ToString()) + "/zip";
+			var url = Endpoints.GetBasePath() + string.Format(Endpoints.Stories.storyUrl, storyId.ToString()) + Endpoints.Exports.zipUrl;
 
 			urlOpener.OpenUrl(url);
 		}
 
 		public void ExportStoryText(int storyId)
 		{
-			var url = Endpoints.GetBasePath() + string.Format("/api/stories/{0}", storyId.ToString()) + "/pdf";
+			var url = Endpoints.GetBasePath() + string.Format(Endpoints.Stories.storyUrl, storyId.ToString()) + Endpoints.Exports.pdfUrl;
 
 			urlOpener.OpenUrl(url);
 		}
@@ -53,7 +53,7 @@ namespace PrivaNia.DataHandling.Online
 		public void ExportCharacterSheets(int storyId)
 		{
 			// This route takes the story id as well, under story_characters instead of stories.
-			var url = Endpoints.GetBasePath() + string.Format("/api/story_characters/{0}", storyId.ToString()) + "/pdf";
+			var url = Endpoints.GetBasePath() + string.Format(Endpoints.StoryCharacters.storyCharacterUrl, storyId.ToString()) + Endpoints.Exports.pdfUrl;
 
 			urlOpener.OpenUrl(url);
 		}
