@@ -104,14 +104,14 @@ namespace PrivaNia
 
         private void ReleaseAssetReferences(List<AssetReference> references)
         {
-            foreach (var itemReference in references)
+            foreach (var reference in references)
             {
                 // Assets still in active use elsewhere are skipped, so they are never freed while
                 // they are shown.
-                if (!Singleton<AddressableAssetsManager>.Instance.IsReferenceUsed(itemReference)
-                    && itemReference.IsValid())
+                if (!Singleton<AddressableAssetsManager>.Instance.IsReferenceUsed(reference)
+                    && reference.IsValid())
                 {
-                    itemReference.ReleaseAsset();
+                    reference.ReleaseAsset();
                 }
             }
 

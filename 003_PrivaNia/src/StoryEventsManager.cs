@@ -114,7 +114,7 @@ namespace PrivaNia
                         NotificationManager.instance.AddLocalAchievementNotification(data.text);
                         // Slot index from stage and star, e.g. stage 1, star 2 gives 1 * 3 + 2 =
                         // 5.
-                        localAchievementsStatusData.data.Unlock(data.stage * 3 + data.starNumber);
+                        localAchievementsStatusData.data.Unlock(data.stage * StoryData.LocalAchievementsPerStage + data.starNumber);
                     }
                     else if (eventsData.EventsData[i] is GlobalAchievementData)
                     {
@@ -130,11 +130,11 @@ namespace PrivaNia
         /// </summary>
         public Achievement GetLocalAchievement(int index)
         {
-            Achievement ret = null;
+            Achievement achievement = null;
             if (index >= 0 && index < localAchievementsNames.Length)
-                ret = AchievementManager.GetAchievement(localAchievementsNames[index]);
+                achievement = AchievementManager.GetAchievement(localAchievementsNames[index]);
 
-            return ret;
+            return achievement;
         }
     }
 }

@@ -86,7 +86,7 @@ namespace PrivaNia.CharacterExportTool
         {
             storyCharacters = characterData.data.addedCharacters;
             // Fixed at four slots; if addedCharacters is longer, indexing past the end throws.
-            spawnedCharacters = new GameObject[4];
+            spawnedCharacters = new GameObject[StoryData.CharacterSlotsCount];
 
             for (int i = 0; i < storyCharacters.Length; i++)
             {

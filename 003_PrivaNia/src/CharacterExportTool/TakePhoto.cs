@@ -79,9 +79,7 @@ namespace PrivaNia.CharacterExportTool
             // the preview images.
             Destroy(textureToSave);
 
-            string name = fileName + ".png";
-
-            contentExporter.ExportCharacterImage(bytes, name);
+            contentExporter.ExportCharacterImage(bytes, fileName + ".png");
         }
 
         public void Show()

@@ -23,10 +23,9 @@ namespace PrivaNia.DataHandling
 
         public void FetchContent(int databaseId, Action<AddressableContent<CT, IT>> onFetched, Action onError)
         {
-            AddressableContent<CT, IT> addressableContent = null;
             // Any catalog or content failure reaches onError. onFetched is called only with a
             // complete result.
-            contentRetriever.GetItems((items) => OnContentCatalogLoaded(items, databaseId, onFetched, onError, addressableContent), () => onError?.Invoke());
+            contentRetriever.GetItems((items) => OnContentCatalogLoaded(items, databaseId, onFetched, onError), () => onError?.Invoke());
         }
 
         /// <summary>
@@ -37,7 +36,7 @@ namespace PrivaNia.DataHandling
             contentRetriever.Dispose();
         }
 
-        void OnContentCatalogLoaded(System.Collections.Generic.List<IT> items, int databaseId, Action<AddressableContent<CT, IT>> onFetched, Action onError, AddressableContent<CT, IT> addressableContent)
+        void OnContentCatalogLoaded(System.Collections.Generic.List<IT> items, int databaseId, Action<AddressableContent<CT, IT>> onFetched, Action onError)
         {
             if (items != null)
             {
@@ -50,7 +49,7 @@ namespace PrivaNia.DataHandling
                     {
                         // The item's index in the catalog selects its matching asset reference.
                         var addressableContentPosition = items.IndexOf(itemData);
-                        addressableContent = new AddressableContent<CT, IT>()
+                        var addressableContent = new AddressableContent<CT, IT>()
                         {
                             itemReference = contentRetriever.GetItemReference(addressableContentPosition),
                             content = content,

@@ -11,16 +11,12 @@ namespace PrivaNia.DataHandling
         public static IStorySaver CreateStorySaverForPlatform()
         {
             // If no user has registered or logged in yet, the credential passed here is null.
-            var storySaver = new StorySaverOffline(AuthenticatorOffline.LoggedUserCredential);
-
-            return storySaver;
+            return new StorySaverOffline(AuthenticatorOffline.LoggedUserCredential);
         }
 
         public static IStoryLoader CreateStoryLoaderForPlatform()
         {
-            var storyLoader = new StoryLoaderOffline(AuthenticatorOffline.LoggedUserCredential);
-
-            return storyLoader;
+            return new StoryLoaderOffline(AuthenticatorOffline.LoggedUserCredential);
         }
     }
 }

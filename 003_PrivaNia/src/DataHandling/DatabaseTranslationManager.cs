@@ -66,7 +66,7 @@ namespace PrivaNia.DataHandling
 
             // Body types 0 to 3 are covered, minus Abstract; ReleaseUnusedFetchedAssets walks the
             // same range, so both loops must change together.
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < (int)BodyType.COUNT; i++) {
                 BodyType bodyType = (BodyType)i;
 
                 if (bodyType == BodyType.Abstract)
@@ -173,8 +173,7 @@ namespace PrivaNia.DataHandling
                 
                 // Abstract characters have no expression, so none is converted for them.
                 if (characters[i].bodyType != BodyType.Abstract) {
-                    int id = expressionsDatabaseProxy.GetDatabaseIdFromAppId((int)characters[i].Expressions[stageIndex]);
-                    phaseCharacter.expression_id = id;
+                    phaseCharacter.expression_id = expressionsDatabaseProxy.GetDatabaseIdFromAppId((int)characters[i].Expressions[stageIndex]);
                 }
 
                 if (hasLeftHandTargetPosition) {
@@ -448,7 +447,7 @@ namespace PrivaNia.DataHandling
         /// those keys.
         /// </summary>
         public void ReleaseUnusedFetchedAssets() {
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < (int)BodyType.COUNT; i++) {
                 BodyType bodyType = (BodyType)i;
 
                 if(bodyType == BodyType.Abstract)
@@ -476,8 +475,8 @@ namespace PrivaNia.DataHandling
         public StoryCharacterRequest GetStoryCharacterRequest(CharacterData characterData, int storyId) {
             StoryCharacterRequest request = new StoryCharacterRequest();
             
-            byte[] thumbnailImageData = characterData.GetEncodedThumbnailImage(storyId, out string thumbFileName);
-            byte[] fullBodyImageData = characterData.GetEncodedFullBodyImage(storyId, out string iconFileName);
+            byte[] thumbnailImageData = characterData.GetEncodedThumbnailImage(storyId, out string thumbnailFileName);
+            byte[] fullBodyImageData = characterData.GetEncodedFullBodyImage(storyId, out string fullBodyFileName);
 
             bool isAbstractCharacter = (characterData.objectId != -1);
 
@@ -507,8 +506,8 @@ namespace PrivaNia.DataHandling
 
             request.thumb = fullBodyImageData;
             request.icon = thumbnailImageData;
-            request.thumb_file_name = iconFileName;
-            request.icon_file_name = thumbFileName;
+            request.thumb_file_name = fullBodyFileName;
+            request.icon_file_name = thumbnailFileName;
             
             return request;
         }
@@ -516,7 +515,7 @@ namespace PrivaNia.DataHandling
         public PhaseRequest GetPhaseRequest(CharacterData[] addedCharacters, StageScenario scenario, List<StageElement> stageElements, StageMusic music, int[] storyCharactersIds, int[] phaseCharactersIds, int storyId, int stageIndex, string storyText, float stagePosX) {
             // Builds the upload request for one stage, converting the scenario, music, elements
             // and characters to database ids.
-            PhaseRequest request = new PhaseRequest {
+            return new PhaseRequest {
                 story_id = storyId,
                 stage_id = scenariosDatabaseProxy.GetDatabaseIdFromAppId(scenario.ObjectId),
                 music_asset_id = musicDatabaseProxy.GetDatabaseIdFromAppId(music.ObjectId),
@@ -531,8 +530,6 @@ namespace PrivaNia.DataHandling
                 assets = GetPhaseAssetsForStage(stageElements),
                 characters = GetPhaseCharactersForStage(addedCharacters, storyCharactersIds, phaseCharactersIds, stageIndex)
             };
-
-            return request;
         }
 
         /// <summary>
@@ -549,19 +546,19 @@ namespace PrivaNia.DataHandling
             
             // Exactly three stage slots are kept; a slot with no phase from the server is marked
             // with -1 instead of a database id.
-            int[] phaseIds = new int[3];
+            int[] phaseIds = new int[StoryData.StagesCount];
             // Counts the phases the server returned, so with two phases the last completed stage
             // index is 1, and with no phase list it is -1.
             int lastCompletedStageIndex = (phases != null) ? phases.Count - 1 : -1;
             // A story counts as completed only when all three stages exist on the server.
-            bool completed = (phases != null && phases.Count == 3);
+            bool completed = (phases != null && phases.Count == StoryData.StagesCount);
             bool hasCharacters = (storyCharacters != null);
             bool hasObjectives = (storyObjectives != null);
             bool hasThumbnail = !string.IsNullOrEmpty(story.thumbnail_url);
             // With no thumbnail URL there is nothing to wait for, so the flag starts already set.
             bool thumbnailFetched = !hasThumbnail;
 
-            for (int i = 0; i < 3; i++) 
+            for (int i = 0; i < StoryData.StagesCount; i++) 
                 phaseIds[i] = (phases != null && i < phases.Count) ? phases[i].id : -1;
             
             StoryData storyData = new StoryData {
@@ -619,7 +616,7 @@ namespace PrivaNia.DataHandling
             
             if (storyCharacters.Count > 0) {
                 // Four entries, one per character slot; empty slots stay null.
-                CharacterData[] addedCharacters = new CharacterData[4];
+                CharacterData[] addedCharacters = new CharacterData[StoryData.CharacterSlotsCount];
                 int charactersFetchedCount = 0;
 
                 for (int i = 0; i < storyCharacters.Count; i++) {
@@ -667,14 +664,14 @@ namespace PrivaNia.DataHandling
                     PhaseCharacter phaseCharacter = phase.characters[i];
                     // storyCharactersIds is ordered by slot, so the index found here is also the
                     // character's slot in addedCharacters.
-                    int fetcherIndex = Array.FindIndex(storyData.storyCharactersIds, id => id == phaseCharacter.story_character_id);
+                    int slotIndex = Array.FindIndex(storyData.storyCharactersIds, id => id == phaseCharacter.story_character_id);
 
                     // A phase character whose story character is not in this story is skipped.
-                    if (fetcherIndex == -1) 
+                    if (slotIndex == -1) 
                         continue;
                     
-                    CharacterData characterData = storyData.addedCharacters[fetcherIndex];
-                    storyData.phaseCharactersIdsPerStage[stageIndex][fetcherIndex] = phaseCharacter.id;
+                    CharacterData characterData = storyData.addedCharacters[slotIndex];
+                    storyData.phaseCharactersIdsPerStage[stageIndex][slotIndex] = phaseCharacter.id;
                     LoadCharacterTransformationsForStage(characterData, phaseCharacter, stageIndex);
                 }
             }

@@ -761,12 +761,12 @@ namespace PrivaNia.DataHandling.Offline
                 id = GetNextId(LastPhaseImageIdKey),
                 file_url = filePath,
             };
-            string jsonPhase = JsonUtility.ToJson(phaseImage, true);
+            string jsonPhaseImage = JsonUtility.ToJson(phaseImage, true);
             string folderStoryName = string.Format(StoryFolderNameFormat, storyId);
             string phaseFolderName = string.Format(PhaseFolderNameFormat, phaseId);
             string phaseImageFolderName = string.Format(PhaseImageFolderNameFormat, phaseImage.id);
             string phaseImageFilePath = Path.Combine(baseSavePath, folderStoryName, phaseFolderName, phaseImageFolderName);
-            writer.WriteJson(jsonPhase, phaseImageFilePath, PhaseImageFileName);
+            writer.WriteJson(jsonPhaseImage, phaseImageFilePath, PhaseImageFileName);
 
             if (UpdatePhaseFile(phaseId, storyId, out Phase updatedPhase, null, phaseImage)) output?.Invoke(phaseImage);
             else errorOutput?.Invoke();
