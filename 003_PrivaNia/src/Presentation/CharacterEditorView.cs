@@ -128,8 +128,7 @@ namespace PrivaNia.Presentation
 
 		protected override void OnStart()
 		{
-			// Passing false as the second argument to PlayTrack is part of this call; check what
-			// it means in PlayTrack before changing it.
+			// The track does not take over the time of the music that played before it.
 			BGMusicSceneManager.sceneInstance.PlayTrack(musicName, false);
 			AddBodyTypeButtonsListeners();
 			AddCharacterEditorsListeners();
@@ -334,8 +333,7 @@ namespace PrivaNia.Presentation
 		}
 		public void LoadAvailableObjects(System.Collections.Generic.List<ElementItemData> objectCharacters, int categoryIndex, int selectedIndex)
 		{
-			// Passing false as the second argument to ChangeSelection is part of this call; check
-			// what it means in ChangeSelection before changing it.
+			// The highlight moves without telling the group's listeners.
 			objectCategoriesButtonsGroup.ChangeSelection(categoryIndex, false);
 			objectsMenu.LoadItems(objectCharacters, selectedIndex);
 		}
