@@ -18,11 +18,11 @@ namespace PrivaNia.Presentation {
 		#region Buttons
 
 		[Header("Help")]
-		[SerializeField] private Toggle[] tabs = new Toggle[3];
-		[SerializeField] private TabModifier[] tabsModifiers = new TabModifier[3];
-		[SerializeField] private ScrollRect[] tabsPanels = new ScrollRect[3];
-		[SerializeField] private TMP_Text[] tabTitles = new TMP_Text[3];
-		[SerializeField] private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[3];
+		[SerializeField] private Toggle[] tabs = new Toggle[StoryData.StagesCount];
+		[SerializeField] private TabModifier[] tabsModifiers = new TabModifier[StoryData.StagesCount];
+		[SerializeField] private ScrollRect[] tabsPanels = new ScrollRect[StoryData.StagesCount];
+		[SerializeField] private TMP_Text[] tabTitles = new TMP_Text[StoryData.StagesCount];
+		[SerializeField] private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[StoryData.StagesCount];
 		[SerializeField] private Button returnButton = null;
 		[SerializeField] private VideoPlayerController videoPlayerController = null;
 		[SerializeField] private VideoThumbnail[] videoThumbnails = null;
@@ -126,7 +126,7 @@ namespace PrivaNia.Presentation {
 
 			// Only tabs up to the edited stage are usable, so at stage 1 tabs 0 and 1 are enabled
 			// and tab 2 stays locked with its cursor changer off.
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < StoryData.StagesCount; i++) {
 				tabs[i].interactable = i <= tabIndex;
 				mouseCursorChanger[i].enabled = i <= tabIndex;
 			}

@@ -18,7 +18,7 @@ namespace PrivaNia.Presentation
 
 		public StageElements()
 		{
-            elementsPerStage = new System.Collections.Generic.List<StageElement>[3];
+            elementsPerStage = new System.Collections.Generic.List<StageElement>[StoryData.StagesCount];
 		}
 
 		/// <summary>

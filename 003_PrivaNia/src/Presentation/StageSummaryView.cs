@@ -30,7 +30,7 @@ namespace PrivaNia.Presentation {
         private TMP_Text storyText = null;
 
         [SerializeField]
-        private CharacterSlotCanvasGroupPair[] characterSlots = new CharacterSlotCanvasGroupPair[4];
+        private CharacterSlotCanvasGroupPair[] characterSlots = new CharacterSlotCanvasGroupPair[StoryData.CharacterSlotsCount];
 
         [Header("Input & Output Data")]
 

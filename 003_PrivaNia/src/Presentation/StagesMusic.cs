@@ -12,7 +12,7 @@ namespace PrivaNia.Presentation
 
 		public StagesMusic()
 		{
-            musicPerStage = new StageMusic[3];
+            musicPerStage = new StageMusic[StoryData.StagesCount];
 		}
 
 		/// <summary>

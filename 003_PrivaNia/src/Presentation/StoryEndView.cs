@@ -135,7 +135,7 @@ namespace PrivaNia.Presentation
         {
             // Needs at least three previews and three captures, or an index exception is thrown.
             // Extra captures are ignored.
-            for (int i = 0; i < 3; i++) stagePreviews[i].sprite = stageCaptures[i];
+            for (int i = 0; i < StoryData.StagesCount; i++) stagePreviews[i].sprite = stageCaptures[i];
         }
 
         public void SetStoryName (string storyName)
@@ -173,8 +173,8 @@ namespace PrivaNia.Presentation
         /// <summary>
         /// Sized to match the fixed count of three used by SetStagesPreviews and the edit buttons.
         /// </summary>
-        [SerializeField] private Image[] stagePreviews = new Image[3];
-        [SerializeField] private Button[] stageEditButtons = new Button[3];
+        [SerializeField] private Image[] stagePreviews = new Image[StoryData.StagesCount];
+        [SerializeField] private Button[] stageEditButtons = new Button[StoryData.StagesCount];
         [SerializeField] private StorySummaryPopupsController storySummaryPopupsController = null;
         [SerializeField] private StageDetailsPopUp stageDetailsPopUp = null;
 

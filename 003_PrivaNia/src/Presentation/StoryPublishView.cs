@@ -127,7 +127,7 @@ namespace PrivaNia.Presentation
         public void SetStagesPreviews (Sprite[] stageCaptures)
         {
             // Needs at least three previews and three captures, or an index exception is thrown.
-            for (int i = 0; i < 3; i++) stagePreviews[i].sprite = stageCaptures[i];
+            for (int i = 0; i < StoryData.StagesCount; i++) stagePreviews[i].sprite = stageCaptures[i];
         }
 
         public void SetStoryDescription (string description)
@@ -162,7 +162,7 @@ namespace PrivaNia.Presentation
         /// <summary>
         /// Sized to match the fixed count of three used by SetStagesPreviews.
         /// </summary>
-        [SerializeField] private Image[] stagePreviews = new Image[3];
+        [SerializeField] private Image[] stagePreviews = new Image[StoryData.StagesCount];
         [SerializeField] private GameObject downloadPopup = null;
         [SerializeField] private Button downloadElementsButton = null;
         [SerializeField] private Button downloadCharactersButton = null;

@@ -13,9 +13,9 @@ namespace PrivaNia.Presentation
         [SerializeField] private Button continueButton = null;
         [SerializeField] private Button exitButton = null;
         [SerializeField] private TMP_Text storyNameText = null;
-        [SerializeField] private Image[] stagePreviews = new Image[3];
-        [SerializeField] private Button[] stageEditButtons = new Button[3];
-        [SerializeField] private StoryCharacterElement[] characterSlots = new StoryCharacterElement[4];
+        [SerializeField] private Image[] stagePreviews = new Image[StoryData.StagesCount];
+        [SerializeField] private Button[] stageEditButtons = new Button[StoryData.StagesCount];
+        [SerializeField] private StoryCharacterElement[] characterSlots = new StoryCharacterElement[StoryData.CharacterSlotsCount];
         [SerializeField] private StorySummaryPopupsController storySummaryPopupsController = null;
         [SerializeField] private StageDetailsPopUp stageDetailsPopUp = null;
         
@@ -127,7 +127,7 @@ namespace PrivaNia.Presentation
             // three entries each. A stage counts as completed when its index is below
             // stageBeingEditedIndex. With an index of 2, stages 0 and 1 get their capture and an
             // edit button, and stage 2 keeps its old sprite with its button hidden.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
             {
                 bool isStageCompleted = i < stageBeingEditedIndex;
                 

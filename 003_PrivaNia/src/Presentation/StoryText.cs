@@ -5,6 +5,6 @@ namespace PrivaNia.Presentation
     /// </summary>
     public class StoryText
     {
-        public string[] textsPerStage = new string[3];
+        public string[] textsPerStage = new string[StoryData.StagesCount];
     }
 }
