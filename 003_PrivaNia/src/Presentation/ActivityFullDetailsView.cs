@@ -139,7 +139,7 @@ namespace PrivaNia.Presentation
                     journalData.Steps[i] = toggles[i].isOn;
                 }
                 
-                TMP_InputField[] inputFields = journalView.GetInputFieldsTexts();
+                TMP_InputField[] inputFields = journalView.GetInputFields();
                 if (journalData.DifficultyExperience == null || journalData.DifficultyExperience.Length == 0)
                 {
                     // Same sizing rule as the steps: an existing array must not be longer than the

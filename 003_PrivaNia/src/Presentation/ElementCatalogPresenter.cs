@@ -132,7 +132,7 @@ namespace PrivaNia.Presentation
         void UpdatePreviewedElement(ElementContentData elementContentData, string elementName)
         {
             elementPreviewed = elementContentData;
-            if ((bool)elementPreviewed)
+            if (elementPreviewed)
                 view.ChangeElementInPreview(elementName, elementPreviewed.fullSprite, elementPreviewed.sound);
         }
         #endregion
@@ -185,7 +185,7 @@ namespace PrivaNia.Presentation
             System.Random random = new System.Random();
             // Assumes the category enum has twelve values, 0 to 11; the upper bound of Next is
             // exclusive.
-            ElementCategory elementCategory = (ElementCategory)random.Next(0, 12);
+            ElementCategory elementCategory = (ElementCategory)random.Next(0, (int)ElementCategory.COUNT);
             var eligibleElements = GetEligibleElements(elementCategory);
             // An empty category gives Next(0, 0), which returns 0.
             int randomIndex = random.Next(0, eligibleElements.Count);

@@ -59,7 +59,7 @@ namespace PrivaNia.Presentation
             newItemButton.onClick.AddListener(OnSelectNewItemInfo);
 
             elementsMenu.OnSelectionChanged += OnSelectElement;
-            elementCategoriesButtonsGroup.OnSelectionChanged += OnChangeElementCatagory;
+            elementCategoriesButtonsGroup.OnSelectionChanged += OnChangeElementCategory;
         }
 
         protected override void OnDestruction()
@@ -70,7 +70,7 @@ namespace PrivaNia.Presentation
             newItemButton.onClick.RemoveListener(OnSelectNewItemInfo);
 
             elementsMenu.OnSelectionChanged -= OnSelectElement;
-            elementCategoriesButtonsGroup.OnSelectionChanged -= OnChangeElementCatagory;
+            elementCategoriesButtonsGroup.OnSelectionChanged -= OnChangeElementCategory;
         }
         #endregion
 
@@ -91,7 +91,7 @@ namespace PrivaNia.Presentation
             OnElementSelectionConfirmed?.Invoke(elementsMenu.CurrentSelection as ElementItemData);
         }
 
-        void OnChangeElementCatagory(int typeIndex)
+        void OnChangeElementCategory(int typeIndex)
         {
             OnElementCategoryChanged?.Invoke((ElementCategory)typeIndex);
         }
@@ -127,8 +127,8 @@ namespace PrivaNia.Presentation
 
         public void PlayElementSound(AudioClip sound)
         {
-            // The cast also skips clips that are destroyed or missing.
-            if ((bool)sound) Common.SingletonMonoBehaviour<AudioSourceSFX>.Instance.PlaySFXInGame(sound);
+            // The bool test also skips clips that are destroyed or missing.
+            if (sound) Common.SingletonMonoBehaviour<AudioSourceSFX>.Instance.PlaySFXInGame(sound);
         }
 
         public void SetSelectElementButtonInteractable(bool interactable = true) => selectElementButton.interactable = interactable;

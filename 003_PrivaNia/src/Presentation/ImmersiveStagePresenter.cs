@@ -204,8 +204,8 @@ namespace PrivaNia.Presentation {
 		}
 
 		private void RemoveCharacter(int slotIndex) {
-			bool characterIdIsCorrect = slotIndex >= 0 && slotIndex < addedCharacters.Length;
-			if (!characterIdIsCorrect)
+			bool isSlotIndexValid = slotIndex >= 0 && slotIndex < addedCharacters.Length;
+			if (!isSlotIndexValid)
 				return;
 
 			// Character ids are read from the input data by slot, so slot indexes must line up
@@ -258,7 +258,7 @@ namespace PrivaNia.Presentation {
 		                          int nextCharacterSlotIndex = -1, bool isSingleSheet = false,
 		                          bool preserveSheetsOnReturn = false) {
 			// Aviso a la vista que puede guardar sus transformaciones en memoria
-			view.SaveAssetsTranformations(storyEdition.stageBeingEditedIndex);
+			view.SaveAssetsTransformations(storyEdition.stageBeingEditedIndex);
 
 			// Indico que los assets a eliminar pueden ser liberados
 			removedAssetsReleaser.ReleaseRemovedAssets();
@@ -461,14 +461,14 @@ namespace PrivaNia.Presentation {
 		private void OnConfirmReturn() {
 			// Returns one stage past the last completed stage, capped at 2, the last stage; for
 			// example last completed 0 gives 1 and last completed 2 gives 2.
-			int lastCompletedStageIndex = Math.Min(storyEdition.lastCompletedStageIndex + 1, 2);
+			int nextStageIndex = Math.Min(storyEdition.lastCompletedStageIndex + 1, 2);
 			// Discarding changes hands back the original input objects rather than the edited
 			// copies.
 			StoryCharactersOutput = storyCharacters;
 			StageScenariosOutput = stageScenarios;
 			StageElementsOutput = stageElements;
 			StoryTextOutput = storyText;
-			WriteStoryEditionOutput(lastCompletedStageIndex);
+			WriteStoryEditionOutput(nextStageIndex);
 
 			// Only this stage's transformations are reset, so characters go back to their saved
 			// pose here and keep it on other stages.

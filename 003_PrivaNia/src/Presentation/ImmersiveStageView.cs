@@ -328,7 +328,7 @@ namespace PrivaNia.Presentation
         private void AddRightMenuButtonsListeners()
         {
             rightButton.onValueChanged.AddListener(OnToggleRightMenu);
-            myStoryPopupView.OnStoryTextUpated += OnUpdateStoryText;
+            myStoryPopupView.OnStoryTextUpdated += OnUpdateStoryText;
             characterSheetsButton.onClick.AddListener(OnSelectShowCharactersSheets);
             activityButton.onClick.AddListener(OnSelectShowActivity);
             achievementsButton.onClick.AddListener(OnSelectShowAchievements);
@@ -337,7 +337,7 @@ namespace PrivaNia.Presentation
         private void RemoveRightMenuButtonsListeners()
         {
             rightButton.onValueChanged.RemoveListener(OnToggleRightMenu);
-            myStoryPopupView.OnStoryTextUpated -= OnUpdateStoryText;
+            myStoryPopupView.OnStoryTextUpdated -= OnUpdateStoryText;
             characterSheetsButton.onClick.RemoveListener(OnSelectShowCharactersSheets);
             activityButton.onClick.RemoveListener(OnSelectShowActivity);
             achievementsButton.onClick.RemoveListener(OnSelectShowAchievements);
@@ -595,7 +595,7 @@ namespace PrivaNia.Presentation
             finishButton.interactable = false;
         }
 
-        public void SaveAssetsTranformations(int stageIndex)
+        public void SaveAssetsTransformations(int stageIndex)
         {
             assetSpawner.SaveStageAssetsTransformations(stageIndex);
         }

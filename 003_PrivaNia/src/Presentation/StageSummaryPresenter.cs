@@ -247,9 +247,9 @@ namespace PrivaNia.Presentation
                 // phase keeps its previous id.
                 for (int i = 0; i < storyCharacters.storyCharactersIds.Length; i++)
                 {
-                    int phaseCharacterId = Array.FindIndex(updatedPhase.characters, c => c.story_character_id == storyCharacters.storyCharactersIds[i]);
-                    if (phaseCharacterId != -1)
-                        phaseCharactersIds[i] = updatedPhase.characters[phaseCharacterId].id;
+                    int phaseCharacterIndex = Array.FindIndex(updatedPhase.characters, c => c.story_character_id == storyCharacters.storyCharactersIds[i]);
+                    if (phaseCharacterIndex != -1)
+                        phaseCharactersIds[i] = updatedPhase.characters[phaseCharacterIndex].id;
                 }
                 callback?.Invoke(stagesIds, stageImagesIds, phaseCharactersIds);
             },

@@ -254,7 +254,7 @@ namespace PrivaNia.Presentation {
             // For a new character, reuse the slot this stage's removed character held, otherwise
             // take the first empty slot. For an existing character, look up its current slot by
             // reference.
-            int nextSlotToAddIndex = isAddingNewCharacter ? addedCharacterIndex == -1 ? storyCharacters.GetFirstEmptySlotIndex() : addedCharacterIndex : Array.FindIndex(storyCharacters.addedCharacters, character => (object)character == (object)addedCharacter);
+            int nextSlotToAddIndex = isAddingNewCharacter ? addedCharacterIndex == -1 ? storyCharacters.GetFirstEmptySlotIndex() : addedCharacterIndex : Array.FindIndex(storyCharacters.addedCharacters, character => character == addedCharacter);
 
             WriteScenarioAndMusicOutput();
             WriteStoryCharactersOutput(nextSlotToAddIndex, isAddingNewCharacter, true);

@@ -46,11 +46,9 @@ namespace PrivaNia.Presentation {
 
             // linkedActivityId stays -1 without a story edition, which makes the activity button
             // unavailable.
-            int stageIndex = -1;
             int linkedActivityId = -1;
 
             if (storyEdition != null) {
-                stageIndex = storyEdition.stageBeingEditedIndex;
                 linkedActivityId = storyEdition.linkedActivityId;
                 view.InitializeStoryDetailsPopUp(storyEdition.lastCompletedStageIndex);
             }
@@ -176,9 +174,9 @@ namespace PrivaNia.Presentation {
         }
 
         private void OnSelectStageDetails(int stageIndex) {
-            string storyText = this.storyText.textsPerStage[stageIndex];
+            string stageStoryText = this.storyText.textsPerStage[stageIndex];
             Sprite stageScreenshot = stageScenarios.stageScreenshotsPerStage[stageIndex];
-            view.ShowStageDetails(stageIndex, storyText, stageScreenshot);
+            view.ShowStageDetails(stageIndex, stageStoryText, stageScreenshot);
         }
     }
 }

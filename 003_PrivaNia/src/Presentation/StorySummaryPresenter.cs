@@ -75,9 +75,9 @@ namespace PrivaNia.Presentation
         /// </summary>
         private void OnContinue()
         {
-            StorySummaryEndMessage summaryEndMessage = (StorySummaryEndMessage) (
+            StorySummaryEndMessage summaryEndMessage =
                 storyEdition.lastCompletedStageIndex == 0 ? 
-                StorySummaryEndMessage.ContinuedToSecondStage : StorySummaryEndMessage.ContinuedToThirdStage);
+                StorySummaryEndMessage.ContinuedToSecondStage : StorySummaryEndMessage.ContinuedToThirdStage;
 
             StoryEditionOutput = storyEdition;
             view.Finalize(summaryEndMessage);

@@ -60,7 +60,7 @@ namespace PrivaNia.UI
             return this.stepsToggles;
         }
 
-        public TMP_InputField[] GetInputFieldsTexts()
+        public TMP_InputField[] GetInputFields()
         {
             return this.difficultyExperienceInputFields;
         }

@@ -34,7 +34,7 @@ namespace PrivaNia.UI
         /// </summary>
         private int stageBeingEditedIndex = -1;
 
-        public event Action<string> OnStoryTextUpated;
+        public event Action<string> OnStoryTextUpdated;
 
         private void Start()
         {
@@ -55,7 +55,7 @@ namespace PrivaNia.UI
 
         private void OnUpdateStoryText(string text)
         {
-            OnStoryTextUpated?.Invoke(text);
+            OnStoryTextUpdated?.Invoke(text);
         }
 
         /// <summary>
